@@ -12,7 +12,6 @@ using AntdUI;
 
 namespace Norreren
 {
-    [System.ComponentModel.DesignerCategory("Form")]
     public partial class Form1 : BorderlessForm
     {
         #region ========== 方法3：MainMenuButton 菜单样式 ==========

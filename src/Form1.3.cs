@@ -17,7 +17,6 @@ using Microsoft.Win32;
 
 namespace Norreren
 {
-    [System.ComponentModel.DesignerCategory("Form")]
     public partial class Form1 : AntdUI.BorderlessForm
     {
         /// <summary>

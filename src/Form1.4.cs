@@ -11,7 +11,7 @@ using System.Threading;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using Norreren.Runtime;
+using static Norreren.Runtime;
 using System.IO.Compression;
 using Timer = System.Windows.Forms.Timer;
 

@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Threading;
 using System.Web.UI;
 using System.Windows.Forms;
-using Runtime;
 using Microsoft.Win32;
 using System.Management;
 using System.Net.NetworkInformation;

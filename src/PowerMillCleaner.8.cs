@@ -315,19 +315,6 @@ namespace Norreren {
         }
 
         /// <summary>
-        /// Clears the read-only attribute first, because File.Delete throws on read-only files. A
-        /// missing file and any failure are both ignored.
-        /// </summary>
-        private static void DeleteFileSafe(string path) {
-            if (string.IsNullOrWhiteSpace(path)) return;
-            if (!File.Exists(path)) return;
-            try {
-                File.SetAttributes(path, FileAttributes.Normal);
-                File.Delete(path);
-            } catch { }
-        }
-
-        /// <summary>
         /// Kills every running process with this name. Kill does not wait for the process to exit,
         /// so its files may stay locked for a short time afterwards.
         /// </summary>
