@@ -372,8 +372,8 @@ namespace Norreren
                         if (int.TryParse(version.Replace("版本", "").Trim(), out int autocadVersion))
                         {
                             autocadCleaner.Clean(
-                                selectedVersion: autocadVersion,
-                                cleanCommon: cleanCommon,
+                                year: autocadVersion,
+                                cleanSharedComponents: cleanCommon,
                                 updateProgress: updateProgress,
                                 logMessage: logMessage,
                                 showMessageBox: ShowMessageBoxDirectly
@@ -401,8 +401,8 @@ namespace Norreren
                         if (int.TryParse(version.Replace("版本", "").Trim(), out int mayaVersion))
                         {
                             mayaCleaner.Clean(
-                                selectedVersion: mayaVersion,
-                                cleanCommon: cleanCommon,
+                                year: mayaVersion,
+                                cleanSharedComponents: cleanCommon,
                                 updateProgress: updateProgress,
                                 logMessage: logMessage,
                                 showMessageBox: ShowMessageBoxDirectly
@@ -430,8 +430,8 @@ namespace Norreren
                         if (int.TryParse(version.Replace("版本", "").Trim(), out int maxVersion))
                         {
                             maxCleaner.Clean(
-                                selectedVersion: maxVersion,
-                                cleanCommon: cleanCommon,
+                                year: maxVersion,
+                                cleanSharedComponents: cleanCommon,
                                 updateProgress: updateProgress,
                                 logMessage: logMessage,
                                 showMessageBox: ShowMessageBoxDirectly
@@ -459,8 +459,8 @@ namespace Norreren
                         if (int.TryParse(version.Replace("版本", "").Trim(), out int revitVersion))
                         {
                             revitCleaner.Clean(
-                                selectedVersion: revitVersion,
-                                cleanCommon: cleanCommon,
+                                year: revitVersion,
+                                cleanSharedComponents: cleanCommon,
                                 updateProgress: updateProgress,
                                 logMessage: logMessage,
                                 showMessageBox: ShowMessageBoxDirectly
@@ -488,8 +488,8 @@ namespace Norreren
                         if (int.TryParse(version.Replace("版本", "").Trim(), out int inventorVersion))
                         {
                             inventorCleaner.Clean(
-                                selectedVersion: inventorVersion,
-                                cleanCommon: cleanCommon,
+                                year: inventorVersion,
+                                cleanSharedComponents: cleanCommon,
                                 updateProgress: updateProgress,
                                 logMessage: logMessage,
                                 showMessageBox: ShowMessageBoxDirectly
@@ -517,8 +517,8 @@ namespace Norreren
                         if (int.TryParse(version.Replace("版本", "").Trim(), out int navisworksVersion))
                         {
                             navisworksCleaner.Clean(
-                                selectedVersion: navisworksVersion,
-                                cleanCommon: cleanCommon,
+                                year: navisworksVersion,
+                                cleanSharedComponents: cleanCommon,
                                 updateProgress: updateProgress,
                                 logMessage: logMessage,
                                 showMessageBox: ShowMessageBoxDirectly
@@ -546,8 +546,8 @@ namespace Norreren
                         if (int.TryParse(version.Replace("版本", "").Trim(), out int pmVersion))
                         {
                             powerMillCleaner.Clean(
-                                selectedVersion: pmVersion,
-                                cleanCommon: cleanCommon,
+                                year: pmVersion,
+                                cleanSharedComponents: cleanCommon,
                                 updateProgress: updateProgress,
                                 logMessage: logMessage,
                                 showMessageBox: ShowMessageBoxDirectly
@@ -575,8 +575,8 @@ namespace Norreren
                         if (int.TryParse(version.Replace("版本", "").Trim(), out int civilVersion))
                         {
                             civil3DCleaner.Clean(
-                                selectedVersion: civilVersion,
-                                cleanCommon: cleanCommon,
+                                year: civilVersion,
+                                cleanSharedComponents: cleanCommon,
                                 updateProgress: updateProgress,
                                 logMessage: logMessage,
                                 showMessageBox: ShowMessageBoxDirectly
@@ -604,8 +604,8 @@ namespace Norreren
                         if (int.TryParse(version.Replace("版本", "").Trim(), out int plantVersion))
                         {
                             plant3DCleaner.Clean(
-                                selectedVersion: plantVersion,
-                                cleanCommon: cleanCommon,
+                                year: plantVersion,
+                                cleanSharedComponents: cleanCommon,
                                 updateProgress: updateProgress,
                                 logMessage: logMessage,
                                 showMessageBox: ShowMessageBoxDirectly
@@ -633,8 +633,8 @@ namespace Norreren
                         if (int.TryParse(version.Replace("版本", "").Trim(), out int architectureVersion))
                         {
                             architectureCleaner.Clean(
-                                selectedVersion: architectureVersion,
-                                cleanCommon: cleanCommon,
+                                year: architectureVersion,
+                                cleanSharedComponents: cleanCommon,
                                 updateProgress: updateProgress,
                                 logMessage: logMessage,
                                 showMessageBox: ShowMessageBoxDirectly
@@ -662,8 +662,8 @@ namespace Norreren
                         if (int.TryParse(version.Replace("版本", "").Trim(), out int mechanicalVersion))
                         {
                             mechanicalCleaner.Clean(
-                                selectedVersion: mechanicalVersion,
-                                cleanCommon: cleanCommon,
+                                year: mechanicalVersion,
+                                cleanSharedComponents: cleanCommon,
                                 updateProgress: updateProgress,
                                 logMessage: logMessage,
                                 showMessageBox: ShowMessageBoxDirectly
@@ -691,8 +691,8 @@ namespace Norreren
                         if (int.TryParse(version.Replace("版本", "").Trim(), out int electricalVersion))
                         {
                             electricalCleaner.Clean(
-                                selectedVersion: electricalVersion,
-                                cleanCommon: cleanCommon,
+                                year: electricalVersion,
+                                cleanSharedComponents: cleanCommon,
                                 updateProgress: updateProgress,
                                 logMessage: logMessage,
                                 showMessageBox: ShowMessageBoxDirectly
@@ -720,8 +720,8 @@ namespace Norreren
                         if (int.TryParse(version.Replace("版本", "").Trim(), out int motionVersion))
                         {
                             motionBuilderCleaner.Clean(
-                                selectedVersion: motionVersion,
-                                cleanCommon: cleanCommon,
+                                year: motionVersion,
+                                cleanSharedComponents: cleanCommon,
                                 updateProgress: updateProgress,
                                 logMessage: logMessage,
                                 showMessageBox: ShowMessageBoxDirectly
@@ -749,8 +749,8 @@ namespace Norreren
                         if (int.TryParse(version.Replace("版本", "").Trim(), out int mudboxVersion))
                         {
                             mudboxCleaner.Clean(
-                                selectedVersion: mudboxVersion,
-                                cleanCommon: cleanCommon,
+                                year: mudboxVersion,
+                                cleanSharedComponents: cleanCommon,
                                 updateProgress: updateProgress,
                                 logMessage: logMessage,
                                 showMessageBox: ShowMessageBoxDirectly

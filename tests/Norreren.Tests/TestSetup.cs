@@ -1,0 +1,4 @@
+using Xunit;
+
+// The tests share one registry and one working directory, so they run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
