@@ -602,13 +602,14 @@ namespace Norreren
         {
             if (richTextBoxChatMessages == null) return;
 
-            string text = richTextBoxChatMessages.Text;
-            // AppendChatMessage ends every message with a blank line. The text is cut at the last
-            // such separator, and left unchanged when none is found.
-            int lastIndex = text.LastIndexOf("\r\n\r\n");
+            string text = richTextBoxChatMessages.Text.Replace("\r\n", "\n");
+            // AppendChatMessage ends every message, the last one included, with a blank line; line
+            // ends are made "\n" first, as Text may report them so. The text is cut after the blank
+            // line before the last message, and left unchanged when none is found.
+            int lastIndex = text.TrimEnd('\n').LastIndexOf("\n\n");
             if (lastIndex >= 0)
             {
-                richTextBoxChatMessages.Text = text.Substring(0, lastIndex);
+                richTextBoxChatMessages.Text = text.Substring(0, lastIndex + 2);
                 richTextBoxChatMessages.SelectionStart = richTextBoxChatMessages.TextLength;
                 richTextBoxChatMessages.ScrollToCaret();
             }
