@@ -1381,11 +1381,11 @@ namespace Norreren
                 bool dll64Exists = false;
                 
                 // 1. 先尝试直接路径检查（更高效）
-                string path86 = Path.Combine(systemPath, dll);
-                string path64 = Path.Combine(sysWow64Path, dll);
+                string path86 = Path.Combine(sysWow64Path, dll);
+                string path64 = Path.Combine(systemPath, dll);
                 
-                // dll86Exists is set from SpecialFolder.System and dll64Exists from
-                // SpecialFolder.SystemX86. The WinSxS search below assigns the flags by directory
+                // dll86Exists is set from SpecialFolder.SystemX86 and dll64Exists from
+                // SpecialFolder.System. The WinSxS search below assigns the flags by directory
                 // name instead.
                 if (File.Exists(path86))
                     dll86Exists = true;
@@ -2049,7 +2049,7 @@ namespace Norreren
         {
             // .NET Framework修复通常需要重新安装
             if (logCallback != null)
-                logCallback($".NET Framework {item.Name} 需要重新安装");
+                logCallback($"{item.Name} 需要重新安装");
             
             if (logCallback != null)
                 logCallback("建议从Microsoft官网下载安装包");
