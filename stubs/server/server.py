@@ -7,7 +7,8 @@ http fallback is what gets answered.
     python3 stubs/server/server.py [port]      (default 8765)
 
 `SettingApi.ashx?action=<name>` is answered by the ACTIONS of the modules beside this file (update.py,
-account.py, chat.py); any other path is served from data/<host>/<path>."""
+account.py, chat.py), "<host>/<path>" by their FILES (computed files, such as update.py's info.txt); any
+other path is served from data/<host>/<path>."""
 import http.server
 import importlib
 import os
@@ -17,11 +18,14 @@ import urllib.parse
 HERE = os.path.dirname(os.path.abspath(__file__))
 DATA = os.path.join(HERE, "data")
 ACTIONS = {}
+FILES = {}
 for module in ("update", "account", "chat"):
     try:
-        ACTIONS.update(importlib.import_module(module).ACTIONS)
+        loaded = importlib.import_module(module)
     except ImportError:
-        pass
+        continue
+    ACTIONS.update(loaded.ACTIONS)
+    FILES.update(getattr(loaded, "FILES", {}))
 
 
 class Handler(http.server.BaseHTTPRequestHandler):
@@ -43,6 +47,8 @@ class Handler(http.server.BaseHTTPRequestHandler):
             if action is None:
                 return self.send_error(404, "unknown action")
             status, content_type, data = action(query, body)
+        elif host + url.path in FILES:
+            status, content_type, data = FILES[host + url.path](query, body)
         else:
             path = os.path.normpath(os.path.join(DATA, host, url.path.lstrip("/")))
             if not path.startswith(DATA + os.sep) or not os.path.isfile(path):
