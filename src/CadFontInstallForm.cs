@@ -251,7 +251,7 @@ namespace Norreren
                 MessageBox.Show("未检测到已安装的 AutoCAD 版本！", "提示",
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 DialogResult = DialogResult.Cancel;
-                Close();
+                Load += (s, e) => Close();
                 return;
             }
 
