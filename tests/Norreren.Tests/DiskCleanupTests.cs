@@ -47,6 +47,7 @@ namespace Norreren.Tests
             {
                 Directory.Delete(tempEntry, true);
                 Directory.Delete(@"C:\Autodesk", true);
+                Directory.Delete(localAutodesk, true);
             }
         }
 
