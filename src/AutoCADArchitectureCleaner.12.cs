@@ -288,5 +288,51 @@ namespace Norreren
                 updateProgress?.Invoke(100);
             }
         }
+
+        /// <summary>
+        /// Removes the 2027 release through the shared CleanRelease steps. Its names follow 2025 and
+        /// 2026: R25.0/8104 and R25.1/9104 give R25.2/A104, and Content Browser 87 and 88 give 89.
+        /// Component codes that cannot be derived that way are not listed.
+        /// </summary>
+        private void CleanAutoCADArchitecture2027(UpdateProgressDelegate updateProgress, LogMessageDelegate logMessage, bool cleanSharedComponents)
+        {
+            CleanRelease(new ReleaseResidues
+            {
+                Name = "AutoCAD Architecture 2027",
+                Processes = { "GenuineService.exe" },
+                InstallDirs =
+                {
+                    (@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-A104-0000-3102-CF3F3A09B77D}", "InstallLocation"),
+                    (@"SOFTWARE\Autodesk\AutoCAD\R25.2\ACAD-A104:804", "AllUsersRootFolder")
+                },
+                StartMenu = { @"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\AutoCAD Architecture 2027 - 简体中文 (Simplified Chinese)" },
+                Shortcuts = { @"C:\Users\Public\Desktop\AutoCAD Architecture 2027 (美国公制) - 简体中文 (Simplified Chinese).lnk" },
+                ProgIds = { "acad.A104.804", "AutoCAD.Drawing.25" },
+                Products = { "FEE98B82401A00001320FCF3A3907BD7", "FEE98B82401A40801220FCF3A3907BD7" },
+                MachineKeys =
+                {
+                    @"SOFTWARE\Autodesk\AutoCAD\R25.2",
+                    @"SOFTWARE\Autodesk\Autodesk Content Browser\89",
+                    @"SOFTWARE\Autodesk\SharedComponents\2027",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-A104-0000-3102-CF3F3A09B77D}",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-A104-0804-2102-CF3F3A09B77D}"
+                },
+                UserKeys = { @"SOFTWARE\Autodesk\AutoCAD\R25.2", @"SOFTWARE\Autodesk\Autodesk Content Browser\89", @"SOFTWARE\AppDataLow\Software\Autodesk\AutoCAD\R25.2" },
+                UserDirs =
+                {
+                    ("Local AppData", @"Autodesk\ACA 2027"),
+                    ("Local AppData", @"Autodesk\ODIS\AutoCAD 2027"),
+                    ("Local AppData", @"Autodesk\ODIS\AutoCAD_Architecture_2027_-_简体中文_Simplified_Chinese"),
+                    ("AppData", @"Autodesk\ACA 2027")
+                },
+                DataDirs =
+                {
+                    @"C:\ProgramData\Autodesk\ACA 2027",
+                    @"C:\ProgramData\Autodesk\Uninstallers\Autodesk AutoCAD Architecture 2027 - 简体中文 (Simplified Chinese)",
+                    @"C:\Users\Public\Documents\Autodesk\AutoCAD_Architecture_2027_-_简体中文_Simplified_Chinese"
+                }
+            }, cleanSharedComponents, updateProgress, logMessage);
+        }
+
     }
 }

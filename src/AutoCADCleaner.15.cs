@@ -345,5 +345,41 @@ namespace Norreren
                 updateProgress.Invoke(95);
             }
         }
+
+        /// <summary>
+        /// Removes the 2027 edition through the shared CleanRelease steps. Its names follow the
+        /// releases before it: 2025 is R25.0 with product 8101 and 2026 is R25.1 with 9101, so 2027
+        /// is R25.2 with A101 (as 2010 to 2012 went R18.0/8001, R18.1/9001, R18.2/A001). Component
+        /// codes that cannot be derived that way are not listed.
+        /// </summary>
+        private void CleanAutoCAD2027(UpdateProgressDelegate updateProgress, LogMessageDelegate logMessage, bool cleanSharedComponents)
+        {
+            CleanRelease(new ReleaseResidues
+            {
+                Name = "AutoCAD 2027",
+                Processes = { "AcQMod.exe", "cer_service.exe", "GenuineService.exe" },
+                InstallDirs = { (@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-A101-0000-3102-CF3F3A09B77D}", "InstallLocation") },
+                StartMenu = { @"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\AutoCAD 2027 - 简体中文 (Simplified Chinese)" },
+                Shortcuts = { @"C:\Users\Public\Desktop\AutoCAD 2027 - 简体中文 (Simplified Chinese).lnk", @"C:\Users\Public\Desktop\AutoCAD 2027.lnk" },
+                ProgIds = { "acad.A101.804", "AutoCAD.Drawing.25", "AutoCADSheetSet.25", "AutoCADStandardsCheckFile.25", "AutoCADTemplate.25" },
+                Products = { "FEE98B82101A00001320FCF3A3907BD7", "FEE98B82101A40801220FCF3A3907BD7" },
+                MachineKeys =
+                {
+                    @"SOFTWARE\Autodesk\AutoCAD\R25.2",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-A101-0000-3102-CF3F3A09B77D}",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-A101-0804-2102-CF3F3A09B77D}"
+                },
+                UserKeys = { @"SOFTWARE\Autodesk\AutoCAD\R25.2", @"SOFTWARE\AppDataLow\Software\Autodesk\AutoCAD\R25.2" },
+                UserDirs =
+                {
+                    ("Local AppData", @"Autodesk\AutoCAD 2027"),
+                    ("Local AppData", @"Autodesk\ODIS\AutoCAD_2027"),
+                    ("Local AppData", @"Autodesk\ODIS\AutoCAD_2027_-_简体中文_Simplified_Chinese"),
+                    ("AppData", @"Autodesk\AutoCAD 2027")
+                },
+                DataDirs = { @"C:\ProgramData\Autodesk\AutoCAD 2027", @"C:\ProgramData\Autodesk\Uninstallers\Autodesk AutoCAD 2027 - 简体中文 (Simplified Chinese)" },
+                DataFiles = { @"C:\ProgramData\Autodesk\CADManagerCtrlUtility\AutoCAD 2027.xml" }
+            }, cleanSharedComponents, updateProgress, logMessage);
+        }
     }
 }

@@ -256,6 +256,15 @@ namespace Norreren
             if (updateProgress != null) updateProgress(100);
         }
 
+        /// <summary>
+        /// 结束正在运行的 AutoCAD（acad.exe），以免它占用即将删除的文件与注册表项。
+        /// </summary>
+        private void KillAcadBeforeClean(LogMessageDelegate logMessage)
+        {
+            KillProcess("acad.exe");
+            if (logMessage != null) logMessage(string.Format("[{0:HH:mm:ss}] 已结束正在运行的 AutoCAD 进程", DateTime.Now));
+        }
+
         #endregion
 
         #region 各版本具体清理逻辑

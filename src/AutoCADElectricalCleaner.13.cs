@@ -291,5 +291,59 @@ namespace Norreren
                 if (updateProgress != null) updateProgress(100);
             }
         }
+
+        /// <summary>
+        /// Removes the 2027 release through the shared CleanRelease steps. Its names follow 2025 and
+        /// 2026: R25.0/8107 and R25.1/9107 give R25.2/A107. Component codes that cannot be derived
+        /// that way are not listed.
+        /// </summary>
+        private void CleanAutoCADElectrical2027(UpdateProgressDelegate updateProgress, LogMessageDelegate logMessage, bool cleanSharedComponents)
+        {
+            CleanRelease(new ReleaseResidues
+            {
+                Name = "AutoCAD Electrical 2027",
+                Processes = { "GenuineService.exe" },
+                InstallDirs =
+                {
+                    (@"SOFTWARE\Autodesk\AutoCAD\R25.2\ACAD-A107:804", "AcadLocation"),
+                    (@"SOFTWARE\Autodesk\AutoCAD\R25.2\ACAD-A107", "PublicAeFolder")
+                },
+                StartMenu = { @"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\AutoCAD Electrical 2027 - 简体中文 (Simplified Chinese)" },
+                Shortcuts = { @"C:\Users\Public\Desktop\AutoCAD Electrical 2027 - 简体中文 (Simplified Chinese).lnk" },
+                ProgIds = { "acad.A107.804", "AutoCAD.Drawing.25" },
+                Products =
+                {
+                    "FEE98B82701A00001320FCF3A3907BD7", "FEE98B82701A00001620FCF3A3907BD7", "FEE98B82701A40801220FCF3A3907BD7",
+                    "FEE98B82701A40801330FCF3A3907BD7", "FEE98B82701A40801420FCF3A3907BD7"
+                },
+                MachineKeys =
+                {
+                    @"SOFTWARE\Autodesk\AutoCAD\R25.2",
+                    @"SOFTWARE\Autodesk\ObjectDBX\R25.2",
+                    @"SOFTWARE\Autodesk\SharedComponents\2027",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-A107-0000-3102-CF3F3A09B77D}",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-A107-0000-6102-CF3F3A09B77D}",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-A107-0804-2102-CF3F3A09B77D}",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-A107-0804-3103-CF3F3A09B77D}",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-A107-0804-4102-CF3F3A09B77D}"
+                },
+                UserKeys = { @"SOFTWARE\Autodesk\AutoCAD\R25.2", @"SOFTWARE\AppDataLow\Software\Autodesk\AutoCAD\R25.2" },
+                UserDirs =
+                {
+                    ("Local AppData", @"Autodesk\AutoCAD Electrical 2027"),
+                    ("Local AppData", @"Autodesk\ODIS\AutoCAD_2027"),
+                    ("Local AppData", @"Autodesk\ODIS\AutoCAD_Electrical_2027_-_简体中文_Simplified_Chinese"),
+                    ("AppData", @"Autodesk\AutoCAD Electrical 2027")
+                },
+                DataDirs =
+                {
+                    @"C:\ProgramData\Autodesk\AutoCAD Electrical 2027",
+                    @"C:\ProgramData\Autodesk\Uninstallers\Autodesk AutoCAD Electrical 2027 - 简体中文 (Simplified Chinese)",
+                    @"C:\Users\Public\Documents\Autodesk\Acade 2027"
+                },
+                DataFiles = { @"C:\ProgramData\Autodesk\CADManagerCtrlUtility\AutoCAD Electrical 2027.xml" }
+            }, cleanSharedComponents, updateProgress, logMessage);
+        }
+
     }
 }

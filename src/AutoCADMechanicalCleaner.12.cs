@@ -367,5 +367,50 @@ namespace Norreren
         }
 
         #endregion
+
+        /// <summary>
+        /// Removes the 2027 release through the shared CleanRelease steps. Its names follow 2025 and
+        /// 2026: R25.0/8105 and R25.1/9105 give R25.2/A105, and Mechanical Desktop 29 and 30 give 31.
+        /// Component codes that cannot be derived that way are not listed.
+        /// </summary>
+        private void CleanAutoCADMechanical2027(UpdateProgressDelegate updateProgress, LogMessageDelegate logMessage, bool cleanSharedComponents)
+        {
+            CleanRelease(new ReleaseResidues
+            {
+                Name = "AutoCAD Mechanical 2027",
+                Processes = { "GenuineService.exe" },
+                InstallDirs = { (@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-A105-0000-3102-CF3F3A09B77D}", "InstallLocation") },
+                StartMenu = { @"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\AutoCAD Mechanical 2027 - 简体中文 (Simplified Chinese)" },
+                Shortcuts = { @"C:\Users\Public\Desktop\AutoCAD Mechanical 2027 - 简体中文 (Simplified Chinese).lnk" },
+                ProgIds = { "acad.A105.804", "AutoCAD.Drawing.25" },
+                Products = { "FEE98B82501A00001320FCF3A3907BD7", "FEE98B82501A40801220FCF3A3907BD7" },
+                MachineKeys =
+                {
+                    @"SOFTWARE\Autodesk\AutoCAD\R25.2",
+                    @"SOFTWARE\Autodesk\AutoCAD Mechanical 2027 Shared",
+                    @"SOFTWARE\Autodesk\ObjectDBX\R25.2",
+                    @"SOFTWARE\Autodesk\SharedComponents\2027",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-A105-0000-3102-CF3F3A09B77D}",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-A105-0804-2102-CF3F3A09B77D}"
+                },
+                UserKeys = { @"SOFTWARE\Autodesk\AutoCAD\R25.2", @"SOFTWARE\Autodesk\Autodesk Mechanical\Desktop\31", @"SOFTWARE\AppDataLow\Software\Autodesk\AutoCAD\R25.2" },
+                UserDirs =
+                {
+                    ("Local AppData", @"Autodesk\AutoCAD Mechanical 2027"),
+                    ("Local AppData", @"Autodesk\AutoCAD Mechanical 2027 Language Pack - 简体中文 (Simplified Chinese)"),
+                    ("Local AppData", @"Autodesk\ODIS\AutoCAD_2027"),
+                    ("Local AppData", @"Autodesk\ODIS\AutoCAD_Mechanical_2027_-_简体中文_Simplified_Chinese"),
+                    ("AppData", @"Autodesk\AutoCAD Mechanical 2027")
+                },
+                DataDirs =
+                {
+                    @"C:\ProgramData\Autodesk\AutoCAD Mechanical 2027",
+                    @"C:\ProgramData\Autodesk\Uninstallers\Autodesk AutoCAD Mechanical 2027 - 简体中文 (Simplified Chinese)",
+                    @"C:\Users\Public\Documents\Autodesk\AutoCAD Mechanical 2027"
+                },
+                DataFiles = { @"C:\ProgramData\Autodesk\CADManagerCtrlUtility\AutoCAD Mechanical 2027.xml" }
+            }, cleanSharedComponents, updateProgress, logMessage);
+        }
+
     }
 }

@@ -252,5 +252,68 @@ namespace Norreren
                 updateProgress?.Invoke(100);
             }
         }
+
+        /// <summary>
+        /// Removes the 2026 release through the shared CleanRelease steps. Its names follow 2024 (R24.3,
+        /// ACAD-7100) and 2025 (R25.0, ACAD-8100): R25.1 and ACAD-9100. Component codes that cannot be
+        /// derived that way are not listed.
+        /// </summary>
+        private void CleanCivil3D2026(UpdateProgressDelegate updateProgress, LogMessageDelegate logMessage, bool cleanSharedComponents)
+        {
+            CleanRelease(new ReleaseResidues
+            {
+                Name = "AutoCAD Civil3D 2026",
+                Processes = { "GenuineService.exe" },
+                InstallDirs =
+                {
+                    (@"SOFTWARE\Autodesk\AutoCAD\R25.1\ACAD-9100:804", "AcadLocation"),
+                    (@"SOFTWARE\Autodesk\Vehicle Tracking\2026", "AVT_INSTALLDIR"),
+                    (@"SOFTWARE\Autodesk\Autodesk Civil 3D 2026 Object Enabler", "OEINSTALLDIR"),
+                    (@"SOFTWARE\Autodesk\Autodesk Subassembly Composer 2026", "location")
+                },
+                StartMenu = { @"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk Civil 3D 2026 - 简体中文(Simplified Chinese)" },
+                Shortcuts =
+                {
+                    @"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk Subassembly Composer 2026.lnk",
+                    @"C:\Users\Public\Desktop\Civil 3D 2026 - 简体中文英制 (Simplified Chinese Imperial).lnk",
+                    @"C:\Users\Public\Desktop\Civil 3D 2026 - 简体中文公制 (Simplified Chinese Metric).lnk"
+                },
+                ProgIds = { "acad.9100.804", "AutoCAD.Drawing.25" },
+                Products = { "FEE98B82001900001320FCF3A3907BD7", "FEE98B82001940801220FCF3A3907BD7" },
+                MachineKeys =
+                {
+                    @"SOFTWARE\Autodesk\AutoCAD\R25.1",
+                    @"SOFTWARE\Autodesk\Autodesk Civil 3D 2026 Object Enabler",
+                    @"SOFTWARE\Autodesk\Autodesk Subassembly Composer 2026",
+                    @"SOFTWARE\Autodesk\Civil View\Exporter for Civil 3D 2026",
+                    @"SOFTWARE\Autodesk\RealDWGShared\R25.1",
+                    @"SOFTWARE\Autodesk\Vehicle Tracking\2026",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-9100-0000-3102-CF3F3A09B77D}",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-9100-0804-2102-CF3F3A09B77D}"
+                },
+                UserKeys = { @"SOFTWARE\Autodesk\AutoCAD\R25.1", @"SOFTWARE\AppDataLow\Software\Autodesk\AutoCAD\R25.1" },
+                UserDirs =
+                {
+                    ("Local AppData", @"Autodesk\C3D 2026"),
+                    ("Local AppData", @"Autodesk\ODIS\AutoCAD_2026"),
+                    ("Local AppData", @"Autodesk\ODIS\Autodesk_Civil_3D_2026_-_简体中文Simplified_Chinese"),
+                    ("AppData", @"Autodesk\C3D 2026"),
+                    ("AppData", @"Autodesk\Content Catalog Editor 2026")
+                },
+                DataDirs =
+                {
+                    @"C:\ProgramData\Autodesk\C3D 2026",
+                    @"C:\ProgramData\Autodesk\Vehicle Tracking 2026",
+                    @"C:\ProgramData\Autodesk\Uninstallers\Autodesk Civil 3D 2026 - 简体中文(Simplified Chinese)",
+                    @"C:\Program Files\Autodesk\ApplicationPlugins\ADSK-ProjectExplorer-2026.bundle",
+                    @"C:\Program Files\Autodesk\Civil 3D 2026 Object Enabler",
+                    @"C:\Program Files\Autodesk\Subassembly Composer 2026",
+                    @"C:\Program Files\Common Files\Autodesk Shared\RealDWG Shared 2026",
+                    @"C:\Program Files (x86)\Autodesk\AutoCAD 2026"
+                },
+                DataFiles = { @"C:\ProgramData\Autodesk\CADManagerCtrlUtility\Autodesk Civil 3D 2026.xml" }
+            }, cleanSharedComponents, updateProgress, logMessage);
+        }
+
     }
 }

@@ -279,5 +279,62 @@ namespace Norreren
             }
         }
         #endregion
+
+        /// <summary>
+        /// Removes the 2018 release through the shared CleanRelease steps. Its names sit between 2017
+        /// (R21.0, ACAD-0000, drawing format 21) and 2019 (R23.0, ACAD-2000, format 23): R22.0, ACAD-1000
+        /// and format 22, still under the "AutoCAD Civil 3D" name that 2017 used. Component codes that
+        /// cannot be derived that way are not listed.
+        /// </summary>
+        private void CleanCivil3D2018(UpdateProgressDelegate updateProgress, LogMessageDelegate logMessage, bool cleanSharedComponents)
+        {
+            CleanRelease(new ReleaseResidues
+            {
+                Name = "AutoCAD Civil3D 2018",
+                Processes = { "AdAppMgrSvc.exe", "AutodeskDesktopApp.exe" },
+                InstallDirs = { (@"SOFTWARE\Autodesk\AutoCAD\R22.0\ACAD-1000:804", "AcadLocation") },
+                StartMenu = { @"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk AutoCAD Civil 3D 2018 - 简体中文 (Simplified Chinese)" },
+                Shortcuts = { @"C:\Users\Public\Desktop\Civil 3D 2018 - 简体中文公制 (Simplified Chinese Metric).lnk" },
+                ProgIds = { "acad.1000.804", "AutoCAD.Drawing.22" },
+                Products =
+                {
+                    "FEE98B82000100001020FCF3A3907BD7", "FEE98B82000100001320FCF3A3907BD7",
+                    "FEE98B82000140801120FCF3A3907BD7", "FEE98B82000140801220FCF3A3907BD7"
+                },
+                MachineKeys =
+                {
+                    @"SOFTWARE\Autodesk\AutoCAD\R22.0",
+                    @"SOFTWARE\Autodesk\Autodesk AutoCAD Civil 3D 2018 - 简体中文 (Simplified Chinese)",
+                    @"SOFTWARE\Autodesk\Civil View\Exporter for Civil 3D 2018",
+                    @"SOFTWARE\Autodesk\Inventor Server SDK ACAD 2018",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-1000-0000-0102-CF3F3A09B77D}",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-1000-0000-3102-CF3F3A09B77D}",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-1000-0804-1102-CF3F3A09B77D}",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-1000-0804-2102-CF3F3A09B77D}",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk AutoCAD Civil 3D 2018 - 简体中文 (Simplified Chinese)",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk AutoCAD Map 3D 2018",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk AutoCAD Map 3D 2018 Language Pack - 简体中文 (Simplified Chinese)"
+                },
+                UserKeys = { @"SOFTWARE\Autodesk\AutoCAD\R22.0", @"SOFTWARE\Autodesk\Inventor Server SDK ACAD 2018" },
+                UserDirs =
+                {
+                    ("Local AppData", @"Autodesk\C3D 2018"),
+                    ("AppData", @"Autodesk\Autodesk AutoCAD Map 3D 2018"),
+                    ("AppData", @"Autodesk\C3D 2018"),
+                    ("AppData", @"Autodesk\CIV3D\2018"),
+                    ("AppData", @"Autodesk\Content Catalog Editor 2018")
+                },
+                DataDirs =
+                {
+                    @"C:\ProgramData\Autodesk\AutoCAD 2018",
+                    @"C:\ProgramData\Autodesk\Autodesk AutoCAD Map 3D 2018",
+                    @"C:\ProgramData\Autodesk\C3D 2018",
+                    @"C:\ProgramData\Autodesk\Vehicle Tracking 2018",
+                    @"C:\Program Files\Autodesk\Autodesk Vehicle Tracking 2018",
+                    @"C:\Users\Public\Documents\Autodesk\Autodesk AutoCAD Civil 3D 2018"
+                }
+            }, cleanSharedComponents, updateProgress, logMessage);
+        }
+
     }
 }

@@ -383,6 +383,48 @@ namespace Norreren
 
         }
 
+
+        /// <summary>
+        /// Removes the 2027 release through the shared CleanRelease steps. Its names follow 2025 and
+        /// 2026: RegistryVersion29.0 and 30.0 give 31.0, and ObjectDBX goes with AutoCAD 2027 to R25.2.
+        /// Component codes that cannot be derived that way are not listed.
+        /// </summary>
+        private void CleanInventor2027(UpdateProgressDelegate updateProgress, LogMessageDelegate logMessage, bool cleanSharedComponents)
+        {
+            CleanRelease(new ReleaseResidues
+            {
+                Name = "AutoDesk Inventor 2027",
+                Processes = { "GenuineService.exe" },
+                InstallDirs =
+                {
+                    (@"SOFTWARE\Autodesk\Inventor\RegistryVersion31.0", "InstallLocation"),
+                    (@"SOFTWARE\Autodesk\DesktopContent2027", "InstallLocation")
+                },
+                StartMenu = { @"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk Inventor 2027" },
+                Shortcuts = { @"C:\Users\Public\Desktop\Autodesk Inventor Professional 2027.lnk" },
+                MachineKeys =
+                {
+                    @"SOFTWARE\Autodesk\CatalogBrowserAddin2027",
+                    @"SOFTWARE\Autodesk\DesktopContent2027",
+                    @"SOFTWARE\Autodesk\Extensions\2027",
+                    @"SOFTWARE\Autodesk\Inventor\RegistryVersion31.0",
+                    @"SOFTWARE\Autodesk\Inventor Read-only Mode\RegistryVersion31.0",
+                    @"SOFTWARE\Autodesk\ObjectDBX\R25.2"
+                },
+                UserKeys = { @"SOFTWARE\Autodesk\Inventor\RegistryVersion31.0", @"SOFTWARE\Autodesk\Inventor Electrical Catalog Browser 2027" },
+                UserDirs = { ("Local AppData", @"Autodesk\Inventor 2027"), ("AppData", @"Autodesk\Inventor 2027") },
+                DataDirs =
+                {
+                    @"C:\ProgramData\Autodesk\Inventor 2027",
+                    @"C:\ProgramData\Autodesk\Uninstallers\Autodesk Inventor Professional 2027 - 简体中文 (Simplified Chinese)",
+                    @"C:\Program Files\Common Files\Autodesk Shared\Extensions 2027",
+                    @"C:\Program Files\Common Files\Autodesk Shared\RealDWG Shared 2027",
+                    @"C:\Users\Public\Documents\Autodesk\Inventor 2027",
+                    @"C:\Users\Public\Documents\Autodesk\Inventor Electrical Library 2027"
+                }
+            }, cleanSharedComponents, updateProgress, logMessage);
+        }
+
     }
 
 }

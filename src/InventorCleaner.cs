@@ -16,6 +16,16 @@ namespace Norreren
         /// Inventor 全版本清理完成提示消息
         /// </summary>
         private const string CleanAllCompleteTip = "Inventor 全版本清理工作已完成！\r\n如安装遇其他错误，根据错误代码进行修复后再安装！";
+
+        /// <summary>
+        /// The releases CleanAll walks, 2014 to 2027 as in the switch of Clean. The list's length also
+        /// sets CleanAll's per-version progress step.
+        /// </summary>
+        private readonly int[] _supportedVersions = new int[]
+        {
+            2014, 2015, 2016, 2017, 2018, 2019, 2020, 2021,
+            2022, 2023, 2024, 2025, 2026, 2027
+        };
         #endregion
 
         /// <summary>

@@ -273,5 +273,42 @@ namespace Norreren
                 if (updateProgress != null) updateProgress(100);
             }
         }
+
+        /// <summary>
+        /// Removes the 2027 release through the shared CleanRelease steps. Its names follow 2023 to 2026
+        /// (Navisworks Manage 20.0 to 23.0): 24.0. The interoperability code {1DAE3481-year-46E6-...}
+        /// carries the year, as the Revit 2025 and 2026 cleanups show. Component codes that cannot be
+        /// derived that way are not listed.
+        /// </summary>
+        private void CleanNavisworks2027(UpdateProgressDelegate updateProgress, LogMessageDelegate logMessage, bool cleanSharedComponents)
+        {
+            CleanRelease(new ReleaseResidues
+            {
+                Name = "AutoDesk Navisworks 2027",
+                Processes = { "GenuineService.exe" },
+                InstallDirs = { (@"SOFTWARE\Autodesk\Navisworks Manage\24.0\Location", "Path") },
+                StartMenu = { @"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk Navisworks Manage 2027" },
+                Shortcuts = { @"C:\Users\Public\Desktop\Navisworks Manage 2027.lnk", @"C:\Users\Public\Desktop\Navisworks Manage 2027 (BIM 360).lnk" },
+                Products = { "1843EAD172026E645A46C484D561AFD1" },
+                MachineKeys =
+                {
+                    @"SOFTWARE\Autodesk\Navisworks API Runtime\24",
+                    @"SOFTWARE\Autodesk\Navisworks Manage\24.0",
+                    @"SOFTWARE\Autodesk\Rx_Revit Interoperability\2027",
+                    @"SOFTWARE\Autodesk\VaultQualified 2027",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{1DAE3481-2027-46E6-A564-4C485D16FA1D}"
+                },
+                UserKeys = { @"SOFTWARE\Autodesk\Navisworks Manage\24.0" },
+                UserDirs =
+                {
+                    ("Local AppData", @"Autodesk\Navisworks 2027"),
+                    ("AppData", @"Autodesk Navisworks Manage 2027"),
+                    ("AppData", @"Autodesk\Inventor Interoperability 2027"),
+                    ("AppData", @"Autodesk\Navisworks 2027")
+                },
+                DataDirs = { @"C:\ProgramData\Autodesk\Navisworks Manage 2027" }
+            }, cleanSharedComponents, updateProgress, logMessage);
+        }
+
     }
 }

@@ -634,5 +634,44 @@ namespace Norreren
         }
 
         #endregion
+
+        /// <summary>
+        /// Removes the 2027 release through the shared CleanRelease steps. Its names follow 2025 and
+        /// 2026: R25.0/8117 and R25.1/9117 give R25.2/A117. Component codes that cannot be derived that
+        /// way are not listed.
+        /// </summary>
+        private void CleanPlant3D2027(UpdateProgressDelegate updateProgress, LogMessageDelegate logMessage, bool cleanSharedComponents)
+        {
+            CleanRelease(new ReleaseResidues
+            {
+                Name = "AutoCAD Plant3D 2027",
+                Processes = { "AcQMod.exe", "cer_service.exe", "GenuineService.exe" },
+                InstallDirs = { (@"SOFTWARE\Autodesk\AutoCAD\R25.2\ACAD-A117:804", "AcadLocation") },
+                StartMenu = { @"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\AutoCAD Plant 3D 2027 - 简体中文 (Simplified Chinese)" },
+                Shortcuts = { @"C:\Users\Public\Desktop\AutoCAD Plant 3D 2027 - 简体中文 (Simplified Chinese).lnk" },
+                ProgIds = { "acad.A117.804", "AutoCAD.Drawing.25" },
+                Products = { "FEE98B82711A00001320FCF3A3907BD7", "FEE98B82711A40801220FCF3A3907BD7" },
+                MachineKeys =
+                {
+                    @"SOFTWARE\Autodesk\AutoCAD\R25.2",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-A117-0000-3102-CF3F3A09B77D}",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-A117-0804-2102-CF3F3A09B77D}"
+                },
+                UserKeys = { @"SOFTWARE\Autodesk\AutoCAD\R25.2", @"SOFTWARE\AppDataLow\Software\Autodesk\AutoCAD\R25.2" },
+                UserDirs =
+                {
+                    ("Local AppData", @"Autodesk\Autodesk AutoCAD Plant 3D 2027"),
+                    ("Local AppData", @"Autodesk\ODIS\AutoCAD_2027"),
+                    ("Local AppData", @"Autodesk\ODIS\AutoCAD_Plant_3D_2027_-_简体中文_Simplified_Chinese"),
+                    ("AppData", @"Autodesk\Autodesk AutoCAD Plant 3D 2027")
+                },
+                DataDirs =
+                {
+                    @"C:\ProgramData\Autodesk\Autodesk AutoCAD Plant 3D 2027",
+                    @"C:\ProgramData\Autodesk\Uninstallers\Autodesk AutoCAD Plant 3D 2027 - 简体中文 (Simplified Chinese)"
+                }
+            }, cleanSharedComponents, updateProgress, logMessage);
+        }
+
     }
 }

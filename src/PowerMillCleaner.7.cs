@@ -329,5 +329,59 @@ namespace Norreren
                 updateProgress?.Invoke(100);
             }
         }
+
+        /// <summary>
+        /// Removes the 2025 release through the shared CleanRelease steps. The keys and folders of 2024
+        /// and 2026 differ only by the year, so 2025 uses the same names with its own year. Component
+        /// codes, which change between releases, are not listed.
+        /// </summary>
+        private void CleanPowerMill2025(UpdateProgressDelegate updateProgress, LogMessageDelegate logMessage, bool cleanSharedComponents)
+        {
+            CleanRelease(new ReleaseResidues
+            {
+                Name = "PowerMill 2025",
+                Processes = { "pmill.exe", ".pmill.exe", "sdx.exe", "GenuineService.exe" },
+                InstallDirs =
+                {
+                    (@"SOFTWARE\Autodesk\Manufacturing Automation Utility\2025", "ConfigDir"),
+                    (@"SOFTWARE\Autodesk\Manufacturing Data Exchange Utility\2025", "InstallLocation"),
+                    (@"SOFTWARE\Autodesk\Manufacturing Post Processor Utility\2025", "ConfigDir"),
+                    (@"SOFTWARE\Autodesk\PowerMill\2025", "ProductLocation"),
+                    (@"SOFTWARE\Autodesk\PowerShape\2025", "ConfigDir"),
+                    (@"SOFTWARE\Autodesk\TrodeExtension\2025", "ConfigDir")
+                },
+                StartMenu =
+                {
+                    @"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk PowerMill 2025",
+                    @"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk PowerShape 2025",
+                    @"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk Manufacturing Data Exchange Utility 2025",
+                    @"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk Manufacturing Post Processor Utility 2025"
+                },
+                Shortcuts = { @"C:\Users\Public\Desktop\Autodesk PowerMill Ultimate 2025.lnk", @"C:\Users\Public\Desktop\Autodesk PowerMill Modeling 2025.lnk" },
+                MachineKeys =
+                {
+                    @"SOFTWARE\Autodesk\Manufacturing Automation Utility\2025",
+                    @"SOFTWARE\Autodesk\Manufacturing Data Exchange Utility\2025",
+                    @"SOFTWARE\Autodesk\Manufacturing Post Processor Utility\2025",
+                    @"SOFTWARE\Autodesk\PowerMill\2025",
+                    @"SOFTWARE\Autodesk\PowerMill\Licensing\2025",
+                    @"SOFTWARE\Autodesk\PowerShape\2025",
+                    @"SOFTWARE\Autodesk\PowerShape\Licensing\2025",
+                    @"SOFTWARE\Autodesk\TrodeExtension\2025"
+                },
+                UserKeys = { @"SOFTWARE\Autodesk\PowerShape\2025" },
+                DataDirs =
+                {
+                    @"C:\Program Files\Autodesk\Autodesk PowerMill NCSIMUL Interface 2025",
+                    @"C:\Program Files\Autodesk\Autodesk PowerMill Robot Plugin 2025",
+                    @"C:\Program Files\Autodesk\Autodesk PowerMill Simulation Analysis Plugin 2025",
+                    @"C:\Program Files\Autodesk\Autodesk PowerMill ViMill Interface 2025",
+                    @"C:\Program Files\Autodesk\Electrode Machining Wizard 2025",
+                    @"C:\Program Files\Autodesk\PowerMill Additive Plugin 2025",
+                    @"C:\Program Files\Autodesk\PowerMill Project Server 2025"
+                }
+            }, cleanSharedComponents, updateProgress, logMessage);
+        }
+
     }
 }

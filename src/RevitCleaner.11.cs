@@ -575,5 +575,78 @@ namespace Norreren
             if (logMessage != null)
                 logMessage($"[{DateTime.Now:HH:mm:ss}] ===== Revit 2026 清理完成 =====");
         }
+
+        /// <summary>
+        /// Removes the 2027 release through the shared CleanRelease steps. Its keys and folders carry the
+        /// year as in 2025 and 2026, and so do the four product codes listed, which appear in both of
+        /// those cleanups with only the year changed. Other component codes are not listed.
+        /// </summary>
+        private void CleanRevit2027(UpdateProgressDelegate updateProgress, LogMessageDelegate logMessage, bool cleanSharedComponents)
+        {
+            CleanRelease(new ReleaseResidues
+            {
+                Name = "AutoDesk Revit 2027",
+                Processes = { "GenuineService.exe", "RevitAccelerator.exe" },
+                InstallDirs =
+                {
+                    (@"SOFTWARE\Autodesk\Revit\2027\REVIT-05:0804", "InstallationLocation"),
+                    (@"SOFTWARE\Autodesk\Revit\2027\RCL", "RVT_S_CONTENTPATH")
+                },
+                StartMenu = { @"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Revit 2027" },
+                Shortcuts =
+                {
+                    @"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Revit Add-Ins Manager 2027.lnk",
+                    @"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Worksharing Monitor for Autodesk Revit 2027.lnk",
+                    @"C:\Users\Public\Desktop\Revit 2027.lnk"
+                },
+                Products =
+                {
+                    "67D6C502720225022B72CD36677F20CD", "1843EAD172026E645A46C484D561AFD1",
+                    "5F00AA0D72024094BBC71229D92C2B14", "C585034C720241542A350D7CD033DA5D"
+                },
+                MachineKeys =
+                {
+                    @"SOFTWARE\Autodesk\Extensions\2027",
+                    @"SOFTWARE\Autodesk\Revit\2027",
+                    @"SOFTWARE\Autodesk\Revit\Autodesk Revit 2027",
+                    @"SOFTWARE\Autodesk\Revit\Worksharing Monitor for Autodesk Revit 2027",
+                    @"SOFTWARE\Autodesk\RX_Revit Interoperability\2027",
+                    @"SOFTWARE\Autodesk\SharedComponents\2027",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{205C6D76-2027-2052-B227-DC6376F702DC}",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{1DAE3481-2027-46E6-A564-4C485D16FA1D}",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{D0AA00F5-2027-4904-BB7C-21929DC2B241}",
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{C430585C-2027-4514-A253-D0C70D33ADD5}"
+                },
+                UserKeys =
+                {
+                    @"SOFTWARE\Autodesk\Revit\2027",
+                    @"SOFTWARE\Autodesk\Revit\Autodesk Revit 2027",
+                    @"SOFTWARE\Autodesk\Revit\Shortcuts\Revit 2027",
+                    @"SOFTWARE\Autodesk\Revit\Shortcuts\Worksharing Monitor for Autodesk Revit 2027"
+                },
+                UserDirs =
+                {
+                    ("Local AppData", @"Autodesk\Revit\Autodesk Revit 2027"),
+                    ("AppData", @"Autodesk\Revit\Addins\2027"),
+                    ("AppData", @"Autodesk\Revit\Autodesk Revit 2027")
+                },
+                DataDirs =
+                {
+                    @"C:\ProgramData\Autodesk\AECGD\Revit\Samples 2027",
+                    @"C:\ProgramData\Autodesk\Revit\Addins\2027",
+                    @"C:\ProgramData\Autodesk\Revit Server 2027",
+                    @"C:\ProgramData\Autodesk\Revit Steel Connections 2027",
+                    @"C:\ProgramData\Autodesk\RVT 2027",
+                    @"C:\ProgramData\Autodesk\Structural\Common Data\2027",
+                    @"C:\ProgramData\Autodesk\Uninstallers\Autodesk Revit 2027",
+                    @"C:\Program Files\Autodesk\AECGenerativeDesign 2027",
+                    @"C:\Program Files\Common Files\Autodesk Shared\Extensions 2027",
+                    @"C:\Program Files\Common Files\Autodesk Shared\RealDWG Shared 2027",
+                    @"C:\Program Files\Common Files\Autodesk Shared\Revit Schemas 2027",
+                    @"C:\Program Files\NREL\OpenStudio CLI For Revit 2027"
+                }
+            }, cleanSharedComponents, updateProgress, logMessage);
+        }
+
     }
 }

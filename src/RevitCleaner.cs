@@ -24,6 +24,16 @@ namespace Norreren
         private const string CleanAllCompleteTip =
             "Revit 全版本清理工作已完成！\r\n如安装遇其他错误，根据错误代码进行修复后再安装！";
 
+        /// <summary>
+        /// The releases CleanAll walks, 2012 to 2027 as in the switch of Clean. The list's length also
+        /// sets CleanAll's per-version progress step.
+        /// </summary>
+        private readonly int[] _supportedVersions = new int[]
+        {
+            2012, 2013, 2014, 2015, 2016, 2017, 2018, 2019,
+            2020, 2021, 2022, 2023, 2024, 2025, 2026, 2027
+        };
+
         #endregion
 
         #region 公共方法

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Norreren.Tests
+{
+    public class CleanupTests
+    {
+        /// <summary>
+        /// Stands in for the main window's context, through which CleanupService sends every UI call:
+        /// log lines and progress run at once, message boxes are recorded and left unanswered
+        /// (DialogResult.None, which the service reads as "No"), and the worker's closing UI reset,
+        /// the one Send without state, marks the end of the run.
+        /// </summary>
+        private sealed class UiContext : SynchronizationContext
+        {
+            public readonly List<string> Boxes = new List<string>();
+            public readonly ManualResetEventSlim Finished = new ManualResetEventSlim();
+
+            public override void Send(SendOrPostCallback callback, object state)
+            {
+                if (state is object[] box) { Boxes.Add((string)box[0]); return; }
+                callback(state);
+                if (state == null) Finished.Set();
+            }
+
+            public override void Post(SendOrPostCallback callback, object state) { }
+        }
+
+        private static UiContext RunCleanup(string software, string version, List<string> log, List<int> progress)
+        {
+            var context = new UiContext();
+            SynchronizationContext previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
+            {
+                new CleanupService().PerformCleanup(software, version, progress.Add, log.Add, null);
+                Assert.True(context.Finished.Wait(TimeSpan.FromMinutes(1)));
+                return context;
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+        }
+
+        [Fact]
+        public void CleanupServiceRemovesTheChosenAutoCADRelease()
+        {
+            const string installDir = @"C:\Program Files\Autodesk\AutoCAD 2024";
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Autodesk\AutoCAD\R24.3\ACAD-7101:804"))
+                key.SetValue("AcadLocation", installDir);
+            Directory.CreateDirectory(installDir + @"\Support");
+            Directory.CreateDirectory(@"C:\ProgramData\Autodesk\AutoCAD 2024");
+            var log = new List<string>();
+            var progress = new List<int>();
+
+            UiContext ui = RunCleanup("Autodesk CAD", "2024版本", log, progress);
+
+            Assert.Null(Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Autodesk\AutoCAD\R24.3"));
+            Assert.False(Directory.Exists(installDir));
+            Assert.False(Directory.Exists(@"C:\ProgramData\Autodesk\AutoCAD 2024"));
+            Assert.Contains(log, line => line.Contains("2. 已删除软件安装目录：" + installDir));
+            // The cleaner ends at 100; CleanupService then resets the bar to 0.
+            Assert.Equal(new[] { 100, 0 }, progress.GetRange(progress.Count - 2, 2));
+            Assert.StartsWith("是否清理共享组件？", ui.Boxes[0]);
+            Assert.StartsWith("AutoCAD_2024 - 软件清理工作已完成！", ui.Boxes[1]);
+        }
+
+        [Theory]
+        [InlineData("Autodesk CAD 建筑版", 2014, 2027)]
+        [InlineData("Autodesk CAD 电气版", 2014, 2027)]
+        [InlineData("Autodesk CAD 机械版", 2014, 2027)]
+        [InlineData("Autodesk Civil3D", 2014, 2026)]
+        [InlineData("Autodesk Inventor", 2014, 2027)]
+        [InlineData("Autodesk Navisworks", 2014, 2027)]
+        [InlineData("Autodesk Plant3D", 2014, 2027)]
+        [InlineData("Autodesk REVIT", 2012, 2027)]
+        [InlineData("Autodesk MotionBuilder", 2018, 2027)]
+        [InlineData("Autodesk Mudbox", 2018, 2027)]
+        public void AllVersionsRunWalksEveryReleaseTheCleanerSupports(string software, int first, int last)
+        {
+            var log = new List<string>();
+            var progress = new List<int>();
+
+            RunCleanup(software, "清理全部版本", log, progress);
+
+            var walked = new List<int>();
+            foreach (string line in log)
+            {
+                Match release = Regex.Match(line, @"----- 开始清理 .* (\d{4}) -----");
+                if (release.Success) walked.Add(int.Parse(release.Groups[1].Value));
+            }
+            Assert.Equal(Enumerable.Range(first, last - first + 1), walked);
+            Assert.DoesNotContain(log, line => line.Contains("不支持的版本"));
+            Assert.Equal(new[] { 100, 0 }, progress.GetRange(progress.Count - 2, 2));
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void SharedComponentsAreRemovedOnlyWhenTheUserChoosesThem(bool cleanSharedComponents)
+        {
+            const string installDir = @"C:\Program Files\Autodesk\MotionBuilder 2024";
+            const string sharedDir = @"C:\Program Files\Autodesk\AdODIS";
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Autodesk\MotionBuilder\2024"))
+                key.SetValue("InstallPath", installDir);
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders"))
+                key.SetValue("Personal", Path.GetFullPath("Documents"));
+            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Autodesk\ODIS").Dispose();
+            Directory.CreateDirectory(installDir);
+            Directory.CreateDirectory(@"Documents\MB\2024\config");
+            Directory.CreateDirectory(sharedDir);
+            var log = new List<string>();
+            var progress = new List<int>();
+
+            new MotionBuilderCleaner().Clean(2024, cleanSharedComponents, progress.Add, log.Add, null);
+
+            Assert.Null(Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Autodesk\MotionBuilder\2024"));
+            Assert.False(Directory.Exists(installDir));
+            Assert.False(Directory.Exists(@"Documents\MB\2024"));
+            Assert.Equal(!cleanSharedComponents, Directory.Exists(sharedDir));
+            Assert.Equal(!cleanSharedComponents, Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Autodesk\ODIS") != null);
+            Assert.Equal(100, progress[progress.Count - 1]);
+        }
+
+        [Fact]
+        public void UnparsableVersionEndsInTheInvalidVersionMessage()
+        {
+            var log = new List<string>();
+            var progress = new List<int>();
+
+            UiContext ui = RunCleanup("Autodesk CAD", "最新版本", log, progress);
+
+            Assert.Equal("无效的版本号格式！", ui.Boxes[1]);
+            Assert.Equal(new[] { 0, 0 }, progress);
+            Assert.DoesNotContain(log, line => line.Contains("AutoCAD"));
+        }
+    }
+}
