@@ -144,11 +144,11 @@ namespace Norreren
                 // Both values come from the current user's Shell Folders key, so only the profile
                 // of the account running this is cleaned.
                 string appData = GetRegistryValue(Microsoft.Win32.RegistryHive.CurrentUser, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders", "AppData", logMessage);
-                DeleteDirectory(Path.Combine(locAppData ?? "", @"Autodesk\Navisworks 2025"));
+                DeleteDirectory(Path.Combine(locAppData ?? "", @"Autodesk\Navisworks 2026"));
                 DeleteDirectory(Path.Combine(locAppData ?? "", @"Autodesk\Genuine Autodesk Service"));
-                DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk Navisworks Manage 2025"));
-                DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk\Inventor Interoperability 2025"));
-                DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk\Navisworks 2025"));
+                DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk Navisworks Manage 2026"));
+                DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk\Inventor Interoperability 2026"));
+                DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk\Navisworks 2026"));
                 if (logMessage != null) logMessage(string.Format("[{0:HH:mm:ss}] 已清理软件用户配置信息文件", DateTime.Now));
                 if (updateProgress != null) updateProgress(70);
 
