@@ -722,6 +722,18 @@ namespace Norreren
         }
 
         /// <summary>
+        /// Takes the residues found by ResidueDetectionForm as _currentResidues, fills the list and
+        /// opens the delete dialog. The list object itself is kept, so the items deleted there are
+        /// removed from the caller's residues too.
+        /// </summary>
+        internal void ShowResidues(List<ResidueItem> residues)
+        {
+            _currentResidues = residues;
+            UpdateResidueListView(residues);
+            BtnDeleteSelected_Click(this, EventArgs.Empty);
+        }
+
+        /// <summary>
         /// Opens a modal dialog listing _currentResidues and runs the chosen deletions. Row i of
         /// the checked list is _currentResidues[i], because rows are added in list order. The list
         /// must not change while the dialog is open, since checked indices are mapped straight back
@@ -770,6 +782,8 @@ namespace Norreren
             var buttonPanel = new Panel
             {
                 Dock = DockStyle.Bottom,
+                // The buttons anchor to the panel's width when added, so it starts at the dialog's.
+                Width = deleteDialog.ClientSize.Width,
                 Height = 50,
                 Padding = new Padding(10)
             };
@@ -866,9 +880,9 @@ namespace Norreren
                         var residue = _currentResidues[index];
                         try
                         {
-                            // DeleteAction is read as TYPE|PATH. Only the first two fields are
-                            // used, so any text after a second '|' never reaches the helper.
-                            string[] actionInfo = residue.DeleteAction.Split('|');
+                            // DeleteAction is read as TYPE|PATH. Only the first '|' splits, so
+                            // a PATH such as 'LocalMachine|SOFTWARE\X' reaches the helper whole.
+                            string[] actionInfo = residue.DeleteAction.Split(new[] { '|' }, 2);
                             // With fewer than two fields, the item is counted neither as a success
                             // nor as a failure, so the totals can add up to less than the checked
                             // count.
@@ -1085,6 +1099,35 @@ namespace Norreren
                 LogMessage($"[{DateTime.Now:HH:mm:ss}] 删除服务失败: {serviceName} - {ex.Message}");
             }
             return false;
+        }
+
+        /// <summary>
+        /// Ends the process with the given PID.
+        /// </summary>
+        private bool DeleteProcessResidue(string pid)
+        {
+            try
+            {
+                using (var process = System.Diagnostics.Process.GetProcessById(int.Parse(pid)))
+                {
+                    process.Kill();
+                    process.WaitForExit(5000);
+                    return true;
+                }
+            }
+            catch (Exception ex)
+            {
+                LogMessage($"[{DateTime.Now:HH:mm:ss}] 结束进程失败: {pid} - {ex.Message}");
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Removes an uninstall entry, written as Hive|SubKey like a registry residue.
+        /// </summary>
+        private bool DeleteUninstallResidue(string keyPath)
+        {
+            return DeleteRegistryResidue(keyPath);
         }
 
     }

@@ -44,9 +44,8 @@ namespace Norreren
             /// <summary>
             /// DetectResidues writes these forms: 'FILE|&lt;path&gt;' for folders, install folders
             /// and shortcuts; 'SERVICE|&lt;service name&gt;'; 'PROCESS|&lt;pid&gt;'; and
-            /// '&lt;hive&gt;|&lt;key path&gt;' for registry and uninstall entries. For those last
-            /// two the hive text is either the RegistryHive name or the literal
-            /// 'RegistryHive.LocalMachine'.
+            /// 'REGISTRY|&lt;hive&gt;|&lt;key path&gt;' and 'UNINSTALL|&lt;hive&gt;|&lt;key path&gt;'
+            /// for registry and uninstall entries, the hive being the RegistryHive name.
             /// </summary>
             public string DeleteAction { get; set; }     // 删除操作标识（用于一键清理）
             /// <summary>
@@ -416,7 +415,7 @@ namespace Norreren
 
         /// <summary>
         /// 将Installer Code（32个十六进制字符）转换为GUID格式
-        /// 规则：取32字符分成5段，8-4-4-4-12，每段内两位一换
+        /// 规则：取32字符分成5段，8-4-4-4-12，前三段整段反转，后两段每两位互换
         /// </summary>
         private string ConvertInstallerCodeToGuid(string installerCode)
         {
@@ -438,21 +437,23 @@ namespace Norreren
                 segments[3] = installerCode.Substring(16, 4);   // 接下来的4字符
                 segments[4] = installerCode.Substring(20, 12);  // 最后12字符
 
-                // 每段内两位一换（字节序反转）
+                // 前三段整段反转，后两段每两位互换
                 for (int i = 0; i < segments.Length; i++)
                 {
                     string segment = segments[i];
                     string swapped = "";
-                    // Walks the segment from its last pair back to its first and writes each pair
-                    // high character first, so the segment comes out fully reversed. For example,
-                    // '89AB' becomes 'BA98' and '01234567' becomes '76543210'. All segment lengths
-                    // are even, so every pass takes the two-character branch.
+                    // Walks the segment from its last pair back to its first and takes each pair
+                    // high character first. Segments 1-3 append it, so they come out fully
+                    // reversed ('01234567' becomes '76543210'); segments 4-5 prepend it, so each
+                    // pair keeps its place with its two characters swapped ('0123' becomes
+                    // '1032'). All segment lengths are even, so every pass takes the
+                    // two-character branch.
                     for (int j = segment.Length - 2; j >= 0; j -= 2)
                     {
                         if (j + 1 < segment.Length)
                         {
-                            swapped += segment[j + 1].ToString();
-                            swapped += segment[j].ToString();
+                            string pair = segment[j + 1].ToString() + segment[j];
+                            swapped = i < 3 ? swapped + pair : pair + swapped;
                         }
                         else
                         {
@@ -465,7 +466,7 @@ namespace Norreren
                 // 组装GUID：{8-4-4-4-12}
                 string guid = segments[0] + "-" + segments[1] + "-" + segments[2] + "-" + segments[3] + "-" + segments[4];
                 // Example: '0123456789ABCDEF0123456789ABCDEF' gives
-                // '{76543210-BA98-FEDC-3210-FEDCBA987654}'. Lower-case input comes out upper-case.
+                // '{76543210-BA98-FEDC-1032-547698BADCFE}'. Lower-case input comes out upper-case.
                 return "{" + guid.ToUpper() + "}";
             }
             catch
@@ -1102,11 +1103,11 @@ namespace Norreren
                             if (isAutodeskProduct)
                             {
                                 // 确定使用的base key
-                                string hiveName = baseKey.Name.Contains("LocalMachine") ? "RegistryHive.LocalMachine" :
-                                    baseKey.Name.Contains("CurrentUser") ? "RegistryHive.CurrentUser" : "RegistryHive.LocalMachine";
+                                string hiveName = baseKey.Name.Contains("LocalMachine") ? "LocalMachine" :
+                                    baseKey.Name.Contains("CurrentUser") ? "CurrentUser" : "LocalMachine";
                                 // The prefix is a fixed text picked by searching baseKey.Name,
                                 // with LocalMachine as the fallback. Entries look like
-                                // 'RegistryHive.LocalMachine|<productsPath>\<code>'.
+                                // 'LocalMachine|<productsPath>\<code>'.
                                 string productKeyPath = $"{hiveName}|{productPath}";
                                 if (!detectedKeys.Contains(productKeyPath))
                                 {
@@ -2829,10 +2830,8 @@ namespace Norreren
                 try
                 {
                     logMessage?.Invoke("正在检测注册表...");
-                    // Entries come back as '<hive>|<key path>'. For most of them, hive is the
-                    // RegistryHive name produced by string interpolation, e.g.
-                    // 'LocalMachine|SOFTWARE\X'. Entries found through ProcessProductCodes start
-                    // with the literal text 'RegistryHive.LocalMachine' instead.
+                    // Entries come back as '<hive>|<key path>', hive being the RegistryHive
+                    // name, e.g. 'LocalMachine|SOFTWARE\X'.
                     var registryResidues = DetectRegistryResiduesDetailed(msg => logMessage?.Invoke(msg));
                     lock (lockObject)
                     {
@@ -2847,7 +2846,7 @@ namespace Norreren
                                 Type = "注册表",
                                 Path = parts.Length > 1 ? parts[1] : r,
                                 Details = r,
-                                DeleteAction = r
+                                DeleteAction = "REGISTRY|" + r
                             });
                         }
                         // Incremented inside the same lock as the adds, so the progress loop never
@@ -2979,9 +2978,8 @@ namespace Norreren
                             string[] parts = r.Split('|');
                             // Entries are 'subKeyName|DisplayName'. The delete key is rebuilt
                             // under the 64-bit HKLM Uninstall key only, the one place
-                            // DetectUninstallResiduesDetailed reads, and its prefix is the literal
-                            // text 'RegistryHive.LocalMachine'.
-                            string deletePath = "RegistryHive.LocalMachine|SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\" + parts[0];
+                            // DetectUninstallResiduesDetailed reads.
+                            string deletePath = "UNINSTALL|LocalMachine|SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\" + parts[0];
                             residues.Add(new ResidueItem
                             {
                                 Type = "卸载信息",
