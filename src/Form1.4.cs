@@ -722,14 +722,14 @@ namespace Norreren
         }
 
         /// <summary>
-        /// Takes the residues found by ResidueDetectionForm as _currentResidues, fills the list and
-        /// opens the delete dialog. The list object itself is kept, so the items deleted there are
-        /// removed from the caller's residues too.
+        /// Takes the residues found by ResidueDetectionForm as _currentResidues and opens the delete
+        /// dialog. The list object itself is kept, so the items deleted there are removed from the
+        /// caller's residues too. The home tab's list stays hidden, as InitializeResidueListView
+        /// means it to.
         /// </summary>
-        internal void ShowResidues(List<ResidueItem> residues)
+        internal void DeleteResidues(List<ResidueItem> residues)
         {
             _currentResidues = residues;
-            UpdateResidueListView(residues);
             BtnDeleteSelected_Click(this, EventArgs.Empty);
         }
 

@@ -247,7 +247,7 @@ namespace Norreren.Services
             if (owner == null)
                 return;
 
-            owner.ShowResidues(_residues);
+            owner.DeleteResidues(_residues);
             ShowResidues(_residues);
         }
     }

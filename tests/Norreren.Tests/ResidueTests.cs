@@ -79,7 +79,7 @@ namespace Norreren.Tests
                     top.BeginInvoke(new Action(button.PerformClick));
             };
             timer.Start();
-            typeof(Form1).GetMethod("ShowResidues", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, new object[] { residues });
+            typeof(Form1).GetMethod("DeleteResidues", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, new object[] { residues });
             timer.Stop();
 
             Assert.False(KeyExists(Registry.LocalMachine, @"SOFTWARE\Autodesk"));
