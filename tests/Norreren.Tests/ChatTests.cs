@@ -23,7 +23,7 @@ namespace Norreren.Tests
             {
                 Assert.Equal("请重装显卡驱动。", new TongYiQianWenService().SendMessage("还是卡", history, null));
 
-                var request = service.Requests.Single();
+                var request = service.Requests.Single(r => r.Key.Query.Contains("action=chat"));
                 Assert.Equal("http", request.Key.Scheme);
                 Assert.Contains("\"question\":\"还是卡\"", request.Value);
                 Assert.Contains("\"messages\":[{\"role\":\"user\",\"content\":\"CAD卡顿怎么办？\"},"

@@ -2,57 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using Xunit;
 
 namespace Norreren.Tests
 {
-    /// <summary>
-    /// The test's own stand-in for the service: answers every request on 127.0.0.1 through the
-    /// proxy setting and records what it was asked. The https attempt is refused, as by stubs/server.
-    /// </summary>
-    internal sealed class FakeService : IDisposable
-    {
-        private readonly HttpListener _listener = new HttpListener();
-        private readonly IWebProxy _savedProxy = WebRequest.DefaultWebProxy;
-        public readonly List<KeyValuePair<Uri, string>> Requests = new List<KeyValuePair<Uri, string>>();
-        public Func<string, string> Answer;
-
-        public FakeService(Func<string, string> answer)
-        {
-            Answer = answer;
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            _listener.Prefixes.Add("http://*:" + port + "/");
-            _listener.Start();
-            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", port);
-            new Thread(() =>
-            {
-                while (_listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try { context = _listener.GetContext(); } catch { return; }
-                    string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                    lock (Requests) Requests.Add(new KeyValuePair<Uri, string>(context.Request.Url, body));
-                    byte[] reply = Encoding.UTF8.GetBytes(Answer(context.Request.QueryString["action"]));
-                    context.Response.OutputStream.Write(reply, 0, reply.Length);
-                    context.Response.Close();
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        public void Dispose()
-        {
-            _listener.Close();
-            WebRequest.DefaultWebProxy = _savedProxy;
-        }
-    }
-
     public class LoginTests : IDisposable
     {
         public LoginTests()

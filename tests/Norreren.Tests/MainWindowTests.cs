@@ -1,6 +1,7 @@
-using System.Drawing;
+using System;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -16,10 +17,50 @@ namespace Norreren.Tests
             public T Get<T>(string field) => (T)typeof(Form1).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this);
         }
 
+        /// <summary>
+        /// Opens the main window with its start-up web calls answered by the test's own service, runs
+        /// the test, then waits until the start-up threads have had their answers, so that none of them
+        /// reaches a later test's service: the scrolling notice and the operation log reach their
+        /// boxes and, once the window is shown, the announcement thread asks for the update info (the
+        /// running version, so nothing opens).
+        /// </summary>
+        private static void WithMainWindow(bool show, Action<MainWindow> test)
+        {
+            using (var service = new FakeService(action => action == "topannouncement" ? "滚动公告" : action == "operationlog" ? "操作日志"
+                : action == "updateinfo" ? "{\"success\":true,\"version\":\"" + UpdateService.GetCurrentVersion() + "\",\"url\":\"http://www.update-server.example/download/p.zip\"}" : "{}"))
+            using (var form = new MainWindow())
+            {
+                bool UpdateAsked()
+                {
+                    lock (service.Requests)
+                        return service.Requests.Any(r => r.Key.Query.Contains("action=updateinfo"));
+                }
+                bool Done() => form.Get<Label>("label1").Text == "滚动公告" && form.Get<TextBox>("textBox1").Text.Contains("操作日志")
+                    && (!show || UpdateAsked());
+
+                if (show)
+                    form.Show();
+                try
+                {
+                    test(form);
+                }
+                finally
+                {
+                    DateTime until = DateTime.Now.AddSeconds(30);
+                    while (!Done() && DateTime.Now < until)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(20);
+                    }
+                }
+                Assert.True(Done(), "the main window's start-up calls did not finish");
+            }
+        }
+
         [Fact]
         public void VersionListFollowsTheProduct()
         {
-            using (var form = new MainWindow())
+            WithMainWindow(false, form =>
             {
                 form.Software.SelectedItem = "Autodesk Maya";
                 var maya = form.Version.Items.Cast<string>().ToList();
@@ -38,15 +79,14 @@ namespace Norreren.Tests
 
                 form.Software.SelectedIndex = 0;
                 Assert.Equal(new[] { "请选择要清理的版本" }, form.Version.Items.Cast<string>());
-            }
+            });
         }
 
         [Fact]
         public void ErrorSearchFiltersButtonsByNumberAndByWord()
         {
-            using (var form = new MainWindow())
+            WithMainWindow(true, form =>
             {
-                form.Show();
                 form.Get<ImageButton>("imageButton12").PerformClick();
                 var table = form.Get<TableLayoutPanel>("tableErrorButtons");
                 var search = form.Get<TextBox>("textBox2");
@@ -66,15 +106,14 @@ namespace Norreren.Tests
                 searchButton.PerformClick();
                 Assert.Equal(36, Shown().Length);
                 Assert.Equal(36, Shown().Select(s => s.Split('@')[1]).Distinct().Count());
-            }
+            });
         }
 
         [Fact]
         public void LeftMenuButtonsShowTheirPages()
         {
-            using (var form = new MainWindow())
+            WithMainWindow(true, form =>
             {
-                form.Show();
                 var tabs = form.Get<TabControl>("tabControlPages");
                 string[] pages = { "tabPageHome", "tabPageDiskCleanup", "tabPageErrorRepair", "tabPageSystemFunction", "tabPageCustomerService" };
                 Assert.Same(form.Get<TabPage>(pages[0]), tabs.SelectedTab);
@@ -83,7 +122,7 @@ namespace Norreren.Tests
                     form.Get<ImageButton>("imageButton1" + i).PerformClick();
                     Assert.Same(form.Get<TabPage>(pages[i]), tabs.SelectedTab);
                 }
-            }
+            });
         }
     }
 }

@@ -70,17 +70,18 @@ namespace Norreren.Tests
             var main = (Form1)FormatterServices.GetUninitializedObject(typeof(Form1));
             typeof(AntdUI.BorderlessForm).GetConstructor(Type.EmptyTypes).Invoke(main, null);
             // Acts as the user: confirms the delete dialog with every item checked, then the two message boxes.
-            var timer = new Timer { Interval = 200 };
-            timer.Tick += (s, e) =>
+            using (var timer = new Timer { Interval = 200 })
             {
-                var top = Application.OpenForms.Cast<Form>().LastOrDefault();
-                var button = top == null ? null : Buttons(top).FirstOrDefault(b => b.Text == "删除选中项" || b.Text == "Yes" || b.Text == "OK");
-                if (button != null)
-                    top.BeginInvoke(new Action(button.PerformClick));
-            };
-            timer.Start();
-            typeof(Form1).GetMethod("DeleteResidues", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, new object[] { residues });
-            timer.Stop();
+                timer.Tick += (s, e) =>
+                {
+                    var top = Application.OpenForms.Cast<Form>().LastOrDefault();
+                    var button = top == null ? null : Buttons(top).FirstOrDefault(b => b.Text == "删除选中项" || b.Text == "Yes" || b.Text == "OK");
+                    if (button != null)
+                        top.BeginInvoke(new Action(button.PerformClick));
+                };
+                timer.Start();
+                typeof(Form1).GetMethod("DeleteResidues", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, new object[] { residues });
+            }
 
             Assert.False(KeyExists(Registry.LocalMachine, @"SOFTWARE\Autodesk"));
             Assert.False(KeyExists(Registry.CurrentUser, @"SOFTWARE\Autodesk"));
