@@ -353,6 +353,8 @@ namespace Norreren
                                 textBoxCustomerInput.ForeColor = SystemColors.WindowFrame;
                             }
                             textBoxCustomerInput.Focus();
+                            // Mono raises no Enter when the box kept focus while disabled, so the placeholder is cleared here too.
+                            TextBoxCustomerInput_Enter(textBoxCustomerInput, EventArgs.Empty);
                         }
                     }));
                 }
