@@ -12,7 +12,11 @@ namespace Norreren.Tests
         public void FallsBackToMachineGuidFromRegistry()
         {
             using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Cryptography"))
+            {
+                key.DeleteValue("MachineGuid", false);
+                Assert.Equal("", MachineCodeGenerator.GetMachineCode());
                 key.SetValue("MachineGuid", "4c4c4544-0042-3610-8058-b4c04f4e3732");
+            }
 
             string expected;
             using (var md5 = MD5.Create())
