@@ -12,18 +12,8 @@ namespace Norreren
     {
         public AnnouncementForm(string content)
         {
-            Text = "系统公告";
-            StartPosition = FormStartPosition.CenterParent;
-            Size = new Size(460, 360);
-            BackColor = Color.FromArgb(245, 247, 250);
-            ShowInTaskbar = false;
-            Resizable = false;
-            Shadow = 18;
-            ShadowColor = Color.FromArgb(80, 0, 0, 0);
-            ShadowPierce = true;
-
-            Button btnClose;
-            Panel panelTitleBar = UpdateCheckForm.CreateTitleBar(this, "系统公告", out btnClose);
+            Panel panelTitleBar = DialogFrame.InitializeDialog(this, "系统公告", new Size(460, 360), true);
+            DialogFrame.AddCloseButton(this, panelTitleBar);
 
             // 公告内容（只读，可滚动）
             var txtContent = new TextBox
@@ -38,21 +28,11 @@ namespace Norreren
                 Dock = DockStyle.Fill,
                 Text = (content ?? "").Replace("\r\n", "\n").Replace("\n", "\r\n")
             };
-            var panelContent = new Panel
-            {
-                BackColor = Color.White,
-                Dock = DockStyle.Fill,
-                Padding = new Padding(20)
-            };
+            var panelContent = DialogFrame.CreateContentPanel();
             panelContent.Controls.Add(txtContent);
 
-            var panelBottom = new Panel
-            {
-                BackColor = Color.FromArgb(248, 249, 250),
-                Dock = DockStyle.Bottom,
-                Height = 70
-            };
-            Button btnOk = UpdateCheckForm.CreateButton("我知道了", new Point(175, 15), Color.FromArgb(0, 123, 255), Color.FromArgb(0, 105, 217));
+            var panelBottom = DialogFrame.CreateBottomPanel();
+            Button btnOk = DialogFrame.CreateButton("我知道了", new Rectangle(175, 15, 110, 38), Color.FromArgb(0, 123, 255), Color.FromArgb(0, 105, 217));
             btnOk.Click += (s, e) => { DialogResult = DialogResult.OK; Close(); };
             panelBottom.Controls.Add(btnOk);
             AcceptButton = btnOk;

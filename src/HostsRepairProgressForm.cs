@@ -20,24 +20,10 @@ namespace Norreren
 
         private HostsRepairProgressForm()
         {
-            RechargeForm.InitializeDialog(this, "修复 hosts 文件", new Size(420, 150));
+            Controls.Add(DialogFrame.InitializeDialog(this, "修复 hosts 文件", new Size(420, 150), false));
 
-            _lblStatus = new Label
-            {
-                Text = "正在准备...",
-                Font = new Font("微软雅黑", 10F, FontStyle.Regular),
-                ForeColor = Color.FromArgb(51, 51, 51),
-                AutoSize = true,
-                Location = new Point(20, 58)
-            };
-
-            _progressBar = new ProgressBar
-            {
-                Location = new Point(20, 92),
-                Size = new Size(380, 22),
-                Minimum = 0,
-                Maximum = 100
-            };
+            _lblStatus = DialogFrame.CreateLabel("正在准备...", 58);
+            _progressBar = new ProgressBar { Location = new Point(20, 92), Size = new Size(380, 22) };
 
             Controls.Add(_progressBar);
             Controls.Add(_lblStatus);

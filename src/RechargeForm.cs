@@ -16,37 +16,12 @@ namespace Norreren
 
         public RechargeForm()
         {
-            Panel panelTitleBar = InitializeDialog(this, "账户充值", new Size(420, 260));
+            Panel panelTitleBar = DialogFrame.InitializeDialog(this, "账户充值", new Size(420, 260), false);
+            DialogFrame.AddCloseButton(this, panelTitleBar);
+            Controls.Add(panelTitleBar);
 
-            var btnClose = new Button
-            {
-                Text = "×",
-                Font = new Font("微软雅黑", 14F, FontStyle.Bold),
-                ForeColor = Color.White,
-                FlatStyle = FlatStyle.Flat,
-                Size = new Size(35, 35),
-                Location = new Point(380, 2),
-                Cursor = Cursors.Hand
-            };
-            btnClose.FlatAppearance.BorderSize = 0;
-            btnClose.Click += (s, e) => { DialogResult = DialogResult.Cancel; Close(); };
-            panelTitleBar.Controls.Add(btnClose);
-
-            var lblUser = new Label
-            {
-                Text = "当前账号：" + (LoginService.GetLoggedInUsername() ?? "未登录"),
-                Font = new Font("微软雅黑", 10F, FontStyle.Regular),
-                AutoSize = true,
-                Location = new Point(20, 60)
-            };
-
-            var lblCardKey = new Label
-            {
-                Text = "请输入充值卡密：",
-                Font = new Font("微软雅黑", 10F, FontStyle.Regular),
-                AutoSize = true,
-                Location = new Point(20, 95)
-            };
+            var lblUser = DialogFrame.CreateLabel("当前账号：" + (LoginService.GetLoggedInUsername() ?? "未登录"), 60);
+            var lblCardKey = DialogFrame.CreateLabel("请输入充值卡密：", 95);
 
             _txtCardKey = new TextBox
             {
@@ -55,55 +30,13 @@ namespace Norreren
                 Size = new Size(380, 28)
             };
 
-            _btnRecharge = new Button
-            {
-                Text = "立即充值",
-                Size = new Size(120, 38),
-                Location = new Point(150, 190),
-                BackColor = Color.FromArgb(40, 167, 69),
-                ForeColor = Color.White,
-                FlatStyle = FlatStyle.Flat,
-                Font = new Font("微软雅黑", 10F, FontStyle.Bold),
-                Cursor = Cursors.Hand
-            };
-            _btnRecharge.FlatAppearance.BorderSize = 0;
+            _btnRecharge = DialogFrame.CreateButton("立即充值", new Rectangle(150, 190, 120, 38), Color.FromArgb(40, 167, 69), fontStyle: FontStyle.Bold);
             _btnRecharge.Click += BtnRecharge_Click;
 
             Controls.Add(_btnRecharge);
             Controls.Add(_txtCardKey);
             Controls.Add(lblCardKey);
             Controls.Add(lblUser);
-        }
-
-        /// <summary>
-        /// Window settings and blue title bar shared by the small dialogs (RechargeForm,
-        /// HostsRepairProgressForm). Returns the title bar so a caller can add buttons to it.
-        /// </summary>
-        internal static Panel InitializeDialog(AntdUI.BorderlessForm form, string title, Size size)
-        {
-            form.Text = title;
-            form.StartPosition = FormStartPosition.CenterParent;
-            form.Size = size;
-            form.BackColor = Color.White;
-            form.ShowInTaskbar = false;
-            form.Resizable = false;
-
-            var panelTitleBar = new Panel
-            {
-                BackColor = SystemColors.MenuHighlight,
-                Dock = DockStyle.Top,
-                Height = 40
-            };
-            panelTitleBar.Controls.Add(new Label
-            {
-                Text = title,
-                Font = new Font("微软雅黑", 12F, FontStyle.Bold),
-                ForeColor = Color.White,
-                AutoSize = true,
-                Location = new Point(15, 10)
-            });
-            form.Controls.Add(panelTitleBar);
-            return panelTitleBar;
         }
 
         /// <summary>

@@ -29,47 +29,14 @@ namespace Norreren.Services
 
         public ResidueDetectionForm()
         {
-            InitializeForm();
             InitializeUI();
             Shown += (s, e) => StartDetection();
         }
 
-        private void InitializeForm()
-        {
-            // 窗口基本设置
-            Text = "Autodesk 残留检测";
-            StartPosition = FormStartPosition.CenterParent;
-            Size = new Size(760, 560);
-            BackColor = Color.FromArgb(245, 247, 250);
-            ShowInTaskbar = false;
-
-            // 无边框窗口：固定大小，自绘阴影，与 CadFontInstallForm 一致
-            Resizable = false;
-            UseDwm = false;
-            Shadow = 18;
-            ShadowColor = Color.FromArgb(80, 0, 0, 0);
-            ShadowPierce = true;
-        }
-
         private void InitializeUI()
         {
-            // 自定义标题栏
-            var panelTitleBar = new Panel
-            {
-                BackColor = SystemColors.MenuHighlight,
-                Dock = DockStyle.Top,
-                Height = 40
-            };
-
-            var lblTitle = new Label
-            {
-                Text = "Autodesk 残留检测",
-                Font = new Font("微软雅黑", 12F, FontStyle.Bold),
-                ForeColor = Color.White,
-                AutoSize = true,
-                Location = new Point(15, 10)
-            };
-            panelTitleBar.Controls.Add(lblTitle);
+            // 窗口设置与自定义标题栏，与 CadFontInstallForm 一致
+            Panel panelTitleBar = DialogFrame.InitializeDialog(this, "Autodesk 残留检测", new Size(760, 560), true);
 
             // 标题栏拖拽
             MouseEventHandler dragStart = (s, e) => _dragStartPoint = e.Button == MouseButtons.Left ? e.Location : Point.Empty;
@@ -78,45 +45,18 @@ namespace Norreren.Services
                 if (e.Button == MouseButtons.Left && _dragStartPoint != Point.Empty)
                     Location = new Point(Location.X + e.X - _dragStartPoint.X, Location.Y + e.Y - _dragStartPoint.Y);
             };
-            foreach (Control c in new Control[] { panelTitleBar, lblTitle })
+            foreach (Control c in new Control[] { panelTitleBar, panelTitleBar.Controls[0] }) // 标题栏及标题文字
             {
                 c.MouseDown += dragStart;
                 c.MouseMove += dragMove;
             }
 
-            // 关闭按钮
-            var btnClose = new Button
-            {
-                Text = "×",
-                Font = new Font("微软雅黑", 16F, FontStyle.Bold),
-                ForeColor = Color.White,
-                BackColor = Color.Transparent,
-                FlatStyle = FlatStyle.Flat,
-                Width = 40,
-                Dock = DockStyle.Right,
-                Cursor = Cursors.Hand
-            };
-            btnClose.FlatAppearance.BorderSize = 0;
-            btnClose.FlatAppearance.MouseOverBackColor = Color.FromArgb(255, 100, 100);
-            btnClose.Click += (s, e) => Close();
-            panelTitleBar.Controls.Add(btnClose);
+            DialogFrame.AddCloseButton(this, panelTitleBar);
 
             // 内容面板
-            var panelContent = new Panel
-            {
-                BackColor = Color.White,
-                Dock = DockStyle.Fill,
-                Padding = new Padding(20)
-            };
+            var panelContent = DialogFrame.CreateContentPanel();
 
-            _lblStatus = new Label
-            {
-                Text = "正在检测残留，请稍候...",
-                Font = new Font("微软雅黑", 10F, FontStyle.Regular),
-                ForeColor = Color.FromArgb(51, 51, 51),
-                AutoSize = true,
-                Location = new Point(20, 15)
-            };
+            _lblStatus = DialogFrame.CreateLabel("正在检测残留，请稍候...", 15);
             panelContent.Controls.Add(_lblStatus);
 
             _progressBar = new ProgressBar
@@ -154,35 +94,15 @@ namespace Norreren.Services
             panelContent.Controls.Add(_textBoxLog);
 
             // 底部按钮面板
-            var panelBottom = new Panel
-            {
-                BackColor = Color.FromArgb(248, 249, 250),
-                Dock = DockStyle.Bottom,
-                Height = 70
-            };
+            var panelBottom = DialogFrame.CreateBottomPanel();
 
-            Button AddButton(string text, int x, int width, Color backColor)
-            {
-                var button = new Button
-                {
-                    Text = text,
-                    Size = new Size(width, 38),
-                    Location = new Point(x, 15),
-                    BackColor = backColor,
-                    ForeColor = Color.White,
-                    FlatStyle = FlatStyle.Flat,
-                    Font = new Font("微软雅黑", 10F, FontStyle.Bold),
-                    Cursor = Cursors.Hand
-                };
-                button.FlatAppearance.BorderSize = 0;
-                panelBottom.Controls.Add(button);
-                return button;
-            }
-
-            _btnDelete = AddButton("删除残留项", 475, 120, Color.FromArgb(220, 53, 69));
+            _btnDelete = DialogFrame.CreateButton("删除残留项", new Rectangle(475, 15, 120, 38), Color.FromArgb(220, 53, 69), fontStyle: FontStyle.Bold);
             _btnDelete.Enabled = false;
             _btnDelete.Click += BtnDelete_Click;
-            AddButton("关闭", 620, 100, Color.FromArgb(108, 117, 125)).Click += (s, e) => Close();
+            Button btnClose = DialogFrame.CreateButton("关闭", new Rectangle(620, 15, 100, 38), Color.FromArgb(108, 117, 125), fontStyle: FontStyle.Bold);
+            btnClose.Click += (s, e) => Close();
+            panelBottom.Controls.Add(_btnDelete);
+            panelBottom.Controls.Add(btnClose);
 
             Controls.Add(panelBottom);
             Controls.Add(panelContent);

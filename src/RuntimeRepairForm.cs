@@ -25,29 +25,14 @@ namespace Norreren.Services
 
         public RuntimeRepairForm()
         {
-            Text = "运行库修复";
-            StartPosition = FormStartPosition.CenterParent;
-            Size = new Size(760, 600);
-            BackColor = Color.White;
-            ShowInTaskbar = false;
-            Resizable = false;
-
             InitializeUI();
             Shown += (s, e) => StartDetection();
         }
 
         private void InitializeUI()
         {
-            // 标题栏
-            var panelTitleBar = new Panel { BackColor = SystemColors.MenuHighlight, Dock = DockStyle.Top, Height = 40 };
-            panelTitleBar.Controls.Add(new Label
-            {
-                Text = "运行库修复",
-                Font = new Font("微软雅黑", 12F, FontStyle.Bold),
-                ForeColor = Color.White,
-                AutoSize = true,
-                Location = new Point(15, 10)
-            });
+            // 窗口设置与标题栏
+            Panel panelTitleBar = DialogFrame.InitializeDialog(this, "运行库修复", new Size(760, 600), false);
 
             // 运行库列表：名称、版本、架构、状态、问题
             _listRuntimes = new ListView
@@ -95,18 +80,7 @@ namespace Norreren.Services
 
         private void AddButton(string text, int x, Color backColor, bool isAction, EventHandler onClick)
         {
-            var button = new Button
-            {
-                Text = text,
-                Size = new Size(100, 34),
-                Location = new Point(x, 545),
-                BackColor = backColor,
-                ForeColor = Color.White,
-                FlatStyle = FlatStyle.Flat,
-                Font = new Font("微软雅黑", 9.5F),
-                Cursor = Cursors.Hand
-            };
-            button.FlatAppearance.BorderSize = 0;
+            var button = DialogFrame.CreateButton(text, new Rectangle(x, 545, 100, 34), backColor, fontSize: 9.5F);
             button.Click += onClick;
             Controls.Add(button);
             if (isAction)

@@ -26,42 +26,21 @@ namespace Norreren
 
         public UpdateCheckForm()
         {
-            InitializeForm();
             InitializeUI();
             Shown += (s, e) => StartCheck();
         }
 
-        private void InitializeForm()
-        {
-            Text = "检测更新";
-            StartPosition = FormStartPosition.CenterParent;
-            Size = new Size(460, 420);
-            BackColor = Color.FromArgb(245, 247, 250);
-            ShowInTaskbar = false;
-
-            // 与其他弹窗一致：自绘阴影，无圆角、无边框
-            Mode = AntdUI.TAMode.Auto;
-            Resizable = false;
-            Shadow = 18;
-            ShadowColor = Color.FromArgb(80, 0, 0, 0);
-            ShadowPierce = true;
-        }
-
         private void InitializeUI()
         {
-            Panel panelTitleBar = CreateTitleBar(this, "检测更新", out _btnClose);
+            Panel panelTitleBar = DialogFrame.InitializeDialog(this, "检测更新", new Size(460, 420), true);
+            _btnClose = DialogFrame.AddCloseButton(this, panelTitleBar);
 
             // 内容面板：版本、更新内容、进度
-            var panelContent = new Panel
-            {
-                BackColor = Color.White,
-                Dock = DockStyle.Fill,
-                Padding = new Padding(20)
-            };
+            var panelContent = DialogFrame.CreateContentPanel();
 
-            _lblCurrent = CreateLabel("当前版本：" + UpdateService.GetCurrentVersion(), 20);
-            _lblLatest = CreateLabel("最新版本：正在检查...", 46);
-            var lblLogTitle = CreateLabel("更新内容：", 78);
+            _lblCurrent = DialogFrame.CreateLabel("当前版本：" + UpdateService.GetCurrentVersion(), 20);
+            _lblLatest = DialogFrame.CreateLabel("最新版本：正在检查...", 46);
+            var lblLogTitle = DialogFrame.CreateLabel("更新内容：", 78);
 
             _txtLog = new TextBox
             {
@@ -74,31 +53,20 @@ namespace Norreren
                 Size = new Size(420, 130)
             };
 
-            _progress = new ProgressBar
-            {
-                Location = new Point(20, 244),
-                Size = new Size(420, 18),
-                Minimum = 0,
-                Maximum = 100
-            };
+            _progress = new ProgressBar { Location = new Point(20, 244), Size = new Size(420, 18) };
 
-            _lblStatus = CreateLabel("", 270);
+            _lblStatus = DialogFrame.CreateLabel("", 270);
             _lblStatus.ForeColor = Color.FromArgb(108, 117, 125);
 
             panelContent.Controls.AddRange(new Control[] { _lblCurrent, _lblLatest, lblLogTitle, _txtLog, _progress, _lblStatus });
 
             // 底部按钮
-            var panelBottom = new Panel
-            {
-                BackColor = Color.FromArgb(248, 249, 250),
-                Dock = DockStyle.Bottom,
-                Height = 70
-            };
+            var panelBottom = DialogFrame.CreateBottomPanel();
 
-            _btnUpdate = CreateButton("立即更新", new Point(110, 15), Color.FromArgb(40, 167, 69), Color.FromArgb(33, 136, 56));
+            _btnUpdate = DialogFrame.CreateButton("立即更新", new Rectangle(110, 15, 110, 38), Color.FromArgb(40, 167, 69), Color.FromArgb(33, 136, 56));
             _btnUpdate.Enabled = false;
             _btnUpdate.Click += BtnUpdate_Click;
-            _btnLater = CreateButton("稍后再说", new Point(240, 15), Color.FromArgb(108, 117, 125), Color.FromArgb(90, 98, 104));
+            _btnLater = DialogFrame.CreateButton("稍后再说", new Rectangle(240, 15, 110, 38), Color.FromArgb(108, 117, 125), Color.FromArgb(90, 98, 104));
             _btnLater.Click += (s, e) => { DialogResult = DialogResult.Cancel; Close(); };
             panelBottom.Controls.Add(_btnUpdate);
             panelBottom.Controls.Add(_btnLater);
@@ -106,65 +74,6 @@ namespace Norreren
             Controls.Add(panelContent);
             Controls.Add(panelBottom);
             Controls.Add(panelTitleBar);
-        }
-
-        /// <summary>
-        /// 标题栏（标题文字 + 右侧关闭按钮），AnnouncementForm 同样使用
-        /// </summary>
-        internal static Panel CreateTitleBar(Form form, string title, out Button btnClose)
-        {
-            var panelTitleBar = new Panel
-            {
-                BackColor = SystemColors.MenuHighlight,
-                Dock = DockStyle.Top,
-                Height = 40
-            };
-            panelTitleBar.Controls.Add(new Label
-            {
-                Text = title,
-                Font = new Font("微软雅黑", 12F, FontStyle.Bold),
-                ForeColor = Color.White,
-                AutoSize = true,
-                Location = new Point(15, 10)
-            });
-
-            btnClose = CreateButton("×", new Point(panelTitleBar.Width - 40, 2), Color.Transparent, Color.FromArgb(255, 100, 100));
-            btnClose.Size = new Size(35, 35);
-            btnClose.Font = new Font("微软雅黑", 16F, FontStyle.Bold);
-            btnClose.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            btnClose.Click += (s, e) => { form.DialogResult = DialogResult.Cancel; form.Close(); };
-            panelTitleBar.Controls.Add(btnClose);
-            return panelTitleBar;
-        }
-
-        internal static Button CreateButton(string text, Point location, Color backColor, Color hoverColor)
-        {
-            var button = new Button
-            {
-                Text = text,
-                Size = new Size(110, 38),
-                Location = location,
-                BackColor = backColor,
-                ForeColor = Color.White,
-                FlatStyle = FlatStyle.Flat,
-                Font = new Font("微软雅黑", 10F, FontStyle.Regular),
-                Cursor = Cursors.Hand
-            };
-            button.FlatAppearance.BorderSize = 0;
-            button.FlatAppearance.MouseOverBackColor = hoverColor;
-            return button;
-        }
-
-        private static Label CreateLabel(string text, int y)
-        {
-            return new Label
-            {
-                Text = text,
-                Font = new Font("微软雅黑", 10F, FontStyle.Regular),
-                ForeColor = Color.FromArgb(51, 51, 51),
-                AutoSize = true,
-                Location = new Point(20, y)
-            };
         }
 
         private void SetStatus(string message)
