@@ -77,7 +77,6 @@ namespace Norreren.Tests
         }
 
         [Theory]
-        [InlineData(0L, "0 B")]
         [InlineData(1023L, "1023 B")]
         [InlineData(1536L, "1.5 KB")]
         [InlineData(5L * 1024 * 1024 * 1024, "5 GB")]

@@ -259,6 +259,10 @@ namespace Norreren.Tests
         [Fact]
         public void PermissionRepairs_VisitEachExistingFolderAndKey()
         {
+            // Earlier tests may leave the repair's other folders behind; they would be visited too.
+            foreach (string dir in new[] { @"C:\Program Files\Autodesk", @"C:\Program Files (x86)\Autodesk", @"C:\Program Files\Common Files\Autodesk Shared",
+                @"C:\Program Files (x86)\Common Files\Autodesk Shared", Path.Combine(LocalAppData, "Autodesk") })
+                if (Directory.Exists(dir)) Directory.Delete(dir, true);
             Directory.CreateDirectory(@"C:\ProgramData\Autodesk");
             Directory.CreateDirectory(Path.Combine(AppData, "Autodesk"));
             Run(FolderPermissionRepair.RepairAllAutodeskDirectories);   // 5
