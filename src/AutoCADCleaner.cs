@@ -10,15 +10,14 @@ namespace Norreren
     public partial class AutoCADCleaner : ICleaner
     {
         /// <summary>
-        /// Only this list drives CleanAll. Years 2026 and 2027 have switch cases but are reached
-        /// only through Clean(year). The list's length also sets the per-version progress step in
-        /// CleanAll.
+        /// Only this list drives CleanAll, 2006 through 2027. The list's length also sets the
+        /// per-version progress step in CleanAll.
         /// </summary>
         private readonly int[] _supportedVersions = new int[]
         {
             2006, 2007, 2008, 2009, 2010, 2011, 2012, 2013,
             2014, 2015, 2016, 2017, 2018, 2019, 2020, 2021,
-            2022, 2023, 2024, 2025
+            2022, 2023, 2024, 2025, 2026, 2027
         };
 
         /// <summary>
@@ -170,8 +169,7 @@ namespace Norreren
                 }
 
                 int totalVersions = _supportedVersions.Length;
-                // This is integer division. 20 versions give 5 each, so the loop ends at exactly
-                // 100. With 21 versions the step would be 4, ending at 84 until the final call. An
+                // This is integer division. The 22 versions give 4 each, so the loop ends at 88. An
                 // empty list throws DivideByZeroException, which the catch below logs as a
                 // failure, and more than 100 entries give a step of 0.
                 int progressPerVersion = 100 / totalVersions;
@@ -218,7 +216,7 @@ namespace Norreren
                     if (updateProgress != null) updateProgress(currentProgress);
                     if (logMessage != null) logMessage(string.Format("[{0:HH:mm:ss}] ----- AutoCAD {1} 清理完成 -----", DateTime.Now, year));
 
-                    // Adds 300 ms per release, 6 s across the 20 releases, on the calling thread.
+                    // Adds 300 ms per release, 6.6 s across the 22 releases, on the calling thread.
                     Thread.Sleep(300);
                 }
 

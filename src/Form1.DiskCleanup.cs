@@ -105,8 +105,10 @@ namespace Norreren
                     // Ignored while an item row is syncing this box, so unticking one item does
                     // not untick the whole category.
                     if (_updatingCategoryGroupCheckBox) return;
+                    // Read once: each item's handler sets this box back while the others are off.
+                    bool isChecked = group.CheckBox.Checked;
                     foreach (var pair in _checkBoxItems.Where(p => group.Items.Contains(p.Value)).ToList())
-                        pair.Key.Checked = group.CheckBox.Checked;
+                        pair.Key.Checked = isChecked;
                 };
                 group.HeaderPanel.Controls.Add(group.ExpandLabel);
                 group.HeaderPanel.Controls.Add(group.CheckBox);

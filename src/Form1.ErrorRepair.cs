@@ -82,7 +82,12 @@ namespace Norreren
         private void btnFix2503_Click(object sender, EventArgs e) => RunErrorRepair("错误2503修复", _errorRepairService.GrantInstallerFolderAccess);
         private void btnFix2755_Click(object sender, EventArgs e) => RunErrorRepair("错误2755修复", _errorRepairService.GrantInstallerFolderAccess);
         private void btnFix1402_1406_Click(object sender, EventArgs e) => RunErrorRepair("错误1402/1406修复", _errorRepairService.GrantAutodeskRegistryAccess);
-        private void btnFix5_Click(object sender, EventArgs e) => RunErrorRepair("错误5修复", FolderPermissionRepair.RepairAllAutodeskDirectories);
+        private void btnFix5_Click(object sender, EventArgs e)
+        {
+            // The same paid repair as the home page's 文件夹权限修复, behind the same check.
+            if (!CheckFunctionPermission("文件权限修复")) return;
+            RunErrorRepair("错误5修复", FolderPermissionRepair.RepairAllAutodeskDirectories);
+        }
         private void btnFix1714_Click(object sender, EventArgs e) => RunErrorRepair("错误1714修复", _errorRepairService.RemoveOrphanedRegistrations);
         private void btnFix1722_Click(object sender, EventArgs e) => RunErrorRepair("错误1722修复", _errorRepairService.RepairRuntimes);
         private void btnFix1935_Click(object sender, EventArgs e) => RunErrorRepair("错误1935修复", _errorRepairService.RepairRuntimes);

@@ -4,7 +4,9 @@ server's info.txt. Everything is computed from the files in data/: the update pa
 data/www.update-server.example/download/Norreren_Update.zip (size, md5, and its 更新说明.txt as the
 update log) and the announcement / operation-log texts in data/www.toolbox-service.example/Autodesk/.
 The version offered is UPDATE_VERSION (default 1.0.1); UPDATE_FORCE=1 marks it a forced update.
-info.txt also names the font package CADFonts.zip beside it (DejaVu Sans Mono, from Debian's fonts-dejavu)."""
+info.txt also names the font package CADFonts.zip beside it (DejaVu Sans Mono, from Debian's fonts-dejavu)
+and a download address for each VC++ runtime of the program's catalogue (VCRuntimeManager), all answered
+with the placeholder vcredist.exe beside it: no Windows installer can run here."""
 import hashlib
 import json
 import os
@@ -14,6 +16,9 @@ DATA = os.path.join(os.path.dirname(os.path.abspath(__file__)), "data")
 DOWNLOAD = "www.update-server.example/download/"
 PACKAGE = "Norreren_Update.zip"
 FONTS = "CADFonts.zip"
+# the keys of VCRuntimeManager's catalogue: vcredist_<year>_<arch>_download_url
+RUNTIMES = ("2005_x86", "2005_x64", "2008_x86", "2008_x64", "2010_x86", "2010_x64", "2012_x86", "2012_x64",
+            "2013_x86", "2013_x64", "2015_2022_x86", "2015_2022_x64")
 
 
 def package_info():
@@ -44,6 +49,7 @@ def info_txt(query, body):
     lines += ["font_download_primary_url=https://" + DOWNLOAD + FONTS,
               "font_download_fallback_url=http://" + DOWNLOAD + FONTS,
               "log=" + info["log"]]
+    lines += ["vcredist_%s_download_url=http://%svcredist.exe?runtime=%s" % (r, DOWNLOAD, r) for r in RUNTIMES]
     return 200, "text/plain; charset=utf-8", "\r\n".join(lines).encode("utf-8")
 
 

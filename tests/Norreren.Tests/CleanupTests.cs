@@ -73,6 +73,7 @@ namespace Norreren.Tests
         }
 
         [Theory]
+        [InlineData("Autodesk CAD", 2006, 2027)]
         [InlineData("Autodesk CAD 建筑版", 2014, 2027)]
         [InlineData("Autodesk CAD 电气版", 2014, 2027)]
         [InlineData("Autodesk CAD 机械版", 2014, 2027)]

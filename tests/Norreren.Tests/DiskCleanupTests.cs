@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 namespace Norreren.Tests
@@ -74,6 +75,27 @@ namespace Norreren.Tests
             Assert.Equal(new[] { Path.Combine(root, "Keep") }, Directory.GetFileSystemEntries(root));
             Assert.True(File.Exists(Path.Combine(root, "Keep", "k.bin")));
             Directory.Delete(root, true);
+        }
+
+        [Fact]
+        public void TickingACategoryAgainSelectsEachOfItsItems()
+        {
+            MainWindowTests.WithMainWindow(false, form =>
+            {
+                var items = new List<CleanupItem>();
+                foreach (var (name, category) in new[] { ("a", "临时文件"), ("b", "临时文件"), ("c", "临时文件"), ("d", "Autodesk日志及缓存") })
+                    items.Add(new CleanupItem { Name = name, Category = category, Path = name, Size = 512, IsSelected = true });
+                typeof(Form1).GetField("_cleanupItems", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, items);
+                typeof(Form1).GetMethod("PopulateCleanupItems", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+                var temp = form.Get<Dictionary<string, CleanupCategoryGroupUi>>("_categoryGroupUis")["临时文件"].CheckBox;
+
+                temp.Checked = false;
+                Assert.Equal(new[] { "d" }, items.Where(i => i.IsSelected).Select(i => i.Name));
+                temp.Checked = true;
+                Assert.All(items, i => Assert.True(i.IsSelected));
+                Assert.True(temp.Checked);
+                Assert.Equal("已选择 4 项，共 2 KB", form.Get<Label>("labelDiskCleanupStats").Text);
+            });
         }
 
         [Theory]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Windows.Forms;
 using Xunit;
 
 namespace Norreren.Tests
@@ -44,6 +45,28 @@ namespace Norreren.Tests
                 Assert.Contains("请先登录", requireMsg);
                 Assert.Empty(service.Requests);
                 Assert.Null(LoginService.GetLoggedInUsername());
+            }
+
+            // The error page's 错误5修复 stops at the same gate: its box, no repair started.
+            var shown = new List<string>();
+            using (var closer = new Timer { Interval = 50 })
+            {
+                closer.Tick += (s, e) =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => !(f is Form1)).ToList())
+                    {
+                        shown.Add(box.Text);
+                        box.Close();
+                    }
+                };
+                closer.Start();
+                MainWindowTests.WithMainWindow(true, form =>
+                {
+                    form.Get<ImageButton>("imageButton12").PerformClick();
+                    form.Get<ErrorRepairButton>("btnFix5").PerformClick();
+                    Assert.Equal(new[] { "权限不足" }, shown);
+                    Assert.DoesNotContain("错误5修复", form.Get<TextBox>("textBox1").Text);
+                });
             }
         }
 

@@ -10,7 +10,7 @@ namespace Norreren.Tests
     public class MainWindowTests
     {
         /// <summary>The main window; its controls are private fields of Form1 (the combo boxes are protected).</summary>
-        private class MainWindow : Form1
+        internal class MainWindow : Form1
         {
             public ComboBox Software => cboSoftware;
             public ComboBox Version => cboVersion;
@@ -24,7 +24,7 @@ namespace Norreren.Tests
         /// boxes and, once the window is shown, the announcement thread asks for the update info (the
         /// running version, so nothing opens).
         /// </summary>
-        private static void WithMainWindow(bool show, Action<MainWindow> test)
+        internal static void WithMainWindow(bool show, Action<MainWindow> test)
         {
             using (var service = new FakeService(action => action == "topannouncement" ? "滚动公告" : action == "operationlog" ? "操作日志"
                 : action == "updateinfo" ? "{\"success\":true,\"version\":\"" + UpdateService.GetCurrentVersion() + "\",\"url\":\"http://www.update-server.example/download/p.zip\"}" : "{}"))
