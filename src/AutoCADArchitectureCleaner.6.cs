@@ -87,7 +87,12 @@ string[] installerClassesKeys = {
 @"SOFTWARE\Classes\Installer\Products\FEE98B82400240801220FCF3A3907BD7",
 @"SOFTWARE\Classes\Installer\Products\FEE98B82400240801420FCF3A3907BD7"
 };
-foreach(string key in installerClassesKeys) DeleteRegistryKey(RegistryHive.LocalMachine, key);
+foreach(string key in installerClassesKeys)
+{
+// The shared component's record is left to step 12, which runs only when cleanSharedComponents is true.
+if (!cleanSharedComponents && key.EndsWith("01D6D35F57A793A4C8353A8D557C5CA0", StringComparison.OrdinalIgnoreCase)) continue;
+DeleteRegistryKey(RegistryHive.LocalMachine, key);
+}
 if (logMessage != null) logMessage.Invoke($"[{DateTime.Now:HH:mm:ss}] 已清理主程序注册表关联信息");
 if (updateProgress != null) updateProgress.Invoke(60);
 
