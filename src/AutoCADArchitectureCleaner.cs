@@ -340,9 +340,9 @@ namespace Norreren
                 logMessage
             );
             // This uses the same guard as the install directory. The folder comes from another
-            // product's registry entry, so it is deleted whenever that value is present, and
-            // nothing is logged for this step.
-            if (!string.IsNullOrEmpty(reCapLocation) && !IsRootDirectory(reCapLocation))
+            // product's registry entry, so it is deleted only when shared components are cleaned,
+            // and nothing is logged for this step.
+            if (cleanSharedComponents && !string.IsNullOrEmpty(reCapLocation) && !IsRootDirectory(reCapLocation))
             {
                 DeleteDirectory(reCapLocation);
             }
@@ -354,7 +354,7 @@ namespace Norreren
             DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\AutoCAD Architecture 2014 - 简体中文 (Simplified Chinese)");
             DeleteFile(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk 360.lnk");
             DeleteFile(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Content Service");
-            DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap");
+            if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap");
             
             if (logMessage != null)
                 logMessage($"[{DateTime.Now:HH:mm:ss}] 3. 已清理开始菜单相关信息");
@@ -408,12 +408,12 @@ namespace Norreren
             // the install folder. The child key is deleted before its parent R19.1.
             DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\AutoCAD\\R19.1");
             DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Inventor Server SDK ACA 2014");
-            DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Autodesk ReCap");
+            if (cleanSharedComponents) DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Autodesk ReCap");
             
             // 用户层面注册表项
             DeleteRegistryKey(Microsoft.Win32.RegistryHive.CurrentUser, "SOFTWARE\\Autodesk\\AutoCAD\\R19.1");
             DeleteRegistryKey(Microsoft.Win32.RegistryHive.CurrentUser, "SOFTWARE\\Autodesk\\Inventor Server SDK ACAD 2014");
-            DeleteRegistryKey(Microsoft.Win32.RegistryHive.CurrentUser, "SOFTWARE\\Autodesk\\Autodesk ReCap");
+            if (cleanSharedComponents) DeleteRegistryKey(Microsoft.Win32.RegistryHive.CurrentUser, "SOFTWARE\\Autodesk\\Autodesk ReCap");
             
             // 2014版本特有的Installer\Products和UserData注册表项
             DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, "SOFTWARE\\Classes\\Installer\\Products\\BA920F262F58100068A6F90CDD99DDCB");
@@ -432,7 +432,7 @@ namespace Norreren
             DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{5783F2D7-D004-0804-2102-0060B0CE6BBA}");
             DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\AutoCAD Architecture 2014 - 简体中文 (Simplified Chinese)");
             DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Autodesk 360");
-            DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Autodesk ReCap");
+            if (cleanSharedComponents) DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Autodesk ReCap");
             
             // 2014版本特有的WOW6432Node相关
             DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, "SOFTWARE\\WOW6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{644E9589-F73A-49A4-AC61-A953B9DE5669}");
@@ -492,7 +492,7 @@ namespace Norreren
             );
             
             DeleteDirectory(Path.Combine(localAppData ?? "", @"Autodesk\ACA 2014"));
-            DeleteDirectory(Path.Combine(localAppData ?? "", @"Autodesk\Autodesk Sync"));
+            if (cleanSharedComponents) DeleteDirectory(Path.Combine(localAppData ?? "", @"Autodesk\Autodesk Sync"));
             DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk\ACA 2014"));
             
             if (logMessage != null)
@@ -506,11 +506,11 @@ namespace Norreren
             // These deletions run after the sync process has been ended, so its folder under
             // ProgramData is not in use by a running process.
             DeleteDirectory(@"C:\ProgramData\Autodesk\ACA 2014");
-            DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap");
-            DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
+            if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap");
+            if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
             // This folder name has no year in it, so during CleanAll it is deleted again on every
             // year's pass.
-            DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
+            if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
             
             DeleteDirectory(@"C:\Users\Public\Documents\Autodesk\AutoCAD Architecture 2014 - 简体中文 (Simplified Chinese)");
             
