@@ -41,7 +41,7 @@ namespace Norreren
                 // Read before SOFTWARE\Autodesk\Autodesk ReCap is deleted below, for the same
                 // reason as the install folder.
                 string recapPath = GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap\R1.0\ProductSpecific", "InstallLocation", logMessage);
-                if (!string.IsNullOrEmpty(recapPath) && !IsRootDirectory(recapPath))
+                if (cleanSharedComponents && !string.IsNullOrEmpty(recapPath) && !IsRootDirectory(recapPath))
                 {
                     DeleteDirectory(recapPath);
                 }
@@ -53,13 +53,13 @@ namespace Norreren
                 DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Content Service");
                 DeleteFile(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk 360.lnk");
                 DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk Application Manager");
-                DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap");
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 3. 已清理开始菜单相关信息");
                 if (updateProgress != null) updateProgress(40);
 
                 // 3. 桌面关联
                 DeleteFile(@"C:\Users\Public\Desktop\AutoCAD Electrical 2015 - 简体中文 (Simplified Chinese).lnk");
-                DeleteFile(@"C:\Users\Public\Desktop\Autodesk ReCap.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\Autodesk ReCap.lnk");
                 DeleteFile(@"C:\Users\Public\Desktop\Autodesk 360.lnk");
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 4. 已清理桌面软件关联图标");
                 if (updateProgress != null) updateProgress(50);
@@ -85,17 +85,17 @@ namespace Norreren
                 // 6. 安装位置
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\AutoCAD\R20.0");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\AutoCAD Electrical 2015 - 简体中文 (Simplified Chinese)");
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap");
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Sync");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Inventor Server SDK ACADE 2015");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\VaultQualified 2014\AutoCAD Electrical 2015 - 简体中文 (Simplified Chinese)");
                 
                 // CurrentUser deletions reach only the account running this tool. Settings of
                 // other users on the machine stay in place.
                 DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\AutoCAD\R20.0");
-                DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk Sync");
                 DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Inventor Server SDK ACADE 2015");
-                DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk ReCap");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk ReCap");
 
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{31ABA3F2-0000-1033-0102-111D43815377}");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{556966D9-F7F6-421B-9707-D07901604DDF}");
@@ -106,7 +106,7 @@ namespace Norreren
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\AutoCAD Electrical 2015 - 简体中文 (Simplified Chinese)");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk 360");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk BIM 360 Glue AutoCAD 2015 Add-in 64 bit");
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk ReCap");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk ReCap");
                 // Uninstall entries for 32-bit components on 64-bit Windows sit under WOW6432Node,
                 // so they are listed separately from the native ones above.
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{4F4C5027-2FAC-4863-AA12-5754FF226849}");
@@ -171,14 +171,14 @@ namespace Norreren
                 if (updateProgress != null) updateProgress(85);
 
                 // 8. 程序数据残留
-                DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\AutoCAD Electrical 2015");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.01");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Inventor Server SDK ACADE 2015 2015");
-                DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
-                DeleteDirectory(@"C:\Program Files (x86)\Common Files\Autodesk Shared\AppManager");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Common Files\Autodesk Shared\AppManager");
                 DeleteDirectory(@"C:\Users\Public\Documents\Autodesk\AutoCAD Electrical 2015");
                 DeleteDirectory(@"C:\Users\Public\Documents\Autodesk\Acade 2015");
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 9. 已清理程序数据残留文件");
