@@ -45,7 +45,7 @@ namespace Norreren
                 string recapPath = GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap\R1.5\ProductSpecific", "InstallLocation", logMessage);
                 // The same guard as for the install folder applies here. A missing ReCap location
                 // is skipped silently, with no log line.
-                if (!string.IsNullOrEmpty(recapPath) && !IsRootDirectory(recapPath))
+                if (cleanSharedComponents && !string.IsNullOrEmpty(recapPath) && !IsRootDirectory(recapPath))
                 {
                     DeleteDirectory(recapPath);
                 }
@@ -55,17 +55,17 @@ namespace Norreren
                 DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\AutoCAD Electrical 2016 - 简体中文 (Simplified Chinese)");
                 // A360 Desktop leaves only a shortcut at this level, not a folder, so it is
                 // removed as a file.
-                DeleteFile(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\A360 Desktop.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\A360 Desktop.lnk");
                 DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk Application Manager");
                 DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Content Service");
-                DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap 2016");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap 2016");
                 if (logMessage != null) logMessage(string.Format("[{0:HH:mm:ss}] 3. 已清理开始菜单相关信息", DateTime.Now));
                 if (updateProgress != null) updateProgress(40);
 
                 // 3. 桌面快捷方式
                 DeleteFile(@"C:\Users\Public\Desktop\AutoCAD Electrical 2016 - 简体中文 (Simplified Chinese).lnk");
-                DeleteFile(@"C:\Users\Public\Desktop\Autodesk ReCap 2016.lnk");
-                DeleteFile(@"C:\Users\Public\Desktop\A360 Desktop.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\Autodesk ReCap 2016.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\A360 Desktop.lnk");
                 if (logMessage != null) logMessage(string.Format("[{0:HH:mm:ss}] 4. 已清理桌面软件关联图标", DateTime.Now));
                 if (updateProgress != null) updateProgress(50);
 
@@ -102,8 +102,8 @@ namespace Norreren
                 // 6. 注册表 - 软件安装位置
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\AutoCAD\R20.1");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\AutoCAD Electrical 2016 - 简体中文 (Simplified Chinese)");
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap\R1.5");
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap\R1.5");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Sync");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Inventor Server SDK ACAD 2016");
                 // Each UPI2 entry is keyed by its GUID. The loop only builds the key path, so
                 // adding a product means appending one string.
@@ -126,8 +126,8 @@ namespace Norreren
                 // These per-user keys exist only in the hive of the account running the tool.
                 // Other profiles on the workstation keep their copies.
                 DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\AutoCAD\R20.1");
-                DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk ReCap\R1.5");
-                DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk ReCap\R1.5");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk Sync");
                 DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Inventor Server SDK ACAD 2016");
 
                 // 7. 卸载项
@@ -143,10 +143,10 @@ namespace Norreren
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{5783F2D7-F007-0804-6102-0060B0CE6BBA}");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{B209E611-5511-4AD6-B4B3-9D36F93DBCD4}");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{F6FD1651-0000-1033-0102-387BAF9B3B0A}");
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\A360 Desktop 6.0.3.1100");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\A360 Desktop 6.0.3.1100");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\AutoCAD Electrical 2016 - 简体中文 (Simplified Chinese)");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk BIM 360 Glue AutoCAD 2016 Add-in 64 bit");
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk ReCap 2016");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk ReCap 2016");
                 // These entries sit under WOW6432Node, where 64-bit Windows keeps uninstall
                 // records of 32-bit installers, so the path names that node directly.
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{4E20873D-BC20-495C-AFD9-B18877B7F9BB}");
@@ -221,17 +221,18 @@ namespace Norreren
                 if (updateProgress != null) updateProgress(85);
 
                 // 10. 共享残留
-                DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
-                // These ProgramData, Program Files and Public Documents folders are removed for
-                // every run. They are not tied to the install path read from the registry.
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
+                // The product's own ProgramData, Program Files and Public Documents folders are
+                // removed on every run, the shared ones only when cleanSharedComponents is set.
+                // They are not tied to the install path read from the registry.
                 DeleteDirectory(@"C:\ProgramData\Autodesk\AutoCAD 2016");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\AutoCAD Electrical 2016");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.02");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Inventor Server SDK ACAD 2016 2016");
-                DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
-                DeleteDirectory(@"C:\Program Files (x86)\Common Files\Autodesk Shared\AppManager");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.02");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Inventor Server SDK ACAD 2016 2016");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Common Files\Autodesk Shared\AppManager");
                 DeleteDirectory(@"C:\Users\Public\Documents\Autodesk\AutoCAD Electrical 2016");
                 DeleteDirectory(@"C:\Users\Public\Documents\Autodesk\Acade 2016");
                 if (logMessage != null) logMessage(string.Format("[{0:HH:mm:ss}] 9. 已清理程序数据残留文件", DateTime.Now));
