@@ -42,7 +42,7 @@ namespace Norreren
                 // This is read before step 7 removes the ReCap 360 R4.0 key for the same reason.
                 // Unlike the main folder, this deletion writes no log line.
                 string recapInstallPath = GetRegistryValue(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Autodesk ReCap 360\\R4.0\\ProductSpecific", "InstallLocation", logMessage);
-                if (!string.IsNullOrEmpty(recapInstallPath) && !IsRootDirectory(recapInstallPath)) {
+                if (cleanSharedComponents && !string.IsNullOrEmpty(recapInstallPath) && !IsRootDirectory(recapInstallPath)) {
                     DeleteDirectory(recapInstallPath);
                 }
 
@@ -52,18 +52,22 @@ namespace Norreren
                 // not removed as a whole, only the A360 shortcut and the desktop-app folder inside
                 // it.
                 DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\AutoCAD Electrical 2018 - 简体中文 (Simplified Chinese)");
-                DeleteFile("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk\\A360 Desktop.lnk");
-                DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk\\Autodesk 桌面应用程序");
-                DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk ReCap");
+                if (cleanSharedComponents) {
+                    DeleteFile("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk\\A360 Desktop.lnk");
+                    DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk\\Autodesk 桌面应用程序");
+                    DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk ReCap");
+                }
                 logMessage?.Invoke("[" + DateTime.Now.ToString("HH:mm:ss") + "] 3. 已清理开始菜单相关信息");
                 updateProgress?.Invoke(40);
 
                 // These are the shortcuts in the all-users Public desktop. Per-user desktop
                 // shortcuts are not touched here.
                 DeleteFile("C:\\Users\\Public\\Desktop\\AutoCAD Electrical 2018 - 简体中文 (Simplified Chinese).lnk");
-                DeleteFile("C:\\Users\\Public\\Desktop\\Autodesk ReCap.lnk");
-                DeleteFile("C:\\Users\\Public\\Desktop\\A360 Desktop.lnk");
-                DeleteFile("C:\\Users\\Public\\Desktop\\Autodesk 桌面应用程序.lnk");
+                if (cleanSharedComponents) {
+                    DeleteFile("C:\\Users\\Public\\Desktop\\Autodesk ReCap.lnk");
+                    DeleteFile("C:\\Users\\Public\\Desktop\\A360 Desktop.lnk");
+                    DeleteFile("C:\\Users\\Public\\Desktop\\Autodesk 桌面应用程序.lnk");
+                }
                 logMessage?.Invoke("[" + DateTime.Now.ToString("HH:mm:ss") + "] 4. 已清理桌面软件关联图标");
                 updateProgress?.Invoke(50);
 
@@ -97,17 +101,21 @@ namespace Norreren
                 // 7. 清理软件安装位置注册表信息
                 DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\AutoCAD\\R22.0");
                 DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\AutoCAD Electrical 2018 - 简体中文 (Simplified Chinese)");
-                DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Autodesk Desktop App");
-                DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Autodesk ReCap 360\\R4.0");
-                DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Autodesk Sync");
+                if (cleanSharedComponents) {
+                    DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Autodesk Desktop App");
+                    DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Autodesk ReCap 360\\R4.0");
+                    DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Autodesk Sync");
+                }
                 DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Inventor Server SDK ACAD 2018");
                 // These GUIDs match the Uninstall entries removed below one for one. Keep the two
                 // lists in step when adding or dropping a product.
                 string[] upiSubKeys = { "{28B89EEF-1001-0000-0102-CF3F3A09B77D}", "{28B89EEF-1001-0804-1102-CF3F3A09B77D}", "{28B89EEF-1004-0000-5102-CF3F3A09B77D}", "{28B89EEF-1007-0000-0102-CF3F3A09B77D}", "{28B89EEF-1007-0000-3102-CF3F3A09B77D}", "{28B89EEF-1007-0000-5102-CF3F3A09B77D}", "{28B89EEF-1007-0804-1102-CF3F3A09B77D}", "{28B89EEF-1007-0804-2102-CF3F3A09B77D}", "{28B89EEF-1007-0804-6102-CF3F3A09B77D}", "{6ED27C84-0000-1033-0102-D4DAEFFC23C2}", "{B65CD59E-A771-4354-AA4B-C3E01B496BCD}" };
                 foreach (string sub in upiSubKeys) { DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\UPI2\\" + sub); }
                 DeleteRegistryKey(RegistryHive.CurrentUser, "SOFTWARE\\Autodesk\\AutoCAD\\R22.0");
-                DeleteRegistryKey(RegistryHive.CurrentUser, "SOFTWARE\\Autodesk\\Autodesk ReCap 360\\R4.0");
-                DeleteRegistryKey(RegistryHive.CurrentUser, "SOFTWARE\\Autodesk\\Autodesk Sync");
+                if (cleanSharedComponents) {
+                    DeleteRegistryKey(RegistryHive.CurrentUser, "SOFTWARE\\Autodesk\\Autodesk ReCap 360\\R4.0");
+                    DeleteRegistryKey(RegistryHive.CurrentUser, "SOFTWARE\\Autodesk\\Autodesk Sync");
+                }
                 DeleteRegistryKey(RegistryHive.CurrentUser, "SOFTWARE\\Autodesk\\Inventor Server SDK ACAD 2018");
                 DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{28B89EEF-1001-0000-0102-CF3F3A09B77D}");
                 DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{28B89EEF-1001-0804-1102-CF3F3A09B77D}");
@@ -120,16 +128,18 @@ namespace Norreren
                 DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{28B89EEF-1007-0804-6102-CF3F3A09B77D}");
                 DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{6ED27C84-0000-1033-0102-D4DAEFFC23C2}");
                 DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{B65CD59E-A771-4354-AA4B-C3E01B496BCD}");
-                DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\A360 Desktop 8.2.3.1800");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\A360 Desktop 8.2.3.1800");
                 DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\AutoCAD Electrical 2018 - 简体中文 (Simplified Chinese)");
-                DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Autodesk ReCap 360");
-                DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Autodesk ReCap");
+                if (cleanSharedComponents) {
+                    DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Autodesk ReCap 360");
+                    DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Autodesk ReCap");
+                }
                 // The WOW6432Node paths target the 32-bit registration entries directly. The other
                 // Uninstall keys in this step are given without it.
                 DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\WOW6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{20EC0CA2-346E-4660-9903-51B278DF15F6}");
                 DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\WOW6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{214D3370-746E-4886-8EAA-5769EB87D044}");
                 DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\WOW6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{384C4B74-B749-4AB6-9367-4D51A6AA9CB8}");
-                DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\WOW6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Autodesk Desktop App");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\WOW6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Autodesk Desktop App");
                 DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Installer\\UserData\\S-1-5-18\\Products\\0733D412E6476884E8AA7596BE780D44");
                 DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Installer\\UserData\\S-1-5-18\\Products\\48C72DE60000330110204DADFECF322C");
                 DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Installer\\UserData\\S-1-5-18\\Products\\E95DC56B177A4534AAB43C0EB194B6DC");
@@ -176,10 +186,10 @@ namespace Norreren
                 string roamingAppDataDir = GetRegistryValue(RegistryHive.CurrentUser, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders", "AppData", logMessage);
 
                 DeleteDirectory(Path.Combine(localAppDataDir ?? string.Empty, "Autodesk\\AutoCAD Electrical 2018"));
-                DeleteDirectory(Path.Combine(localAppDataDir ?? string.Empty, "Autodesk\\Autodesk Desktop App"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(localAppDataDir ?? string.Empty, "Autodesk\\Autodesk Desktop App"));
                 DeleteDirectory(Path.Combine(roamingAppDataDir ?? string.Empty, "Autodesk\\ACAD_E\\2018"));
                 DeleteDirectory(Path.Combine(roamingAppDataDir ?? string.Empty, "Autodesk\\AutoCAD Electrical 2018"));
-                DeleteDirectory(Path.Combine(roamingAppDataDir ?? string.Empty, "Autodesk\\Autodesk Desktop App"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(roamingAppDataDir ?? string.Empty, "Autodesk\\Autodesk Desktop App"));
                 DeleteDirectory(Path.Combine(roamingAppDataDir ?? string.Empty, "Autodesk\\Inventor Server SDK ACAD 2018 2018"));
                 logMessage?.Invoke("[" + DateTime.Now.ToString("HH:mm:ss") + "] 8. 已清理软件用户配置信息文件");
                 updateProgress?.Invoke(85);
@@ -190,15 +200,19 @@ namespace Norreren
                 // Electrical-specific ones.
                 DeleteDirectory("C:\\ProgramData\\Autodesk\\AutoCAD 2018");
                 DeleteDirectory("C:\\ProgramData\\Autodesk\\AutoCAD Electrical 2018");
-                DeleteDirectory("C:\\ProgramData\\Autodesk\\Autodesk ReCap");
-                DeleteDirectory("C:\\ProgramData\\Autodesk\\Autodesk Sync");
+                if (cleanSharedComponents) {
+                    DeleteDirectory("C:\\ProgramData\\Autodesk\\Autodesk ReCap");
+                    DeleteDirectory("C:\\ProgramData\\Autodesk\\Autodesk Sync");
+                }
                 DeleteDirectory("C:\\ProgramData\\Autodesk\\Geospatial Coordinate Systems 14.04");
                 DeleteDirectory("C:\\ProgramData\\Autodesk\\Inventor Server SDK ACAD 2018 2018");
-                DeleteDirectory("C:\\Program Files\\Autodesk\\Autodesk Sync");
-                DeleteDirectory("C:\\Program Files (x86)\\Autodesk\\ApplicationPlugins\\Autodesk AppManager.bundle");
-                DeleteDirectory("C:\\Program Files (x86)\\Autodesk\\ApplicationPlugins\\Autodesk FeaturedApps.bundle");
-                DeleteDirectory("C:\\Program Files (x86)\\Autodesk\\Autodesk Desktop App");
-                DeleteDirectory("C:\\Program Files (x86)\\Autodesk\\Autodesk Sync");
+                if (cleanSharedComponents) {
+                    DeleteDirectory("C:\\Program Files\\Autodesk\\Autodesk Sync");
+                    DeleteDirectory("C:\\Program Files (x86)\\Autodesk\\ApplicationPlugins\\Autodesk AppManager.bundle");
+                    DeleteDirectory("C:\\Program Files (x86)\\Autodesk\\ApplicationPlugins\\Autodesk FeaturedApps.bundle");
+                    DeleteDirectory("C:\\Program Files (x86)\\Autodesk\\Autodesk Desktop App");
+                    DeleteDirectory("C:\\Program Files (x86)\\Autodesk\\Autodesk Sync");
+                }
                 DeleteDirectory("C:\\Users\\Public\\Documents\\Autodesk\\AutoCAD Electrical 2018");
                 DeleteDirectory("C:\\Users\\Public\\Documents\\Autodesk\\Acade 2018");
                 logMessage?.Invoke("[" + DateTime.Now.ToString("HH:mm:ss") + "] 9. 已清理程序数据残留文件");
