@@ -45,12 +45,12 @@ namespace Norreren
                 string receapPath = GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap 360\R5.0\ProductSpecific", "InstallLocation", logMessage);
                 // Same root guard as the main install folder. These folders are removed without a
                 // log line.
-                if (!string.IsNullOrEmpty(receapPath) && !IsRootDirectory(receapPath))
+                if (cleanSharedComponents && !string.IsNullOrEmpty(receapPath) && !IsRootDirectory(receapPath))
                 {
                     DeleteDirectory(receapPath);
                 }
                 string receapPhotoPath = GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap Photo\R1.0\ProductSpecific", "InstallLocation", logMessage);
-                if (!string.IsNullOrEmpty(receapPhotoPath) && !IsRootDirectory(receapPhotoPath))
+                if (cleanSharedComponents && !string.IsNullOrEmpty(receapPhotoPath) && !IsRootDirectory(receapPhotoPath))
                 {
                     DeleteDirectory(receapPhotoPath);
                 }
@@ -61,18 +61,18 @@ namespace Norreren
                 DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\AutoCAD Electrical 2019 - 简体中文 (Simplified Chinese)");
                 // Fixed all-users start menu paths. Each one is attempted whether or not it
                 // exists, and none of them is logged on its own.
-                DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk 桌面应用程序");
-                DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap");
-                DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap Photo");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk 桌面应用程序");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap Photo");
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 3. 已清理开始菜单相关信息");
 
                 if (updateProgress != null) updateProgress(40);
 
                 // 3. 清理桌面图标
                 DeleteFile(@"C:\Users\Public\Desktop\AutoCAD Electrical 2019 - 简体中文 (Simplified Chinese).lnk");
-                DeleteFile(@"C:\Users\Public\Desktop\Autodesk ReCap Photo.lnk");
-                DeleteFile(@"C:\Users\Public\Desktop\Autodesk ReCap.lnk");
-                DeleteFile(@"C:\Users\Public\Desktop\Autodesk 桌面应用程序.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\Autodesk ReCap Photo.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\Autodesk ReCap.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\Autodesk 桌面应用程序.lnk");
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 4. 已清理桌面软件关联图标");
 
                 if (updateProgress != null) updateProgress(50);
@@ -110,9 +110,9 @@ namespace Norreren
                 // 6. 清理软件安装位置注册表信息
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\AutoCAD\R23.0");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\AutoCAD Electrical 2019 - 简体中文 (Simplified Chinese)");
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Desktop App");
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap 360");
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap Photo");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Desktop App");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap 360");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap Photo");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Inventor Server for AutoCAD 2019");
 
                 // These eleven codes must match the Uninstall GUID keys below one for one. Add any
@@ -139,8 +139,8 @@ namespace Norreren
                 // HKCU covers only the account running the cleaner. Settings of other users'
                 // profiles are not touched.
                 DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\AutoCAD\R23.0");
-                DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk ReCap 360");
-                DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk ReCap Photo");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk ReCap 360");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk ReCap Photo");
                 DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Inventor Server for AutoCAD 2019");
 
                 // 卸载程序注册表
@@ -156,15 +156,15 @@ namespace Norreren
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-2007-0804-6102-CF3F3A09B77D}");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{50EDF910-0000-1033-0102-E3D118CE2EEA}");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\AutoCAD Electrical 2019 - 简体中文 (Simplified Chinese)");
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk ReCap 360");
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk ReCap");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk ReCap 360");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk ReCap");
 
                 // AppManager / AppFeatured
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{8F69EE2C-DC34-4746-9B47-7511147BD4B0}");
                 // These keys are given with the WOW6432Node segment written into the path, not
                 // built from a shared prefix like the Uninstall entries above.
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{3AAA4C1B-51DA-487D-81A3-4234DBB9A8F9}");
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk Desktop App");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk Desktop App");
 
                 // 安装信息
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\01D6D35F57A793A4C8353A8D557C5CA0");
@@ -215,9 +215,9 @@ namespace Norreren
                 // The ?? keeps Path.Combine from throwing on a null folder. With an empty first
                 // part, the result is just the relative "Autodesk\..." path.
                 DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\AutoCAD Electrical 2019"));
-                DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
                 DeleteDirectory(Path.Combine(appData ?? string.Empty, @"Autodesk\AutoCAD Electrical 2019"));
-                DeleteDirectory(Path.Combine(appData ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(appData ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
 
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 8. 已清理软件用户配置信息文件");
 
@@ -226,13 +226,13 @@ namespace Norreren
                 // 8. 清理程序数据残留文件
                 DeleteDirectory(@"C:\ProgramData\Autodesk\AutoCAD 2019");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\AutoCAD Electrical 2019");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap Photo");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap Photo");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.05");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Autodesk Desktop App");
-                DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk AppManager.bundle");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk FeaturedApps.bundle");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Autodesk Desktop App");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk AppManager.bundle");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk FeaturedApps.bundle");
                 DeleteDirectory(@"C:\Users\Public\Documents\Autodesk\AutoCAD Electrical 2019");
                 DeleteDirectory(@"C:\Users\Public\Documents\Autodesk\Acade 2019");
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 9. 已清理程序数据残留文件");
