@@ -90,7 +90,6 @@ namespace Norreren
                     @"SOFTWARE\Classes\Installer\Products\448F00685AA9E2146B2F9F6CBCFC2D86",
                     @"SOFTWARE\Classes\Installer\Products\9407F0F5000033011020376AADD3F76A",
                     @"SOFTWARE\Classes\Installer\Products\D2088577684938849972CCCA63A6B34A",
-                    @"SOFTWARE\Classes\Installer\Products\F85EF6BE67582724BBC9B6749DDEAFD4",
                     @"SOFTWARE\Classes\Installer\Products\FEE98B82100000001020FCF3A3907BD7",
                     @"SOFTWARE\Classes\Installer\Products\FEE98B82100040801120FCF3A3907BD7",
                     @"SOFTWARE\Classes\Installer\Products\FEE98B82400000001520FCF3A3907BD7",
@@ -291,7 +290,6 @@ namespace Norreren
                 updateProgress?.Invoke(80);
                 
                 // 清理残留文件
-                DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\AutoCAD 2017");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\AutoCAD Mechanical 2017");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap 360");
