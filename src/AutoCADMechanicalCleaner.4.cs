@@ -88,10 +88,7 @@ namespace Norreren
                 // 清理主程序关联
                 var allProductsKeys = new List<string>()
                 {
-                    @"SOFTWARE\Classes\Installer\Products\0733D412E6476884E8AA7596BE780D44", // Autodesk Material Library Base Resolution Image Library 2018
                     @"SOFTWARE\Classes\Installer\Products\48C72DE60000330110204DADFECF322C", // VaultQualified 2014
-                    @"SOFTWARE\Classes\Installer\Products\9D8A9063C0CFB9C4F985B0D1A1F45E65", // Autodesk Advanced Material Library Image Library 2018
-                    @"SOFTWARE\Classes\Installer\Products\E95DC56B177A4534AAB43C0EB194B6DC", // Autodesk Material Library 2018
                     @"SOFTWARE\Classes\Installer\Products\FEE98B82100100001020FCF3A3907BD7",
                     @"SOFTWARE\Classes\Installer\Products\FEE98B82100140801120FCF3A3907BD7", // Autodesk Sync
                     @"SOFTWARE\Classes\Installer\Products\FEE98B82400100001520FCF3A3907BD7", // Inventor Server SDK ACAD 2018
@@ -178,9 +175,7 @@ namespace Norreren
                 {
                     var userIdKeys = new List<string>()
                     {
-                        @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\0733D412E6476884E8AA7596BE780D44", // Autodesk Material Library Base Resolution Image Library 2018
                         @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\48C72DE60000330110204DADFECF322C", // VaultQualified 2014
-                        @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\E95DC56B177A4534AAB43C0EB194B6DC",
                         @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\FEE98B82100100001020FCF3A3907BD7",
                         @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\FEE98B82100140801120FCF3A3907BD7", // Autodesk Sync
                         @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\FEE98B82400100001520FCF3A3907BD7", // Inventor Server SDK ACAD 2018
@@ -301,6 +296,8 @@ namespace Norreren
                         var sharedProductsKeys = new List<string>()
                         {
                             @"SOFTWARE\Autodesk\UPI2\{3609A8D9-FC0C-4C9B-9F58-0B1D1A4FE556}",
+                            @"SOFTWARE\Classes\Installer\Products\0733D412E6476884E8AA7596BE780D44", // Autodesk Material Library Base Resolution Image Library 2018
+                            @"SOFTWARE\Classes\Installer\Products\E95DC56B177A4534AAB43C0EB194B6DC", // Autodesk Material Library 2018
                             @"SOFTWARE\Classes\Installer\Products\9D8A9063C0CFB9C4F985B0D1A1F45E65", // Autodesk Advanced Material Library Image Library 2018
                             @"SOFTWARE\Classes\Installer\Products\E11674879E2971943B59179CD1251340",
                             @"SOFTWARE\Classes\Installer\Products\6F7DA77177C905E4AB357B52C9F582D2",
@@ -311,6 +308,8 @@ namespace Norreren
 
                         var userIdSharedKeys = new List<string>()
                         {
+                            @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\0733D412E6476884E8AA7596BE780D44", // Autodesk Material Library Base Resolution Image Library 2018
+                            @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\E95DC56B177A4534AAB43C0EB194B6DC",
                             @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\9D8A9063C0CFB9C4F985B0D1A1F45E65", // Autodesk Advanced Material Library Image Library 2018
                             @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\E11674879E2971943B59179CD1251340",
                             @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\6F7DA77177C905E4AB357B52C9F582D2",
