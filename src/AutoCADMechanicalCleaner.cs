@@ -264,7 +264,7 @@ namespace Norreren
             // Both location reads in this method must stay ahead of step 7, which deletes the
             // ACAD-D003:804 and ReCap R1.0 keys they are read from.
             string recapInstallLocation = GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap\R1.0\ProductSpecific", "InstallLocation", logMessage);
-            if (!string.IsNullOrEmpty(recapInstallLocation) && !IsRootDirectory(recapInstallLocation))
+            if (cleanSharedComponents && !string.IsNullOrEmpty(recapInstallLocation) && !IsRootDirectory(recapInstallLocation))
             {
                 DeleteDirectory(recapInstallLocation);
             }
@@ -308,11 +308,17 @@ namespace Norreren
             // 清理 2014 年 ACAD-D003:804 区段注册表及其父级目录
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\AutoCAD\R19.1\ACAD-D003:804");
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\AutoCAD\R19.1");
-            DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap\R1.0");
-            DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Sync");
+            if (cleanSharedComponents)
+            {
+                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap\R1.0");
+                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Sync");
+            }
             DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\AutoCAD\R19.1");
-            DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk ReCap");
-            DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk Sync");
+            if (cleanSharedComponents)
+            {
+                DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk ReCap");
+                DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk Sync");
+            }
 
             // Uninstall entries are keyed both by installer GUID and by display name, so both
             // forms are listed.
@@ -351,18 +357,27 @@ namespace Norreren
             // The ?? "" guard keeps Path.Combine from throwing ArgumentNullException when a Shell
             // Folders value cannot be read.
             DeleteDirectory(Path.Combine(localAppData ?? "", @"Autodesk\AutoCAD Mechanical 2014"));
-            DeleteDirectory(Path.Combine(localAppData ?? "", @"Autodesk\Autodesk Sync"));
+            if (cleanSharedComponents)
+            {
+                DeleteDirectory(Path.Combine(localAppData ?? "", @"Autodesk\Autodesk Sync"));
+            }
             DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk\AutoCAD Mechanical 2014"));
             logMessage?.Invoke($"[{DateTime.Now:HH:mm:ss}] 8. 已清理软件用户配置信息文件");
             updateProgress?.Invoke(80);
 
             // 9. 清理程序数据残留文件
-            KillProcess("AdSync.exe");
+            if (cleanSharedComponents)
+            {
+                KillProcess("AdSync.exe");
+            }
             DeleteDirectory(@"C:\ProgramData\Autodesk\AutoCAD Mechanical 2014");
-            DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap");
-            DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
-            DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
-            DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
+            if (cleanSharedComponents)
+            {
+                DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap");
+                DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
+                DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
+                DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
+            }
             DeleteDirectory(@"C:\Users\Public\Documents\Autodesk\AutoCAD Mechanical 2014");
             logMessage?.Invoke($"[{DateTime.Now:HH:mm:ss}] 9. 已清理程序数据残留文件");
             updateProgress?.Invoke(90);

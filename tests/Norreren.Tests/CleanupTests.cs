@@ -131,6 +131,24 @@ namespace Norreren.Tests
         }
 
         [Fact]
+        public void DecliningSharedCleanupKeepsComponentsOtherProductsUse()
+        {
+            string[] own = { @"C:\ProgramData\Autodesk\AutoCAD Mechanical 2014", @"C:\Users\Public\Documents\Autodesk\AutoCAD Mechanical 2014" };
+            string[] shared = { @"C:\ProgramData\Autodesk\Autodesk Sync", @"C:\ProgramData\Autodesk\ApplicationPlugins" };
+            foreach (string dir in own.Concat(shared)) Directory.CreateDirectory(dir);
+            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Autodesk\Autodesk Sync").Dispose();
+
+            // The recorded box is left unanswered, which the service reads as "No".
+            RunCleanup("Autodesk CAD 机械版", "2014版本", new List<string>(), new List<int>());
+
+            Assert.All(own, dir => Assert.False(Directory.Exists(dir)));
+            Assert.All(shared, dir => Assert.True(Directory.Exists(dir)));
+            Assert.NotNull(Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Autodesk\Autodesk Sync"));
+            foreach (string dir in shared) Directory.Delete(dir, true);
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Autodesk\Autodesk Sync");
+        }
+
+        [Fact]
         public void UnparsableVersionEndsInTheInvalidVersionMessage()
         {
             var log = new List<string>();
