@@ -324,7 +324,7 @@ namespace Norreren
                     // 检查解压后的文件数量
                     int currentFileCount = Directory.GetFiles(extractDir, "*.*", SearchOption.AllDirectories).Length;
                     
-                    if (currentFileCount == lastFileCount)
+                    if (currentFileCount == lastFileCount && currentFileCount > 0)
                     {
                         stableCount++;
                         // 文件数量连续3次0.5秒无变化，认为解压完成
