@@ -364,17 +364,17 @@ namespace Norreren
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Vehicle Tracking 2024");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Uninstallers\Autodesk Civil 3D 2024 - 简体中文(Simplified Chinese)");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Uninstallers\Autodesk Genuine Service");
-                DeleteDirectory(@"C:\Program Files\Autodesk\AutoCAD Activity Insights");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files\Autodesk\AutoCAD Activity Insights");
                 DeleteDirectory(@"C:\Program Files\Autodesk\ApplicationPlugins\ADSK-ProjectExplorer-2024.bundle");
-                DeleteDirectory(@"C:\Program Files\Autodesk\Genuine Service");
-                DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Civil Engineering 136");
-                DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Inventor Interoperability 2024");
-                DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\RealDWG Shared 2024");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files\Autodesk\Genuine Service");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Civil Engineering 136");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Inventor Interoperability 2024");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\RealDWG Shared 2024");
                 // This is the x86 Program Files tree. The main install folder was already handled
                 // through acadDir earlier.
                 DeleteDirectory(@"C:\Program Files (x86)\Autodesk\AutoCAD 2024");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk AppManager.bundle");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk FeaturedApps.bundle");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk AppManager.bundle");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk FeaturedApps.bundle");
                 
                 // 记录清理后的状态
                 if (logMessage != null)
