@@ -71,7 +71,7 @@ namespace Norreren
 
                 // 强制移除软件注册表卸载残留信息
                 string[] productKeys = {
-                        @"SOFTWARE\Classes\Installer\Products\07E56304001785A43024C3B0BA4CDE8B", @"SOFTWARE\Classes\Installer\Products\362713556FF0DA646BCAE5D824EE55CF",
+                        @"SOFTWARE\Classes\Installer\Products\07E56304001885A40020C3B0BA4CDE8B", @"SOFTWARE\Classes\Installer\Products\362713556FF0DA646BCAE5D824EE55CF",
                         @"SOFTWARE\Classes\Installer\Products\5046ED12ED1996A48ABF8483747F206C", @"SOFTWARE\Classes\Installer\Products\FEE98B82001800001320FCF3A3907BD7",
                         @"SOFTWARE\Classes\Installer\Products\FEE98B82001840801220FCF3A3907BD7"
                     };
@@ -225,9 +225,12 @@ namespace Norreren
                 DeleteDirectory(@"C:\Program Files\Autodesk\ApplicationPlugins\ADSK-ProjectExplorer-2025.bundle");
                 DeleteDirectory(@"C:\Program Files\Autodesk\Civil 3D 2025 Object Enabler");
                 DeleteDirectory(@"C:\Program Files\Autodesk\Subassembly Composer 2025");
-                DeleteDirectory(@"C:\Program Files\Autodesk\Genuine Service");
-                DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Civil Engineering 137");
-                DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\RealDWG Shared 2025");
+                if (cleanSharedComponents)
+                {
+                    DeleteDirectory(@"C:\Program Files\Autodesk\Genuine Service");
+                    DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Civil Engineering 137");
+                    DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\RealDWG Shared 2025");
+                }
 
                 // These folders are under Program Files (x86), unlike the Program Files entries
                 // above.
