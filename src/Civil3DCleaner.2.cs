@@ -198,15 +198,18 @@ namespace Norreren
 
                 // These are machine-wide data folders under ProgramData and Program Files. They
                 // are deleted for every user on the PC, not just the current one.
-                DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\AutoCAD 2015");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\C3D 2015");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.01");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Inventor Server SDK ACAD 2015 2015");
-                DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
-                DeleteDirectory(@"C:\Program Files (x86)\Common Files\Autodesk Shared\AppManager");
+                if (cleanSharedComponents)
+                {
+                    DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
+                    DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap");
+                    DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
+                    DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.01");
+                    DeleteDirectory(@"C:\ProgramData\Autodesk\Inventor Server SDK ACAD 2015 2015");
+                    DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
+                    DeleteDirectory(@"C:\Program Files (x86)\Common Files\Autodesk Shared\AppManager");
+                }
                 DeleteDirectory(@"C:\Users\Public\Documents\Autodesk\Autodesk AutoCAD Civil 3D 2015");
                 if (logMessage != null) logMessage.Invoke(string.Format("[{0:HH:mm:ss}] 已清理程序数据残留文件", DateTime.Now));
                 if (updateProgress != null) updateProgress.Invoke(90);
