@@ -169,6 +169,7 @@ namespace Norreren
 
                 foreach (string key in softwareKeys)
                 {
+                    if (!cleanSharedComponents && key.EndsWith("\\Autodesk Desktop App")) continue;
                     DeleteRegistryKey(RegistryHive.LocalMachine, key);
                 }
 
@@ -231,6 +232,7 @@ namespace Norreren
 
                 foreach (string key in wow6432Keys)
                 {
+                    if (!cleanSharedComponents && key.EndsWith("\\Autodesk Desktop App")) continue;
                     DeleteRegistryKey(RegistryHive.LocalMachine, key);
                 }
 
@@ -291,24 +293,31 @@ namespace Norreren
 
                 // ApplicationPlugins is removed as a whole folder, together with whatever other
                 // plugins it contains.
-                DeleteDirectory("C:\\ProgramData\\Autodesk\\ApplicationPlugins");
+                if (cleanSharedComponents)
+                    DeleteDirectory("C:\\ProgramData\\Autodesk\\ApplicationPlugins");
                 DeleteDirectory("C:\\ProgramData\\Autodesk\\AutoCAD 2019");
                 DeleteDirectory("C:\\ProgramData\\Autodesk\\Autodesk ReCap");
                 DeleteDirectory("C:\\ProgramData\\Autodesk\\Autodesk ReCap 360");
                 DeleteDirectory("C:\\ProgramData\\Autodesk\\Autodesk ReCap Photo");
-                DeleteDirectory("C:\\ProgramData\\Autodesk\\Autodesk Sync");
+                if (cleanSharedComponents)
+                    DeleteDirectory("C:\\ProgramData\\Autodesk\\Autodesk Sync");
                 DeleteDirectory("C:\\ProgramData\\Autodesk\\C3D 2019");
                 DeleteDirectory("C:\\ProgramData\\Autodesk\\CIV3D\\2019");
                 DeleteDirectory("C:\\ProgramData\\Autodesk\\Geospatial Coordinate Systems 14.05");
                 DeleteDirectory("C:\\ProgramData\\Autodesk\\Inventor Server for AutoCAD 2019");
                 DeleteDirectory("C:\\ProgramData\\Autodesk\\Vehicle Tracking 2019");
-                DeleteDirectory("C:\\Program Files\\Autodesk\\Autodesk Sync");
+                if (cleanSharedComponents)
+                    DeleteDirectory("C:\\Program Files\\Autodesk\\Autodesk Sync");
                 DeleteDirectory("C:\\Program Files\\Autodesk\\Autodesk Vehicle Tracking 2019");
                 DeleteDirectory("C:\\Program Files\\Autodesk\\Subassembly Composer 2019");
-                DeleteDirectory("C:\\Program Files (x86)\\Autodesk\\Autodesk Desktop App");
+                if (cleanSharedComponents)
+                    DeleteDirectory("C:\\Program Files (x86)\\Autodesk\\Autodesk Desktop App");
                 DeleteDirectory("C:\\Program Files (x86)\\Autodesk\\LandXML Reporting 8");
-                DeleteDirectory("C:\\Program Files (x86)\\Autodesk\\ApplicationPlugins\\Autodesk AppManager.bundle");
-                DeleteDirectory("C:\\Program Files (x86)\\Autodesk\\ApplicationPlugins\\Autodesk FeaturedApps.bundle");
+                if (cleanSharedComponents)
+                {
+                    DeleteDirectory("C:\\Program Files (x86)\\Autodesk\\ApplicationPlugins\\Autodesk AppManager.bundle");
+                    DeleteDirectory("C:\\Program Files (x86)\\Autodesk\\ApplicationPlugins\\Autodesk FeaturedApps.bundle");
+                }
                 DeleteDirectory("C:\\Users\\Public\\Documents\\Autodesk\\Autodesk Civil 3D 2019");
                 if (logMessage != null)
                 {
