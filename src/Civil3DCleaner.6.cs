@@ -221,7 +221,7 @@ namespace Norreren
 
                 foreach (string sharedComponentKey in sharedComponentKeys)
                 {
-                    DeleteRegistryKey(RegistryHive.LocalMachine, sharedComponentKey);
+                    if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, sharedComponentKey);
                 }
 
                 // This is a single UPI2 entry under WOW6432Node. It is removed apart from the
