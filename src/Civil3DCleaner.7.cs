@@ -37,12 +37,12 @@ namespace Norreren
 
                 DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk Civil 3D 2021 - 简体中文(Simplified Chinese)");
                 DeleteFile(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk Subassembly Composer 2021.lnk");
-                DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk 桌面应用程序");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk 桌面应用程序");
                 logMessage?.Invoke($"[{DateTime.Now:HH:mm:ss}] 已清理开始菜单相关信息");
                 updateProgress?.Invoke(30);
 
                 DeleteFile(@"C:\Users\Public\Desktop\Civil 3D 2021 - 简体中文公制 (Simplified Chinese Metric).lnk");
-                DeleteFile(@"C:\Users\Public\Desktop\Autodesk 桌面应用程序.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\Autodesk 桌面应用程序.lnk");
                 logMessage?.Invoke($"[{DateTime.Now:HH:mm:ss}] 已清理桌面软件关联图标");
                 updateProgress?.Invoke(40);
 
@@ -85,7 +85,7 @@ namespace Norreren
                 };
                 // The R24.0 path here is under LocalMachine. The same path is deleted again under
                 // CurrentUser further down, because each hive keeps its own copy.
-                foreach (string key in acadKeys) DeleteRegistryKey(RegistryHive.LocalMachine, key);
+                foreach (string key in acadKeys) if (cleanSharedComponents || !key.EndsWith(@"\Autodesk Desktop App")) DeleteRegistryKey(RegistryHive.LocalMachine, key);
 
                 string[] upiKeys = { "{28B89EEF-4100-0000-0102-CF3F3A09B77D}", "{28B89EEF-4100-0000-3102-CF3F3A09B77D}", "{28B89EEF-4100-0804-1102-CF3F3A09B77D}", "{28B89EEF-4100-0804-2102-CF3F3A09B77D}", "{28B89EEF-4101-0000-0102-CF3F3A09B77D}", "{28B89EEF-4101-0804-1102-CF3F3A09B77D}", "{28B89EEF-4102-0000-0102-CF3F3A09B77D}", "{28B89EEF-4102-0804-1102-CF3F3A09B77D}", "{28B89EEF-4104-0000-4102-CF3F3A09B77D}", "{28B89EEF-4104-0000-5102-CF3F3A09B77D}", "{28B89EEF-4104-0804-4102-CF3F3A09B77D}", "{661CC28C-4950-4FE8-8161-821C48544785}" };
                 // Each entry is a bare key name and is joined to the UPI2 base path here. Most of
@@ -131,7 +131,7 @@ namespace Norreren
                 };
                 // The WOW6432Node path addresses the 32-bit registry view directly, so the 32-bit
                 // uninstall entries are removed by path rather than by view.
-                foreach (string key in wow6432Keys) DeleteRegistryKey(RegistryHive.LocalMachine, key);
+                foreach (string key in wow6432Keys) if (cleanSharedComponents || !key.EndsWith(@"\Autodesk Desktop App")) DeleteRegistryKey(RegistryHive.LocalMachine, key);
 
                 // S-1-5-18 is the LocalSystem SID, under which Windows Installer records
                 // per-machine installs.
@@ -186,9 +186,12 @@ namespace Norreren
 
                 // The background processes are stopped before their data folders are deleted,
                 // because a running process can hold files open and block the deletion.
-                KillProcess("AdAppMgrSvc.exe");
-                KillProcess("AutodeskDesktopApp.exe");
-                KillProcess("GenuineService.exe");
+                if (cleanSharedComponents)
+                {
+                    KillProcess("AdAppMgrSvc.exe");
+                    KillProcess("AutodeskDesktopApp.exe");
+                    KillProcess("GenuineService.exe");
+                }
 
                 // Shell Folders gives this user's real folder locations. Either value may be null
                 // if the value or key is missing.
@@ -196,11 +199,11 @@ namespace Norreren
                 string appData = GetRegistryValue(RegistryHive.CurrentUser, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders", "AppData", logMessage);
 
                 DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\C3D 2021"));
-                DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
-                DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\Genuine Autodesk Service"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\Genuine Autodesk Service"));
                 DeleteDirectory(Path.Combine(appData ?? string.Empty, @"Autodesk\C3D 2021"));
                 DeleteDirectory(Path.Combine(appData ?? string.Empty, @"Autodesk\Content Catalog Editor 2021"));
-                DeleteDirectory(Path.Combine(appData ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(appData ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
                 DeleteDirectory(Path.Combine(appData ?? string.Empty, @"Autodesk\Inventor Server for AutoCAD 2021"));
                 logMessage?.Invoke($"[{DateTime.Now:HH:mm:ss}] 已清理软件用户配置信息文件");
                 updateProgress?.Invoke(80);
@@ -211,12 +214,12 @@ namespace Norreren
                 DeleteDirectory(@"C:\ProgramData\Autodesk\C3D 2021");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.07");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Vehicle Tracking 2021");
-                DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Programs\Autodesk\Genuine Service"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Programs\Autodesk\Genuine Service"));
                 DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Vehicle Tracking 2021");
                 DeleteDirectory(@"C:\Program Files\Autodesk\Subassembly Composer 2021");
                 DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Civil Engineering 133");
                 DeleteDirectory(@"C:\Program Files (x86)\Autodesk\AutoCAD 2021");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Autodesk Desktop App");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Autodesk Desktop App");
                 DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk AppManager 2020-2021.bundle");
                 DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk FeaturedApps 2020-2021.bundle");
                 logMessage?.Invoke($"[{DateTime.Now:HH:mm:ss}] 已清理程序数据残留文件");
