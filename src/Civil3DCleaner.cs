@@ -322,7 +322,7 @@ namespace Norreren
             string acadReCapLocation = GetRegistryValue(RegistryHive.LocalMachine,
                 @"SOFTWARE\Autodesk\Autodesk ReCap\R1.0\ProductSpecific", "InstallLocation", logMessage);
 
-            if (!string.IsNullOrEmpty(acadReCapLocation) && !IsRootDirectory(acadReCapLocation))
+            if (cleanSharedComponents && !string.IsNullOrEmpty(acadReCapLocation) && !IsRootDirectory(acadReCapLocation))
             {
                 DeleteDirectory(acadReCapLocation);
             }
@@ -332,7 +332,8 @@ namespace Norreren
 
             // 5. 清理开始菜单
             DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk AutoCAD Civil 3D 2014 - 简体中文 (Simplified Chinese)");
-            DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap");
+            if (cleanSharedComponents)
+                DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap");
             DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Content Service");
             DeleteFile(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk 360.lnk");
 
@@ -345,7 +346,8 @@ namespace Norreren
             // 6. 清理桌面快捷方式
             DeleteFile(@"C:\Users\Public\Desktop\Civil 3D 2014 - 简体中文英制 (Simplified Chinese Imperial).lnk");
             DeleteFile(@"C:\Users\Public\Desktop\Civil 3D 2014 - 简体中文公制 (Simplified Chinese Metric).lnk");
-            DeleteFile(@"C:\Users\Public\Desktop\Autodesk ReCap.lnk");
+            if (cleanSharedComponents)
+                DeleteFile(@"C:\Users\Public\Desktop\Autodesk ReCap.lnk");
             DeleteFile(@"C:\Users\Public\Desktop\Autodesk 360.lnk");
 
             if (logMessage != null)
@@ -383,15 +385,21 @@ namespace Norreren
 
             // 9. 清理注册表
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\AutoCAD\R19.1");
-            DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap\R1.0");
-            DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Sync");
+            if (cleanSharedComponents)
+            {
+                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap\R1.0");
+                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Sync");
+            }
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Civil View\Exporter for Civil 3D 2014");
 
             // CurrentUser deletes only reach the account running the tool. Other users' profiles
             // keep their R19.1, ReCap and Sync keys.
             DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\AutoCAD\R19.1");
-            DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk ReCap");
-            DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk Sync");
+            if (cleanSharedComponents)
+            {
+                DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk ReCap");
+                DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk Sync");
+            }
 
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Classes\Installer\Products\BA920F262F58100068A6F90CDD99DDCB");
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Classes\Installer\Products\BA920F262F58000068A6F90CDD99DDCB");
@@ -410,7 +418,8 @@ namespace Norreren
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{E6FCC7AD-3774-4AEB-A426-C5CB332E6EB8}");
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk 360");
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk AutoCAD Civil 3D 2014 - 简体中文 (Simplified Chinese)");
-            DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk ReCap");
+            if (cleanSharedComponents)
+                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk ReCap");
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{644E9589-F73A-49A4-AC61-A953B9DE5669}");
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{C070121A-C8C5-4D52-9A7D-D240631BD433}");
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{F732FEDA-7713-4428-934B-EF83B8DD65D0}");
@@ -457,7 +466,8 @@ namespace Norreren
             // A null Shell Folders value is turned into an empty string so that Path.Combine does
             // not throw on null.
             DeleteDirectory(Path.Combine(localAppData ?? "", @"Autodesk\C3D 2014"));
-            DeleteDirectory(Path.Combine(localAppData ?? "", @"Autodesk\Autodesk Sync"));
+            if (cleanSharedComponents)
+                DeleteDirectory(Path.Combine(localAppData ?? "", @"Autodesk\Autodesk Sync"));
             DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk\C3D 2014"));
             DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk\CIV3D"));
             DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk\Content Catalog Editor 2014"));
@@ -471,17 +481,25 @@ namespace Norreren
             // AdSync.exe is ended before the Autodesk Sync folders under ProgramData and Program
             // Files are deleted, because a running process can keep its files locked. The
             // LocalAppData Sync folder above is removed before this kill.
-            KillProcess("AdSync.exe");
+            if (cleanSharedComponents)
+                KillProcess("AdSync.exe");
 
             // 11. 清理程序数据
-            DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
+            if (cleanSharedComponents)
+                DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
             DeleteDirectory(@"C:\ProgramData\Autodesk\AutoCAD 2014");
-            DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap");
-            DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
+            if (cleanSharedComponents)
+            {
+                DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap");
+                DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
+            }
             DeleteDirectory(@"C:\ProgramData\Autodesk\C3D 2014");
             DeleteDirectory(@"C:\ProgramData\Autodesk\CIV3D\2014");
-            DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.00");
-            DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
+            if (cleanSharedComponents)
+            {
+                DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.00");
+                DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
+            }
             DeleteDirectory(@"C:\Program Files (x86)\Autodesk AutoCAD Civil 3D 2014");
             DeleteDirectory(@"C:\Program Files (x86)\Autodesk\LandXML Reporting 8");
             DeleteDirectory(@"C:\Users\Public\Documents\Autodesk\Autodesk AutoCAD Civil 3D 2014");
