@@ -153,7 +153,9 @@ namespace Norreren
                     @"SOFTWARE\Classes\Installer\Products\FEE98B82820290401000FCF3A3907BD7"
                 })
                 {
-                    DeleteRegistryKey(RegistryHive.LocalMachine, path);
+                    // The shared library's record is removed only by the shared part above.
+                    if (cleanSharedComponents || path != @"SOFTWARE\Classes\Installer\Products\01D6D35F57A793A4C8353A8D557C5CA0")
+                        DeleteRegistryKey(RegistryHive.LocalMachine, path);
                 }
                 if (logMessage != null) logMessage(string.Format("[{0:HH:mm:ss}] 已清理主程序注册表关联信息", DateTime.Now));
                 if (updateProgress != null) updateProgress(40);
