@@ -178,7 +178,8 @@ namespace Norreren
             DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Revit Interoperability 2013");
 
             DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Backburner");
-            DeleteDirectory(@"C:\Program Files (x86)\Common Files\Autodesk Shared\Materials\2013");
+            if (cleanSharedComponents)
+                DeleteDirectory(@"C:\Program Files (x86)\Common Files\Autodesk Shared\Materials\2013");
             if (logMessage != null)
                 logMessage($"[{DateTime.Now:HH:mm:ss}] 9. 已清理程序数据残留文件");
 
