@@ -137,6 +137,10 @@ namespace Norreren
             // "F85EF6BE67582724BBC9B6749DDEAFD4".
             foreach (string key in registryKeys)
             {
+                if (!cleanSharedComponents && key.EndsWith("F85EF6BE67582724BBC9B6749DDEAFD4"))
+                {
+                    continue;
+                }
                 DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, key);
 
                 // 额外的UserData注册表项 - 分开删除
