@@ -72,7 +72,7 @@ namespace Norreren
             if (updateProgress != null) updateProgress(30);
 
             // The first code is also listed among the shared components. This loop removes its
-            // entries whether or not cleanSharedComponents is set.
+            // entries only when cleanSharedComponents is set.
             string[] productCodes = new string[]
             {
                 @"SOFTWARE\Classes\Installer\Products\9D8A9063C0CFB9C4F985B0D1A1F45E65",
@@ -90,6 +90,7 @@ namespace Norreren
             // "9D8A9063C0CFB9C4F985B0D1A1F45E65".
             foreach (string code in productCodes)
             {
+                if (!cleanSharedComponents && code == productCodes[0]) continue;
                 DeleteRegistryKey(RegistryHive.LocalMachine, code);
                 string[] parts = code.Split('\\');
                 string subKey = parts.Length > 0 ? parts[parts.Length - 1] : null;
