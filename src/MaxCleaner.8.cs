@@ -82,6 +82,10 @@ namespace Norreren
             };
             foreach (var guid in productGuids)
             {
+                if (!cleanSharedComponents && guid.EndsWith("\\01D6D35F57A793A4C8353A8D557C5CA0", StringComparison.OrdinalIgnoreCase))
+                {
+                    continue;
+                }
                 DeleteRegistryKey(RegistryHive.LocalMachine, guid);
                 // The last path segment is the product code. For example,
                 // "...\Products\01D6D35F57A793A4C8353A8D557C5CA0" yields
