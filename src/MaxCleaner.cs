@@ -455,7 +455,8 @@ namespace Norreren
             DeleteDirectory(@"C:\ProgramData\Autodesk\3DSMAX\14");
             DeleteDirectory(@"C:\Program Files\Autodesk\FBX\FBXPlugins\2012.0");
             DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Backburner");
-            DeleteDirectory(@"C:\Program Files (x86)\Common Files\Autodesk Shared\Materials\2012");
+            if (cleanSharedComponents)
+                DeleteDirectory(@"C:\Program Files (x86)\Common Files\Autodesk Shared\Materials\2012");
             if (logMessage != null)
                 logMessage(string.Format("[{0:HH:mm:ss}] 9. 已清理程序数据残留文件", DateTime.Now));
             if (updateProgress != null)
