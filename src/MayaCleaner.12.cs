@@ -335,11 +335,14 @@ namespace Norreren
             if (updateProgress != null)
                 updateProgress(20);
 
-            DeleteDirectory(installDir);
             // Names without ".exe" are accepted, because KillProcess strips the extension anyway.
             KillProcess("FlowDesktopClient");
             KillProcess("Autodesk_AM_Static_Service");
             KillProcess("Autodesk_AM_Service");
+            if (!string.IsNullOrEmpty(installDir) && !IsRootDirectory(installDir))
+            {
+                DeleteDirectory(installDir);
+            }
             // Only the Flow and ApplicationPlugins subfolders under that location are removed, not
             // the location itself.
             if (!string.IsNullOrEmpty(flowPluginsDir))
@@ -545,8 +548,8 @@ namespace Norreren
                 {
                     DeleteRegistryKey(RegistryHive.LocalMachine, key);
                     DeleteRegistryKey(RegistryHive.CurrentUser, key);
-                    DeleteRegistryKey(RegistryHive.LocalMachine, @"WOW6432Node\Autodesk\Shared");
                 }
+                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\WOW6432Node\Autodesk\Shared");
 
                 // These repeat deletions that the per-release shared branch may already have done.
                 // Removing a key or folder that is already gone is expected here.
