@@ -149,7 +149,7 @@ namespace Norreren
 				DirectoryInfo dirInfo = new DirectoryInfo(path);
 				DirectorySecurity dirSecurity = dirInfo.GetAccessControl();
 				FileSystemAccessRule rule = new FileSystemAccessRule(
-					new SecurityIdentifier(WellKnownSidType.WorldSid, null),
+					WindowsIdentity.GetCurrent().User,
 					FileSystemRights.FullControl,
 					AccessControlType.Allow);
 				dirSecurity.AddAccessRule(rule);
