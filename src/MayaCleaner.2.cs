@@ -146,10 +146,12 @@ namespace Norreren
                 if (logMessage != null) logMessage(string.Format("[{0:HH:mm:ss}] 2. 已删除Composite目录：{1}", DateTime.Now, compositeDir));
             }
             // These InstallLocation values must be read before step 5 deletes the same UserData
-            // product keys. After that, the paths cannot be found. A missing value is passed on as
-            // an empty string.
-            DeleteDirectory(GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\FF3DA5F46C83BF34BBF6E88F03EDFD61\InstallProperties", "InstallLocation", logMessage) ?? "");
-            DeleteDirectory(GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\3DCE151BEBD29E5418E68FAA26836F8A\InstallProperties", "InstallLocation", logMessage) ?? "");
+            // product keys. After that, the paths cannot be found. A missing value or a root is
+            // skipped.
+            string installLocation = GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\FF3DA5F46C83BF34BBF6E88F03EDFD61\InstallProperties", "InstallLocation", logMessage);
+            if (!string.IsNullOrEmpty(installLocation) && !IsRootDirectory(installLocation)) DeleteDirectory(installLocation);
+            installLocation = GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\3DCE151BEBD29E5418E68FAA26836F8A\InstallProperties", "InstallLocation", logMessage);
+            if (!string.IsNullOrEmpty(installLocation) && !IsRootDirectory(installLocation)) DeleteDirectory(installLocation);
             if (updateProgress != null) updateProgress(20);
 
             // 2. 删除开始菜单中的相关文件夹
