@@ -137,6 +137,7 @@ namespace Norreren
             DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\UPI2\{DF057938-B411-441A-8D81-86DD7DBFB83F}");
             DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\UPI2\{0EBFFCF6-F972-4D40-863F-E673B5C38236}");
             DeleteRegistryKey(Microsoft.Win32.RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Maya2020");
+            string mtoaPath = GetRegistryValue(Microsoft.Win32.RegistryHive.CurrentUser, @"SOFTWARE\MtoA2020", "", logMessage);
             DeleteRegistryKey(Microsoft.Win32.RegistryHive.CurrentUser, @"SOFTWARE\MtoA2020");
             DeleteRegistryKey(Microsoft.Win32.RegistryHive.CurrentUser, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\MtoA2020");
             DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{0BAD8879-2A6C-43DC-B8BC-9FE8AD80C75B}");
@@ -217,7 +218,7 @@ namespace Norreren
             DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Autodesk Desktop App");
             DeleteDirectory(@"C:\ProgramData\Autodesk\ODIS\metadata");
             DeleteFile(@"C:\ProgramData\Autodesk\ODIS\Install.db");
-            DeleteDirectory(GetRegistryValue(Microsoft.Win32.RegistryHive.CurrentUser, @"SOFTWARE\MtoA2020", "", logMessage));
+            DeleteDirectory(mtoaPath);
             if (logMessage != null)
                 logMessage($"[{DateTime.Now:HH:mm:ss}] 12. 已清理程序数据残留文件");
 
