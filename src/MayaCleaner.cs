@@ -398,22 +398,22 @@ namespace Norreren
             if (updateProgress != null)
                 updateProgress(20);
 
-            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start\u00a0Menu\\Programs\\Autodesk\\Autodesk\u00a0Maya\u00a02011\u00a0(64-bit)");
-            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start\u00a0Menu\\Programs\\Autodesk\\Autodesk\u00a0MatchMover\u00a02011\u00a064-bit");
+            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk\\Autodesk Maya 2011 (64-bit)");
+            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk\\Autodesk MatchMover 2011 64-bit");
             // The Backburner Start Menu folder, and the Backburner program folder in step 8, are
             // also deleted by the 2012 cleanup. Cleaning one version removes them for any other
             // version that still uses them.
-            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start\u00a0Menu\\Programs\\Autodesk\\Backburner");
-            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start\u00a0Menu\\Programs\\Autodesk\\Common\u00a0Utilities");
-            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start\u00a0Menu\\Programs\\Autodesk\\Composite\u00a02011\u00a0(64-bit)");
-            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start\u00a0Menu\\Programs\\Autodesk\\DirectConnect\u00a02010\u00a0R1\u00a0(64-bit)");
+            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk\\Backburner");
+            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk\\Common Utilities");
+            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk\\Composite 2011 (64-bit)");
+            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk\\DirectConnect 2010 R1 (64-bit)");
             if (logMessage != null)
                 logMessage(string.Format("[{0:HH:mm:ss}] 3. 已清理开始菜单相关信息", DateTime.Now));
             if (updateProgress != null)
                 updateProgress(30);
 
-            this.DeleteFile("C:\\Users\\Public\\Desktop\\Autodesk\u00a0Maya\u00a02011\u00a064-bit.lnk");
-            this.DeleteFile("C:\\Users\\Public\\Desktop\\Autodesk\u00a0Maya\u00a02011.lnk");
+            this.DeleteFile("C:\\Users\\Public\\Desktop\\Autodesk Maya 2011 64-bit.lnk");
+            this.DeleteFile("C:\\Users\\Public\\Desktop\\Autodesk Maya 2011.lnk");
             if (logMessage != null)
                 logMessage(string.Format("[{0:HH:mm:ss}] 4. 已清理桌面软件关联图标", DateTime.Now));
             if (updateProgress != null)
@@ -518,17 +518,17 @@ namespace Norreren
             if (updateProgress != null)
                 updateProgress(20);
 
-            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start\u00a0Menu\\Programs\\Autodesk\\Autodesk\u00a0MatchMover\u00a02012\u00a064-bit");
-            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start\u00a0Menu\\Programs\\Autodesk\\Autodesk\u00a0Maya\u00a02012\u00a064-bit");
-            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start\u00a0Menu\\Programs\\Autodesk\\Backburner");
-            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start\u00a0Menu\\Programs\\Autodesk\\Composite\u00a02012\u00a064-bit");
+            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk\\Autodesk MatchMover 2012 64-bit");
+            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk\\Autodesk Maya 2012 64-bit");
+            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk\\Backburner");
+            this.DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk\\Composite 2012 64-bit");
             if (logMessage != null)
                 logMessage(string.Format("[{0:HH:mm:ss}] 3. 已清理开始菜单相关信息", DateTime.Now));
             if (updateProgress != null)
                 updateProgress(30);
 
-            this.DeleteFile("C:\\Users\\Public\\Desktop\\Autodesk\u00a0Maya\u00a02012\u00a064-bit.lnk");
-            this.DeleteFile("C:\\Users\\Public\\Desktop\\Autodesk\u00a0Maya\u00a02012.lnk");
+            this.DeleteFile("C:\\Users\\Public\\Desktop\\Autodesk Maya 2012 64-bit.lnk");
+            this.DeleteFile("C:\\Users\\Public\\Desktop\\Autodesk Maya 2012.lnk");
             if (logMessage != null)
                 logMessage(string.Format("[{0:HH:mm:ss}] 4. 已清理桌面软件关联图标", DateTime.Now));
             if (updateProgress != null)
@@ -554,8 +554,8 @@ namespace Norreren
             this.DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{AC3E3746-8F18-4F8A-9521-1493022C6E0A}");
             this.DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{EA234BC3-39FE-4734-B72F-076086889F6D}");
             this.DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{FC4AD39F-9DCE-4BD0-B7D0-7C81CEB9F04B}");
-            this.DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Autodesk\u00a0DirectConnect\u00a02012\u00a064-bit");
-            this.DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Autodesk\u00a0Maya\u00a02012\u00a064-bit");
+            this.DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Autodesk DirectConnect 2012 64-bit");
+            this.DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Autodesk Maya 2012 64-bit");
             this.DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\WOW6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{3D347E6D-5A03-4342-B5BA-6A771885F379}");
             this.DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\WOW6432Node\\Autodesk\\backburner\\2012.0");
             this.DeleteRegistryKey(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Installer\\UserData\\S-1-5-18\\Products\\D6E743D330A524345BABA67781583F97");
