@@ -154,15 +154,15 @@ namespace Norreren
                 // folder name. That path is relative, so it resolves against the process's current
                 // directory.
                 DeleteDirectory(Path.Combine(appData ?? "", "Autodesk Navisworks Manage 2023"));
-                DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk\InvSvr_x64_NAVMAN_19 2022"));
+                DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk\InvSvr_x64_NAVMAN_20 2023"));
                 logMessage?.Invoke($"[{DateTime.Now:HH:mm:ss}] 已清理软件用户配置信息文件");
                 updateProgress?.Invoke(70);
 
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.08");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Revit Interoperability 2022");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Revit Steel Connections 2022");
-                DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Navisworks\2022");
-                DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Revit Interoperability 2022");
+                DeleteDirectory(@"C:\ProgramData\Autodesk\Revit Interoperability 2023");
+                DeleteDirectory(@"C:\ProgramData\Autodesk\Revit Steel Connections 2023");
+                DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Navisworks\2023");
+                DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Revit Interoperability 2023");
                 logMessage?.Invoke($"[{DateTime.Now:HH:mm:ss}] 已清理程序数据残留文件");
                 updateProgress?.Invoke(80);
 

@@ -149,6 +149,19 @@ namespace Norreren.Tests
         }
 
         [Fact]
+        public void ReleaseCleanupLeavesTheNeighbouringRelease()
+        {
+            foreach (string year in new[] { "2022", "2023" })
+                Directory.CreateDirectory(@"C:\ProgramData\Autodesk\Revit Interoperability " + year);
+
+            new NavisworksCleaner().Clean(2023, false, _ => { }, _ => { }, null);
+
+            Assert.False(Directory.Exists(@"C:\ProgramData\Autodesk\Revit Interoperability 2023"));
+            Assert.True(Directory.Exists(@"C:\ProgramData\Autodesk\Revit Interoperability 2022"));
+            Directory.Delete(@"C:\ProgramData\Autodesk\Revit Interoperability 2022");
+        }
+
+        [Fact]
         public void UnparsableVersionEndsInTheInvalidVersionMessage()
         {
             var log = new List<string>();
