@@ -255,8 +255,11 @@ namespace Norreren
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap 360");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap Photo");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Desktop App");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.05");
+                if (cleanSharedComponents)
+                {
+                    DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
+                    DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.05");
+                }
                 DeleteDirectory(@"C:\Users\Public\Documents\Autodesk\Autodesk AutoCAD Plant 3D 2019");
                 logMessage?.Invoke($"[{DateTime.Now:HH:mm:ss}] 已清理程序数据残留文件");
                 updateProgress?.Invoke(90);
