@@ -168,9 +168,12 @@ namespace Norreren
                     @"SOFTWARE\WOW6432Node\Autodesk\Installer\SharedComponents\{28B89EEF-3017-0000-3102-CF3F3A09B77D}",
                     @"SOFTWARE\WOW6432Node\Autodesk\Installer\SharedComponents\{28B89EEF-3017-0804-1102-CF3F3A09B77D}"
                 };
-                foreach (string key in sharedComponentKeys)
+                if (cleanSharedComponents)
                 {
-                    DeleteRegistryKey(RegistryHive.LocalMachine, key);
+                    foreach (string key in sharedComponentKeys)
+                    {
+                        DeleteRegistryKey(RegistryHive.LocalMachine, key);
+                    }
                 }
                 // S-1-5-18 is the LocalSystem SID, under which Windows Installer records
                 // per-machine installs. These packed codes mirror the Installer\Products list in
@@ -295,7 +298,7 @@ namespace Norreren
                 // 步骤2：清理开始菜单 - 20%
                 if (updateProgress != null) updateProgress(20);
                 DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\AutoCAD Plant 3D 2021 - 简体中文 (Simplified Chinese)");
-                DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk 桌面应用程序");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk 桌面应用程序");
                 // Stopped before steps 7 and 8 delete the Desktop App and Genuine Service folders,
                 // so those files are not held open during the delete.
                 StopService("Autodesk Desktop App Service");
@@ -309,8 +312,8 @@ namespace Norreren
                 DeleteFile(@"C:\Users\Public\Desktop\AutoCAD Plant 3D 2021 - 简体中文 (Simplified Chinese).lnk");
                 DeleteFile(@"C:\Users\Public\Desktop\AutoCAD Plant 3D Spec Editor 2021 - 简体中文 (Simplified Chinese).lnk");
                 DeleteFile(@"C:\Users\Public\Desktop\AutoCAD Plant Report Creator 2021 - 简体中文 (Simplified Chinese).lnk");
-                DeleteFile(@"C:\Users\Public\Desktop\Autodesk 桌面应用程序.lnk");
-                DeleteFile(@"C:\Users\Public\Desktop\Autodesk Desktop App.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\Autodesk 桌面应用程序.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\Autodesk Desktop App.lnk");
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 已清理桌面软件关联图标");
 
                 // 步骤4：清理文件打开方式 - 40%
@@ -353,7 +356,7 @@ namespace Norreren
                 };
                 foreach (string folder in localMachineFolders)
                 {
-                    DeleteRegistryKey(RegistryHive.LocalMachine, folder);
+                    if (cleanSharedComponents || !folder.EndsWith(@"\Autodesk Desktop App")) DeleteRegistryKey(RegistryHive.LocalMachine, folder);
                 }
                 string[] upiFolders = {
                     "{28B89EEF-4101-0000-0102-CF3F3A09B77D}",
@@ -400,7 +403,7 @@ namespace Norreren
                 };
                 foreach (string key in wow6432Keys)
                 {
-                    DeleteRegistryKey(RegistryHive.LocalMachine, key);
+                    if (cleanSharedComponents || !key.EndsWith(@"\Autodesk Desktop App")) DeleteRegistryKey(RegistryHive.LocalMachine, key);
                 }
                 // These are LocalSystem (S-1-5-18) per-machine registrations, matching the packed
                 // codes in step 5 one for one.
@@ -465,10 +468,10 @@ namespace Norreren
                 string localAppData = GetRegistryValue(RegistryHive.CurrentUser, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders", "Local AppData", logMessage);
                 string appData = GetRegistryValue(RegistryHive.CurrentUser, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders", "AppData", logMessage);
                 DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\Autodesk AutoCAD Plant 3D 2021"));
-                DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
-                DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\Genuine Autodesk Service"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\Genuine Autodesk Service"));
                 DeleteDirectory(Path.Combine(appData ?? string.Empty, @"Autodesk\Autodesk AutoCAD Plant 3D 2021"));
-                DeleteDirectory(Path.Combine(appData ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(appData ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
                 DeleteDirectory(Path.Combine(appData ?? string.Empty, @"Autodesk\Inventor Server for AutoCAD 2021"));
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 已清理软件用户配置信息文件");
 
@@ -476,16 +479,16 @@ namespace Norreren
                 if (updateProgress != null) updateProgress(80);
                 DeleteDirectory(@"C:\ProgramData\Autodesk\AutoCAD 2021");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk AutoCAD Plant 3D 2021");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.07");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.07");
                 DeleteFile(@"C:\ProgramData\Autodesk\CADManagerCtrlUtility\Autodesk AutoCAD Plant 3D 2021.xml");
                 // 额外匹配路径
-                if (!string.IsNullOrEmpty(localAppData))
+                if (cleanSharedComponents && !string.IsNullOrEmpty(localAppData))
                 {
                     DeleteDirectory(Path.Combine(localAppData, @"Programs\Autodesk\Genuine Service"));
                 }
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Autodesk Desktop App");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk AppManager 2020-2021.bundle");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk FeaturedApps 2020-2021.bundle");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Autodesk Desktop App");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk AppManager 2020-2021.bundle");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk FeaturedApps 2020-2021.bundle");
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 已清理程序数据残留文件");
 
                 if (updateProgress != null) updateProgress(90);
