@@ -120,9 +120,12 @@ namespace Norreren
                     DeleteRegistryKey(RegistryHive.LocalMachine, $@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{guid}");
                 }
                 string[] sharedGuids = new string[] { "{28B89EEF-5101-0000-0102-CF3F3A09B77D}", "{28B89EEF-5101-0804-1102-CF3F3A09B77D}", "{28B89EEF-5117-0000-0102-CF3F3A09B77D}", "{28B89EEF-5117-0000-3102-CF3F3A09B77D}", "{28B89EEF-5117-0804-1102-CF3F3A09B77D}", "{6256584F-B04B-41D4-8A59-44E70940C473}", "{9D54F85B-5117-4E3F-9D46-17542B0C3D78}", "{ADA9911B-5117-43CD-8F0C-5FC2DDC2F827}", "{B9F5BDED-021C-4926-8518-4FA7114B7040}", "{C77600DB-5117-4187-AEFE-94AAAEF6166E}", "{CB8613BB-5117-42E6-8D4D-486C5058D521}", "{F16DE00B-5117-4D7E-A533-3AA8D30539A4}" };
-                foreach (var guid in sharedGuids)
+                if (cleanSharedComponents)
                 {
-                    DeleteRegistryKey(RegistryHive.LocalMachine, $@"SOFTWARE\WOW6432Node\Autodesk\Installer\SharedComponents\{guid}");
+                    foreach (var guid in sharedGuids)
+                    {
+                        DeleteRegistryKey(RegistryHive.LocalMachine, $@"SOFTWARE\WOW6432Node\Autodesk\Installer\SharedComponents\{guid}");
+                    }
                 }
 
                 // 删除 Windows Installer UserData
