@@ -189,9 +189,12 @@ namespace Norreren
                     @"SOFTWARE\WOW6432Node\Autodesk\Installer\SharedComponents\{FD439F85-AD64-B3E5-9FC5-444AE8C8AF7B}"
                 };
 
-                foreach (string wowPath in wow6432Paths)
+                if (cleanSharedComponents)
                 {
-                    DeleteRegistryKey(RegistryHive.LocalMachine, wowPath);
+                    foreach (string wowPath in wow6432Paths)
+                    {
+                        DeleteRegistryKey(RegistryHive.LocalMachine, wowPath);
+                    }
                 }
 
                 // 清理WOW6432Node下的卸载程序注册表
@@ -292,7 +295,7 @@ namespace Norreren
                 DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\CER"));
 
                 DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\AutoCAD-OpenInDesktop"));
-                DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\Genuine Autodesk Service"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\Genuine Autodesk Service"));
 
                 DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\ODIS\AutoCAD_2025"));
                 DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\ODIS\AutoCAD_Plant_3D_2025_-_简体中文_Simplified_Chinese"));
@@ -605,8 +608,11 @@ namespace Norreren
 
                 // These shared data folders are removed only by the 2026 cleanup. They are deleted
                 // after the service that uses the first one has been stopped above.
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Genuine Autodesk Service");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 15.01");
+                if (cleanSharedComponents)
+                {
+                    DeleteDirectory(@"C:\ProgramData\Autodesk\Genuine Autodesk Service");
+                    DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 15.01");
+                }
 
                 // Removing the uninstaller folder leaves the normal uninstall path for this
                 // edition unusable, so this delete comes last, after the registry entries are
