@@ -121,7 +121,6 @@ namespace Norreren
                     @"SOFTWARE\Classes\Installer\Products\7F4143702B30DB549A0035BF964A00EF",
                     @"SOFTWARE\Classes\Installer\Products\8413629D1035B8A418975355E9C6B792",
                     @"SOFTWARE\Classes\Installer\Products\906E302C5B1036C40BD00B6C4886B6D0",
-                    @"SOFTWARE\Classes\Installer\Products\9D8A9063C0CFB9C4F985B0D1A1F45E65",
                     @"SOFTWARE\Classes\Installer\Products\BB2A428EB8325D4439BEF0880002194B"
                 };
                 // These key names are kept exactly as they appear under Installer\Products. They
@@ -198,8 +197,7 @@ namespace Norreren
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\8413629D1035B8A418975355E9C6B792",
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\906E302C5B1036C40BD00B6C4886B6D0",
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\BB2A428EB8325D4439BEF0880002194B",
-                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\D5B97430FE64EA94D85DFC30A264DCCB",
-                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\9D8A9063C0CFB9C4F985B0D1A1F45E65"
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\D5B97430FE64EA94D85DFC30A264DCCB"
                 };
                 foreach (var k in installerKeys) DeleteRegistryKey(RegistryHive.LocalMachine, k, logMessage);
                 
@@ -254,6 +252,7 @@ namespace Norreren
                     DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\UPI2\{3609A8D9-FC0C-4C9B-9F58-0B1D1A4FE556}", logMessage);
                     DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{3609A8D9-FC0C-4C9B-9F58-0B1D1A4FE556}", logMessage);
                     DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\9D8A9063C0CFB9C4F985B0D1A1F45E65", logMessage);
+                    DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Classes\Installer\Products\9D8A9063C0CFB9C4F985B0D1A1F45E65", logMessage);
                     DeleteDirectorySafe(@"C:\Program Files\Common Files\Autodesk Shared\AdLM\R14");
                 }
                 setProgress(100);
