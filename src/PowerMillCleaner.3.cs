@@ -98,7 +98,6 @@ namespace Norreren
                 // same set is repeated under the UserData products in step 7, and both lists must
                 // stay in step.
                 string[] instProductKeys = {
-                    @"SOFTWARE\Classes\Installer\Products\01D6D35F57A793A4C8353A8D557C5CA0",
                     @"SOFTWARE\Classes\Installer\Products\0AAB1679AAA46874794CDAD2DB3921E2",
                     @"SOFTWARE\Classes\Installer\Products\27FD4734C47E50D4F9A2374A79FB0EAB",
                     @"SOFTWARE\Classes\Installer\Products\4A76D558F131ADF4A9A3E06A8BBA9637",
@@ -191,8 +190,7 @@ namespace Norreren
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\E57F7CC09E6C3024294A429BB528A15E",
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\E913C3439E604FA4CA48576DE5691F56",
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\FB6A13E48AB4C72458691C9620A86606",
-                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\FCCD638CF014EC64285032D47288A4EF",
-                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\01D6D35F57A793A4C8353A8D557C5CA0"
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\FCCD638CF014EC64285032D47288A4EF"
                 };
                 foreach (var k in productUdataKeys) DeleteRegistryKey(RegistryHive.LocalMachine, k, logMessage);
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 7. 已清理软件安装位置注册表信息");
@@ -238,6 +236,7 @@ namespace Norreren
                     DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\UPI2\{F53D6D10-7A75-4A39-8C53-A3D855C7C50A}", logMessage);
                     DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{F53D6D10-7A75-4A39-8C53-A3D855C7C50A}", logMessage);
                     DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\01D6D35F57A793A4C8353A8D557C5CA0", logMessage);
+                    DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Classes\Installer\Products\01D6D35F57A793A4C8353A8D557C5CA0", logMessage);
                     DeleteDirectorySafe(@"C:\Program Files\Common Files\Autodesk Shared\AdLM\R15");
                 }
 
