@@ -48,9 +48,9 @@ namespace Norreren {
                 DeleteDirFromHKLMConfigDir(logMessage, ref lastDir, @"SOFTWARE\Autodesk\PowerShape\2026", "ConfigDir");
                 DeleteDirFromHKLMConfigDir(logMessage, ref lastDir, @"SOFTWARE\Autodesk\TrodeExtension\2026", "ConfigDir");
                 DeleteDirFromHKLMConfigDir(logMessage, ref lastDir, @"SOFTWARE\Autodesk\UPI2\{50061C1C-BD20-4EFC-89C4-26C01EBA32F3}", "INSTALLDIR");
-                // The folder named by this uninstall entry is deleted on every run. The entry
-                // itself is removed only in the shared-components block.
-                DeleteDirFromHKLMConfigDir(logMessage, ref lastDir, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{1EDD27C4-A3B8-3FD1-9DE2-42E470B52B02}", "InstallLocation");
+                // The folder named by this uninstall entry is deleted only when shared components
+                // are cleaned. The entry itself is removed only in the shared-components block.
+                if (cleanSharedComponents) DeleteDirFromHKLMConfigDir(logMessage, ref lastDir, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{1EDD27C4-A3B8-3FD1-9DE2-42E470B52B02}", "InstallLocation");
                 App(10);
 
                 if (logMessage != null) logMessage(String.Format("[{0:HH:mm:ss}] 2. 已删除软件安装目录：{1}", DateTime.Now, string.IsNullOrEmpty(powerMillInstallDir) ? "已清理" : powerMillInstallDir));
