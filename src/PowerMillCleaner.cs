@@ -353,8 +353,7 @@ namespace Norreren
                     @"SOFTWARE\Classes\Installer\Products\A921D03970EAA6D48B190D9ACD3FD659",
                     @"SOFTWARE\Classes\Installer\Products\BF44B945215099F4283AEE8AB9112347",
                     @"SOFTWARE\Classes\Installer\Products\D5B97430FE64EA94D85DFC30A264DCCB",
-                    @"SOFTWARE\Classes\Installer\Products\E58328FCB32CA734CBC1762129DE26EF",
-                    @"SOFTWARE\Classes\Installer\Products\F85EF6BE67582724BBC9B6749DDEAFD4"
+                    @"SOFTWARE\Classes\Installer\Products\E58328FCB32CA734CBC1762129DE26EF"
                 };
                 foreach (var productKey in installerProducts)
                     DeleteRegistryKey(RegistryHive.LocalMachine, productKey, logMessage);
@@ -484,6 +483,8 @@ namespace Norreren
                         @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{EB6FE58F-8576-4272-BB9C-6B47D9EDFA4D}", logMessage);
                     DeleteRegistryKey(RegistryHive.LocalMachine,
                         @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\F85EF6BE67582724BBC9B6749DDEAFD4", logMessage);
+                    DeleteRegistryKey(RegistryHive.LocalMachine,
+                        @"SOFTWARE\Classes\Installer\Products\F85EF6BE67582724BBC9B6749DDEAFD4", logMessage);
                     DeleteDirectorySafe(@"C:\Program Files\Common Files\Autodesk Shared\AdLM\R12");
                 }
 
