@@ -110,7 +110,8 @@ namespace Norreren
                 @"SOFTWARE\Classes\Installer\Products\87F31A3276B5A144BA9F84EBB84555BD"
             };
             foreach (string k in productKeys)
-                DeleteRegistryKey(RegistryHive.LocalMachine, k);
+                if (cleanSharedComponents || !k.EndsWith("F85EF6BE67582724BBC9B6749DDEAFD4"))
+                    DeleteRegistryKey(RegistryHive.LocalMachine, k);
             if (logMessage != null)
                 logMessage($"[{DateTime.Now:HH:mm:ss}] 6. 已清理主程序注册表关联信息");
             if (updateProgress != null)
