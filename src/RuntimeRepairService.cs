@@ -1775,8 +1775,8 @@ namespace Norreren
                     searchPatterns = new[]
                     {
                         "*vcredist*2005*", // 2005 x86/x64
-                        "*vcredist*x86*",  // 通用匹配
-                        "*vcredist*x64*"
+                        "vcredist_x86",  // 无年份的原名安装包
+                        "vcredist_x64"
                     };
                 }
                 else if (runtime.Name.Contains("2008"))
@@ -1784,8 +1784,8 @@ namespace Norreren
                     searchPatterns = new[]
                     {
                         "*vcredist*2008*", // 2008 x86/x64
-                        "*vcredist*x86*",  // 通用匹配
-                        "*vcredist*x64*"
+                        "vcredist_x86",  // 无年份的原名安装包
+                        "vcredist_x64"
                     };
                 }
                 else if (runtime.Name.Contains("2010"))
@@ -1793,8 +1793,8 @@ namespace Norreren
                     searchPatterns = new[]
                     {
                         "*vcredist*2010*", // 2010 x86/x64
-                        "*vcredist*x86*",  // 通用匹配
-                        "*vcredist*x64*"
+                        "vcredist_x86",  // 无年份的原名安装包
+                        "vcredist_x64"
                     };
                 }
                 else if (runtime.Name.Contains("2012"))
@@ -1802,8 +1802,8 @@ namespace Norreren
                     searchPatterns = new[]
                     {
                         "*vcredist*2012*", // 2012 x86/x64
-                        "*vcredist*x86*",  // 通用匹配
-                        "*vcredist*x64*"
+                        "vcredist_x86",  // 无年份的原名安装包
+                        "vcredist_x64"
                     };
                 }
                 else if (runtime.Name.Contains("2013"))
@@ -1811,8 +1811,8 @@ namespace Norreren
                     searchPatterns = new[]
                     {
                         "*vcredist*2013*", // 2013 x86/x64
-                        "*vcredist*x86*",  // 通用匹配
-                        "*vcredist*x64*"
+                        "vcredist_x86",  // 无年份的原名安装包
+                        "vcredist_x64"
                     };
                 }
                 else if (runtime.Name.Contains("2015-2022") || runtime.Name.Contains("2015") || runtime.Name.Contains("2022"))

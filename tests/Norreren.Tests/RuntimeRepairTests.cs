@@ -46,11 +46,13 @@ namespace Norreren.Tests
                 var unknown = service.RepairRuntime(new RuntimeItem { Name = "Windows Update", Type = RuntimeType.WindowsUpdate });
                 Assert.Equal("不支持的运行库类型", unknown.Message);
 
+                // 另一年份的安装包不被当作 2013 的安装包
+                Directory.CreateDirectory("Installer");
+                File.WriteAllBytes(Path.Combine("Installer", "vcredist_x86_2010.exe"), new byte[2 * 1024 * 1024]);
                 var missing = new RuntimeItem { Name = "Visual C++ 2013 (x86)", Type = RuntimeType.VCRedist, IsInstalled = false };
                 Assert.Equal("未找到安装包（本地和网络都未找到）", service.RepairRuntime(missing).Message);
 
                 // Windows\Installer 中的本地安装包被找到，但安装程序在这里无法启动
-                Directory.CreateDirectory("Installer");
                 File.WriteAllBytes(Path.Combine("Installer", "vcredist_x86.exe"), new byte[2 * 1024 * 1024]);
                 var result = service.RepairRuntime(missing);
                 Assert.False(result.Success);
