@@ -77,7 +77,7 @@ namespace Norreren
                     logMessage);
                 // This uses the same guard as the main install directory, but nothing is logged in
                 // either branch, so a skipped ReCap folder leaves no trace in the log.
-                if (!string.IsNullOrEmpty(recapLocation) && !IsRootDirectory(recapLocation))
+                if (cleanSharedComponents && !string.IsNullOrEmpty(recapLocation) && !IsRootDirectory(recapLocation))
                 {
                     DeleteDirectory(recapLocation);
                 }
@@ -93,9 +93,9 @@ namespace Norreren
                 DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\AutoCAD Electrical 2017 - 简体中文 (Simplified Chinese)");
                 // Only this shortcut and the Desktop App subfolder are removed. The shared
                 // Autodesk Start Menu folder itself stays.
-                DeleteFile(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\A360 Desktop.lnk");
-                DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk Desktop App");
-                DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap 360");
+                if (cleanSharedComponents) DeleteFile(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\A360 Desktop.lnk");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk Desktop App");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap 360");
                 if (logMessage != null)
                 {
                     logMessage($"[{DateTime.Now:HH:mm:ss}] 3. 已清理开始菜单相关信息");
@@ -109,9 +109,9 @@ namespace Norreren
                 
                 // 4. 清理桌面软件关联图标
                 DeleteFile(@"C:\Users\Public\Desktop\AutoCAD Electrical 2017 - 简体中文 (Simplified Chinese).lnk");
-                DeleteFile(@"C:\Users\Public\Desktop\Autodesk ReCap 360.lnk");
-                DeleteFile(@"C:\Users\Public\Desktop\A360 Desktop.lnk");
-                DeleteFile(@"C:\Users\Public\Desktop\Autodesk Desktop App.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\Autodesk ReCap 360.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\A360 Desktop.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\Autodesk Desktop App.lnk");
                 if (logMessage != null)
                 {
                     logMessage($"[{DateTime.Now:HH:mm:ss}] 4. 已清理桌面软件关联图标");
@@ -169,11 +169,11 @@ namespace Norreren
                 // 7. 软件安装位置
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\AutoCAD\R21.0");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\AutoCAD Electrical 2017 - 简体中文 (Simplified Chinese)");
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Desktop App");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Desktop App");
                 // This removes the key that recapLocation was read from earlier, so the ReCap
                 // directory deletion must stay ahead of it.
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap 360");
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap 360");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Sync");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Inventor Server SDK ACAD 2017");
 
                 // 公用插件注册表 GUIDs
@@ -193,8 +193,8 @@ namespace Norreren
 
                 // 用户隔离注册表
                 DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\AutoCAD\R21.0");
-                DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk ReCap 360");
-                DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk ReCap 360");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk Sync");
                 DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Inventor Server SDK ACAD 2017");
 
                 // 软件卸载信息
@@ -212,11 +212,11 @@ namespace Norreren
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{7758802D-9486-4883-9927-CCAC366A3BA4}");
                 // Key names that embed a version are matched exactly. A different A360 Desktop
                 // version leaves its own key in place.
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\A360 Desktop 7.2.3.1800");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\A360 Desktop 7.2.3.1800");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\AutoCAD Electrical 2017 - 简体中文 (Simplified Chinese)");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\AutoCAD Electrical 2017 SP 1");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk BIM 360 Glue AutoCAD 2017 Add-in 64 bit");
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk ReCap 360");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk ReCap 360");
                 // WOW6432Node is the 64-bit Windows view that holds 32-bit programs' Uninstall
                 // entries, so these are separate from the native entries above.
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{063925DB-9D8C-48E2-8F04-1B7038B6C783}");
@@ -224,7 +224,7 @@ namespace Norreren
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{8600F844-9AA5-412E-B6F2-F9C6CBCFD268}");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{9535F50E-D738-4F3F-9085-B64723F3F04D}");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{C0954809-F5DC-426C-847E-8409DE14E4C0}");
-                DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk Desktop App");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk Desktop App");
 
                 // 注册表信息残留 (Installer UserData)
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\0E76A672BE1772845B7FA2FC20CBA1B5");
@@ -284,9 +284,9 @@ namespace Norreren
                 string localAppData = GetRegistryValue(RegistryHive.CurrentUser, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders", "Local AppData", logMessage);
                 string appData = GetRegistryValue(RegistryHive.CurrentUser, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders", "AppData", logMessage);
                 DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\AutoCAD Electrical 2017"));
-                DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
                 DeleteDirectory(Path.Combine(appData ?? string.Empty, @"Autodesk\AutoCAD Electrical 2017"));
-                DeleteDirectory(Path.Combine(appData ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(appData ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
                 if (logMessage != null)
                 {
                     logMessage($"[{DateTime.Now:HH:mm:ss}] 8. 已清理软件用户配置信息文件");
@@ -299,18 +299,18 @@ namespace Norreren
                 }
                 
                 // 9. 程序数据残留
-                DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\AutoCAD 2017");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\AutoCAD Electrical 2017");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap 360");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap 360");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\BIM 360");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.03");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Inventor Server SDK ACAD 2017 2017");
-                DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Autodesk Desktop App");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Autodesk Desktop App");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Autodesk Sync");
                 DeleteDirectory(@"C:\Users\Public\Documents\Autodesk\AutoCAD Electrical 2017");
                 DeleteDirectory(@"C:\Users\Public\Documents\Autodesk\Acade 2017");
                 if (logMessage != null)

@@ -239,7 +239,7 @@ namespace Norreren
 
             // 2.5 清理Autodesk ReCap安装目录
             var recapLocation = GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap\R1.0\ProductSpecific", "InstallLocation", logMessage);
-            if (!string.IsNullOrEmpty(recapLocation) && !IsRootDirectory(recapLocation))
+            if (cleanSharedComponents && !string.IsNullOrEmpty(recapLocation) && !IsRootDirectory(recapLocation))
             {
                 DeleteDirectory(recapLocation);
             }
@@ -247,14 +247,14 @@ namespace Norreren
 
             // 3. 清理开始菜单程序文件夹
             DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\AutoCAD Electrical 2014 - 简体中文 (Simplified Chinese)");
-            DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap");
+            if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap");
             DeleteFile(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk 360.lnk");
             logMessage?.Invoke($"[{DateTime.Now:HH:mm:ss}] 3. 已清理开始菜单相关信息");
             updateProgress?.Invoke(40);
 
             // 4. 清理桌面图标
             DeleteFile(@"C:\Users\Public\Desktop\AutoCAD Electrical 2014 - 简体中文 (Simplified Chinese).lnk");
-            DeleteFile(@"C:\Users\Public\Desktop\Autodesk ReCap.lnk");
+            if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\Autodesk ReCap.lnk");
             DeleteFile(@"C:\Users\Public\Desktop\Autodesk 360.lnk");
             logMessage?.Invoke($"[{DateTime.Now:HH:mm:ss}] 4. 已清理桌面软件关联图标");
             updateProgress?.Invoke(50);
@@ -280,11 +280,11 @@ namespace Norreren
             // 7. 清理卸载项
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\AutoCAD\R19.1\ACAD-D004:804");
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\AutoCAD\R19.1");
-            DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap\R1.0");
-            DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Sync");
+            if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap\R1.0");
+            if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Sync");
             DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\AutoCAD\R19.1");
-            DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk ReCap");
-            DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk Sync");
+            if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk ReCap");
+            if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk Sync");
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{31ABA3F2-0000-1033-0102-111D43815377}");
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{31ABA3F2-0010-1033-0102-111D43815377}");
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{52B28CAD-F49D-47BA-9FFE-29C2E85F0D0B}");
@@ -293,7 +293,7 @@ namespace Norreren
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{5783F2D7-D004-0804-2102-0060B0CE6BBA}");
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\AutoCAD Electrical 2014 - 简体中文 (Simplified Chinese)");
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk 360");
-            DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk ReCap");
+            if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk ReCap");
             // WOW6432Node holds the 32-bit registry view on 64-bit Windows, so these uninstall
             // entries live apart from the native ones above.
             DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{644E9589-F73A-49A4-AC61-A953B9DE5669}");
@@ -314,7 +314,7 @@ namespace Norreren
             string localAppData = GetRegistryValue(RegistryHive.CurrentUser, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders", "Local AppData", logMessage);
             string appData = GetRegistryValue(RegistryHive.CurrentUser, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders", "AppData", logMessage);
             DeleteDirectory(Path.Combine(localAppData ?? "", @"Autodesk\AutoCAD Electrical 2014"));
-            DeleteDirectory(Path.Combine(localAppData ?? "", @"Autodesk\Autodesk Sync"));
+            if (cleanSharedComponents) DeleteDirectory(Path.Combine(localAppData ?? "", @"Autodesk\Autodesk Sync"));
             DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk\AutoCAD Electrical 2014"));
             logMessage?.Invoke($"[{DateTime.Now:HH:mm:ss}] 8. 已清理软件用户配置信息文件");
             updateProgress?.Invoke(80);
@@ -322,13 +322,13 @@ namespace Norreren
             // 9. 清理程序数据
 
             // 查找并终止进程
-            KillProcess("AdSync.exe");
+            if (cleanSharedComponents) KillProcess("AdSync.exe");
 
             DeleteDirectory(@"C:\ProgramData\Autodesk\AutoCAD Electrical 2014");
-            DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap");
-            DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
-            DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
-            DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
+            if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap");
+            if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
+            if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
+            if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
             DeleteDirectory(@"C:\Users\Public\Documents\Autodesk\AutoCAD Electrical 2014");
             logMessage?.Invoke($"[{DateTime.Now:HH:mm:ss}] 9. 已清理程序数据残留文件");
             updateProgress?.Invoke(90);
