@@ -333,9 +333,9 @@ namespace Norreren
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk AutoCAD Plant 3D 2023");
                 // The coordinate-systems folder is versioned per release: 14.09 here and 14.10 in
                 // the 2024 routine.
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.09");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.09");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Uninstallers\AutoCAD 2023");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Genuine Service");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Genuine Service");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Uninstallers\Autodesk AutoCAD Plant 3D 2023 - 简体中文 (Simplified Chinese)");
 
                 if (logMessage != null)
@@ -652,7 +652,7 @@ namespace Norreren
                 // The OpenInDesktop folder has no year in its name, and the 2023 routine deletes
                 // it too.
                 DeleteDirectory(Path.Combine(localAppDataPath ?? string.Empty, @"Autodesk\AutoCAD-OpenInDesktop"));
-                DeleteDirectory(Path.Combine(localAppDataPath ?? string.Empty, @"Autodesk\Genuine Autodesk Service"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(localAppDataPath ?? string.Empty, @"Autodesk\Genuine Autodesk Service"));
                 // ODIS holds two folders for this release, one per product name, and both are
                 // removed.
                 DeleteDirectory(Path.Combine(localAppDataPath ?? string.Empty, @"Autodesk\ODIS\AutoCAD_2024"));
@@ -671,16 +671,16 @@ namespace Norreren
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk AutoCAD Plant 3D 2024");
                 // The coordinate-systems folder is versioned per release: 14.10 here and 14.09 in
                 // the 2023 routine.
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.10");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.10");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Uninstallers\Autodesk AutoCAD Plant 3D 2024 - 简体中文 (Simplified Chinese)");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Genuine Autodesk Service");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Genuine Autodesk Service");
                 DeleteDirectory(@"C:\Program Files\Autodesk\AutoCAD Activity Insights");
                 // This XML lies directly beside the release folder rather than inside it, so it
                 // needs its own file delete.
                 DeleteFile(@"C:\ProgramData\Autodesk\Autodesk AutoCAD Plant 3D 2024.xml");
-                DeleteDirectory(@"C:\Program Files\Autodesk\Genuine Service");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk AppManager.bundle");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk FeaturedApps.bundle");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files\Autodesk\Genuine Service");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk AppManager.bundle");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk FeaturedApps.bundle");
                 // This content folder sits at the drive root, outside every data folder removed
                 // above.
                 DeleteDirectory(@"C:\AutoCAD Plant 3D 2024 Content");
