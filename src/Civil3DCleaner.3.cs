@@ -38,7 +38,7 @@ namespace Norreren
                 // This value is read from the ReCap R1.5 key, which is also deleted in step 6, so
                 // the read must come first.
                 string reCapPath = GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap\R1.5\ProductSpecific", "InstallLocation", logMessage);
-                if (!string.IsNullOrEmpty(reCapPath) && !IsRootDirectory(reCapPath))
+                if (cleanSharedComponents && !string.IsNullOrEmpty(reCapPath) && !IsRootDirectory(reCapPath))
                 {
                     DeleteDirectory(reCapPath);
                 }
@@ -48,17 +48,17 @@ namespace Norreren
                 DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk AutoCAD Civil 3D 2016 - 简体中文 (Simplified Chinese)");
                 // Only the named entries under the Autodesk start-menu folder are removed. The
                 // folder itself stays.
-                DeleteFile(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\A360 Desktop.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\A360 Desktop.lnk");
                 DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk Application Manager");
                 DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Content Service");
-                DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap 2016");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap 2016");
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 已清理开始菜单相关信息");
                 if (updateProgress != null) updateProgress(30);
 
                 // 3. 桌面软件快捷方式
                 DeleteFile(@"C:\Users\Public\Desktop\Civil 3D 2016 - 简体中文公制 (Simplified Chinese Metric).lnk");
-                DeleteFile(@"C:\Users\Public\Desktop\Autodesk ReCap 2016.lnk");
-                DeleteFile(@"C:\Users\Public\Desktop\A360 Desktop.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\Autodesk ReCap 2016.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\A360 Desktop.lnk");
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 已清理桌面软件关联图标");
                 if (updateProgress != null) updateProgress(40);
 
@@ -111,7 +111,7 @@ namespace Norreren
                 // was read from in step 1.
                 foreach (string key in machineSoftwareKeys)
                 {
-                    DeleteRegistryKey(RegistryHive.LocalMachine, key);
+                    if (cleanSharedComponents || !(key.EndsWith(@"\Autodesk ReCap\R1.5") || key.EndsWith(@"\Autodesk Sync"))) DeleteRegistryKey(RegistryHive.LocalMachine, key);
                 }
 
                 string[] upiIds = new string[]
@@ -146,7 +146,7 @@ namespace Norreren
                 };
                 foreach (string key in userSoftwareKeys)
                 {
-                    DeleteRegistryKey(RegistryHive.CurrentUser, key);
+                    if (cleanSharedComponents || !(key.EndsWith(@"\Autodesk ReCap\R1.5") || key.EndsWith(@"\Autodesk Sync"))) DeleteRegistryKey(RegistryHive.CurrentUser, key);
                 }
 
                 // The uninstall entries are listed by GUID or display name. Each one is deleted
@@ -174,7 +174,7 @@ namespace Norreren
                 };
                 foreach (string key in uninstallKeys)
                 {
-                    DeleteRegistryKey(RegistryHive.LocalMachine, key);
+                    if (cleanSharedComponents || !(key.EndsWith(@"\A360 Desktop 6.0.3.1100") || key.EndsWith(@"\Autodesk ReCap 2016"))) DeleteRegistryKey(RegistryHive.LocalMachine, key);
                 }
 
                 // These entries are addressed by the WOW6432Node path directly rather than through
@@ -256,15 +256,15 @@ namespace Norreren
                 if (updateProgress != null) updateProgress(80);
 
                 // 8. 程序数据残留
-                DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\AutoCAD 2016");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\C3D 2016");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.02");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Inventor Server SDK ACAD 2016 2016");
-                DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
-                DeleteDirectory(@"C:\Program Files (x86)\Common Files\Autodesk Shared\AppManager");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.02");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Inventor Server SDK ACAD 2016 2016");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Common Files\Autodesk Shared\AppManager");
                 DeleteDirectory(@"C:\Users\Public\Documents\Autodesk\Autodesk AutoCAD Civil 3D 2016");
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 已清理程序数据残留文件");
                 if (updateProgress != null) updateProgress(90);

@@ -33,7 +33,7 @@ namespace Norreren
                 string recapLoc = GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap 360\R3.0\ProductSpecific", "InstallLocation", logMessage);
                 // Same guard as for the AutoCAD location. Unlike that step, this deletion writes
                 // no log line.
-                if (!string.IsNullOrEmpty(recapLoc) && !IsRootDirectory(recapLoc))
+                if (cleanSharedComponents && !string.IsNullOrEmpty(recapLoc) && !IsRootDirectory(recapLoc))
                 {
                     DeleteDirectory(recapLoc);
                 }
@@ -44,18 +44,18 @@ namespace Norreren
                 DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk AutoCAD Civil 3D 2017 - 简体中文 (Simplified Chinese)");
                 // Only single entries inside the shared Autodesk start-menu folder are removed.
                 // The folder and any other entries in it stay.
-                DeleteFile(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\A360 Desktop.lnk");
-                DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk Desktop App");
-                DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap 360");
+                if (cleanSharedComponents) DeleteFile(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\A360 Desktop.lnk");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk Desktop App");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap 360");
                 logMessage?.Invoke($"[{System.DateTime.Now:HH:mm:ss}] 已清理开始菜单相关信息");
 
                 updateProgress?.Invoke(30);
 
                 // 删除桌面快捷方式
                 DeleteFile(@"C:\Users\Public\Desktop\Civil 3D 2017 - 简体中文公制 (Simplified Chinese Metric).lnk");
-                DeleteFile(@"C:\Users\Public\Desktop\Autodesk ReCap 360.lnk");
-                DeleteFile(@"C:\Users\Public\Desktop\A360 Desktop.lnk");
-                DeleteFile(@"C:\Users\Public\Desktop\Autodesk Desktop App.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\Autodesk ReCap 360.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\A360 Desktop.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\Autodesk Desktop App.lnk");
                 logMessage?.Invoke($"[{System.DateTime.Now:HH:mm:ss}] 已清理桌面软件关联图标");
 
                 updateProgress?.Invoke(40);
@@ -87,7 +87,7 @@ namespace Norreren
                 };
                 // Each name under Installer\Products is one registered Windows Installer product;
                 // deleting it drops that product's machine-wide registration.
-                foreach (var r in regPaths) DeleteRegistryKey(RegistryHive.LocalMachine, r);
+                foreach (var r in regPaths) if (cleanSharedComponents || !r.EndsWith("F85EF6BE67582724BBC9B6749DDEAFD4")) DeleteRegistryKey(RegistryHive.LocalMachine, r);
                 // Removes the item this suite registered in the Computer folder's namespace.
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\MyComputer\NameSpace\{A7B36FF9-3BB0-426B-A737-A997B80466D5}");
                 logMessage?.Invoke($"[{System.DateTime.Now:HH:mm:ss}] 已清理主程序注册表关联信息");
@@ -106,7 +106,7 @@ namespace Norreren
                     @"SOFTWARE\Autodesk\Civil View\Exporter for Civil 3D 2017",
                     @"SOFTWARE\Autodesk\Inventor Server SDK ACAD 2017"
                 };
-                foreach (var r in regPaths2) DeleteRegistryKey(RegistryHive.LocalMachine, r);
+                foreach (var r in regPaths2) if (cleanSharedComponents || !(r.EndsWith(@"\Autodesk Desktop App") || r.EndsWith(@"\Autodesk ReCap 360") || r.EndsWith(@"\Autodesk Sync"))) DeleteRegistryKey(RegistryHive.LocalMachine, r);
 
                 // These GUIDs are the same as the first fourteen Uninstall entries in regPaths3.
                 // Keep both lists in step when adding or removing a product.
@@ -131,8 +131,8 @@ namespace Norreren
 
                 // Per-user settings for the same product keys deleted from HKLM above.
                 DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\AutoCAD\R21.0");
-                DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk ReCap 360");
-                DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk ReCap 360");
+                if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Autodesk Sync");
                 DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Inventor Server SDK ACAD 2017");
 
                 string[] regPaths3 = {
@@ -156,7 +156,7 @@ namespace Norreren
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk AutoCAD Map 3D 2017 Language Pack - 简体中文 (Simplified Chinese)",
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk ReCap 360"
                 };
-                foreach (var r in regPaths3) DeleteRegistryKey(RegistryHive.LocalMachine, r);
+                foreach (var r in regPaths3) if (cleanSharedComponents || !(r.EndsWith(@"\A360 Desktop 7.2.3.1800") || r.EndsWith(@"\Autodesk ReCap 360"))) DeleteRegistryKey(RegistryHive.LocalMachine, r);
 
                 // The 32-bit uninstall registrations are addressed through an explicit WOW6432Node
                 // path, not through a registry view.
@@ -167,7 +167,7 @@ namespace Norreren
                     @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{C0954809-F5DC-426C-847E-8409DE14E4C0}",
                     @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk Desktop App"
                 };
-                foreach (var r in regPaths4) DeleteRegistryKey(RegistryHive.LocalMachine, r);
+                foreach (var r in regPaths4) if (cleanSharedComponents || !r.EndsWith(@"\Autodesk Desktop App")) DeleteRegistryKey(RegistryHive.LocalMachine, r);
 
                 // S-1-5-18 is the LocalSystem SID, under which per-machine installs keep their
                 // UserData. This list repeats the Installer\Products names above except
@@ -224,16 +224,16 @@ namespace Norreren
                 // These processes are stopped before their data and program folders are deleted
                 // below, because files held open by a running process cannot be removed. Keep this
                 // ahead of the Desktop App folder deletions.
-                KillProcess("AdAppMgrSvc.exe");
-                KillProcess("AutodeskDesktopApp.exe");
+                if (cleanSharedComponents) KillProcess("AdAppMgrSvc.exe");
+                if (cleanSharedComponents) KillProcess("AutodeskDesktopApp.exe");
 
                 // Only the product-specific subfolders under Autodesk are removed. The Autodesk
                 // folder itself, shared with other products, is left in place.
                 DeleteDirectory(Path.Combine(localAppData ?? "", @"Autodesk\C3D 2017"));
-                DeleteDirectory(Path.Combine(localAppData ?? "", @"Autodesk\Autodesk Desktop App"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(localAppData ?? "", @"Autodesk\Autodesk Desktop App"));
 
                 DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk\Autodesk AutoCAD Map 3D 2017"));
-                DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk\Autodesk Desktop App"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk\Autodesk Desktop App"));
                 DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk\C3D 2017"));
                 DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk\CIV3D\2017"));
                 DeleteDirectory(Path.Combine(appData ?? "", @"Autodesk\Content Catalog Editor 2017"));
@@ -244,22 +244,22 @@ namespace Norreren
                 // These are fixed paths on drive C, not resolved from environment folders.
                 // ApplicationPlugins is removed as a whole folder here and again under Program
                 // Files (x86).
-                DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\AutoCAD 2017");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk AutoCAD Map 3D 2017");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap 360");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk ReCap 360");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Autodesk Sync");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\C3D 2017");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.03");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Inventor Server SDK ACAD 2017 2017");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.03");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Inventor Server SDK ACAD 2017 2017");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Vehicle Tracking 2017");
 
-                DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Sync");
                 DeleteDirectory(@"C:\Program Files\Autodesk\Autodesk Vehicle Tracking 2017");
 
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Autodesk Desktop App");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Autodesk Sync");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Autodesk Desktop App");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Autodesk Sync");
                 DeleteDirectory(@"C:\Program Files (x86)\Autodesk\LandXML Reporting 8");
 
                 DeleteDirectory(@"C:\Users\Public\Documents\Autodesk\Autodesk AutoCAD Civil 3D 2017");

@@ -10,7 +10,7 @@ namespace Norreren
         /// Removes one fixed release in a fixed order: read install paths, delete folders,
         /// shortcuts, file associations, installer and uninstall keys, per-user data, then shared
         /// data. Progress moves through 10, 20 … 100. Both callbacks may be null, and every call to
-        /// them is null-checked. The cleanSharedComponents flag is not read in this method.
+        /// them is null-checked. Shared components are removed only when cleanSharedComponents is set.
         /// </summary>
         private void CleanCivil3D2022(UpdateProgressDelegate updateProgress, LogMessageDelegate logMessage, bool cleanSharedComponents)
         {
@@ -60,7 +60,7 @@ namespace Norreren
                 // and the spaces.
                 DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk Civil 3D 2022 - 简体中文(Simplified Chinese)");
                 DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk Batch Save Utility (Standalone)");
-                DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk 桌面应用程序");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk 桌面应用程序");
                 DeleteFile(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk Subassembly Composer 2022.lnk");
                 if (logMessage != null)
                 {
@@ -71,7 +71,7 @@ namespace Norreren
                 // desktop are not touched.
                 DeleteFile(@"C:\Users\Public\Desktop\Civil 3D 2022 - 简体中文英制 (Simplified Chinese Imperial).lnk");
                 DeleteFile(@"C:\Users\Public\Desktop\Civil 3D 2022 - 简体中文公制 (Simplified Chinese Metric).lnk");
-                DeleteFile(@"C:\Users\Public\Desktop\Autodesk 桌面应用程序.lnk");
+                if (cleanSharedComponents) DeleteFile(@"C:\Users\Public\Desktop\Autodesk 桌面应用程序.lnk");
                 if (logMessage != null)
                 {
                     logMessage(string.Format("[{0:HH:mm:ss}] 已清理桌面软件关联图标", DateTime.Now));
@@ -131,7 +131,7 @@ namespace Norreren
                 };
                 foreach (string path in localMachineSoftwarePaths)
                 {
-                    DeleteRegistryKey(RegistryHive.LocalMachine, path);
+                    if (cleanSharedComponents || !path.EndsWith(@"\Autodesk Desktop App")) DeleteRegistryKey(RegistryHive.LocalMachine, path);
                 }
                 // Only the braced GUID is stored. The UPI2 prefix is added in the loop.
                 // B4BCEED0-E6CE-4519-946B-306AB0CA1F5A also appears in the uninstall list below,
@@ -212,7 +212,7 @@ namespace Norreren
                 }
                 foreach (string key in uninstallWow64)
                 {
-                    DeleteRegistryKey(RegistryHive.LocalMachine, key);
+                    if (cleanSharedComponents || !key.EndsWith(@"\Autodesk Desktop App")) DeleteRegistryKey(RegistryHive.LocalMachine, key);
                 }
                 // Several of these GUIDs are the same ones removed from the Uninstall list above.
                 // Here they are removed from the SharedComponents tree as well.
@@ -233,7 +233,7 @@ namespace Norreren
                 };
                 foreach (string key in sharedComponentsLm)
                 {
-                    DeleteRegistryKey(RegistryHive.LocalMachine, key);
+                    if (cleanSharedComponents) DeleteRegistryKey(RegistryHive.LocalMachine, key);
                 }
                 string[] userDataLocalMachine = new string[]
                 {
@@ -304,9 +304,9 @@ namespace Norreren
                 if (updateProgress != null) updateProgress(70);
                 // These processes are stopped before the AppData, ProgramData and Program Files
                 // folders below are deleted, so their files are not held open during deletion.
-                KillProcess("AdAppMgrSvc.exe");
-                KillProcess("AutodeskDesktopApp.exe");
-                KillProcess("GenuineService.exe");
+                if (cleanSharedComponents) KillProcess("AdAppMgrSvc.exe");
+                if (cleanSharedComponents) KillProcess("AutodeskDesktopApp.exe");
+                if (cleanSharedComponents) KillProcess("GenuineService.exe");
                 // Both folders come from the current user's Shell Folders key, so they point to
                 // the profile of the account running the tool.
                 string localAppDataPath = GetRegistryValue(RegistryHive.CurrentUser,
@@ -315,12 +315,12 @@ namespace Norreren
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders", "AppData", logMessage);
                 DeleteDirectory(Path.Combine(localAppDataPath ?? string.Empty, @"Autodesk\C3D 2022"));
                 DeleteDirectory(Path.Combine(localAppDataPath ?? string.Empty, @"Autodesk\AutoCAD-OpenInDesktop"));
-                DeleteDirectory(Path.Combine(localAppDataPath ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
-                DeleteDirectory(Path.Combine(localAppDataPath ?? string.Empty, @"Autodesk\Genuine Autodesk Service"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(localAppDataPath ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(localAppDataPath ?? string.Empty, @"Autodesk\Genuine Autodesk Service"));
                 DeleteDirectory(Path.Combine(appDataPath ?? string.Empty, @"Autodesk\C3D 2022"));
                 DeleteDirectory(Path.Combine(appDataPath ?? string.Empty, @"Autodesk\Content Catalog Editor 2022"));
                 DeleteDirectory(Path.Combine(appDataPath ?? string.Empty, @"Autodesk\Inventor Server for AutoCAD 2022"));
-                DeleteDirectory(Path.Combine(appDataPath ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(appDataPath ?? string.Empty, @"Autodesk\Autodesk Desktop App"));
                 if (logMessage != null)
                 {
                     logMessage(string.Format("[{0:HH:mm:ss}] 已清理软件用户配置信息文件", DateTime.Now));
@@ -328,24 +328,24 @@ namespace Norreren
                 if (updateProgress != null) updateProgress(80);
                 // These are fixed paths on drive C. Several of them, such as Genuine Service and
                 // the Desktop App folders, are shared by other products from the same vendor, and
-                // they are removed unconditionally.
+                // they are removed only when cleanSharedComponents is set.
                 DeleteDirectory(@"C:\ProgramData\Autodesk\AutoCAD 2022");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\C3D 2022");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Genuine Autodesk Service");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Genuine Service");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.08");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Genuine Autodesk Service");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Genuine Service");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.08");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Uninstallers\Autodesk Civil 3D 2022 - 简体中文(Simplified Chinese)");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Uninstallers\Autodesk Genuine Service");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Uninstallers\Autodesk Genuine Service");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Uninstallers\Vehicle Tracking 2022");
                 // Only this one XML file is deleted. The rest of CADManagerCtrlUtility is left in
                 // place.
                 DeleteFile(@"C:\ProgramData\Autodesk\CADManagerCtrlUtility\Autodesk Civil 3D 2022.xml");
-                DeleteDirectory(@"C:\Program Files\Autodesk\Genuine Service");
-                DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Civil Engineering 134");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files\Autodesk\Genuine Service");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Civil Engineering 134");
                 DeleteDirectory(@"C:\Program Files (x86)\Autodesk\AutoCAD 2022");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Autodesk Desktop App");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk AppManager.bundle");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk FeaturedApps.bundle");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\Autodesk Desktop App");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk AppManager.bundle");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk FeaturedApps.bundle");
                 if (logMessage != null)
                 {
                     logMessage(string.Format("[{0:HH:mm:ss}] 已清理程序数据残留文件", DateTime.Now));

@@ -15,8 +15,8 @@ namespace Norreren
         /// <summary>
         /// Runs the whole Civil 3D 2023 cleanup in a fixed order: install folders, shortcuts, file
         /// associations, registry entries, user data, then program data. Either delegate may be
-        /// null. Every exception is caught below and logged, never rethrown. cleanSharedComponents
-        /// is not read here.
+        /// null. Every exception is caught below and logged, never rethrown. Shared components
+        /// are removed only when cleanSharedComponents is set.
         /// </summary>
         private void CleanCivil3D2023(UpdateProgressDelegate updateProgress, LogMessageDelegate logMessage, bool cleanSharedComponents)
         {
@@ -82,11 +82,11 @@ namespace Norreren
                 // 开始菜单关联信息清理
                 DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk Civil 3D 2023 - 简体中文(Simplified Chinese)");
                 DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk Batch Save Utility (Standalone)");
-                DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk 桌面应用程序");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk 桌面应用程序");
                 DeleteFile(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk Subassembly Composer 2023.lnk");
                 // GenuineService.exe is stopped here and again before the user data is removed. A
                 // copy started in between is caught by the second call.
-                KillProcess("GenuineService.exe");
+                if (cleanSharedComponents) KillProcess("GenuineService.exe");
                 if (logMessage != null)
                 {
                     logMessage($"[{DateTime.Now:HH:mm:ss}] 已清理开始菜单相关信息");
@@ -326,9 +326,9 @@ namespace Norreren
                     updateProgress(70);
                 }
                 // 残留文件清理
-                KillProcess("AutodeskDesktopApp.exe");
-                KillProcess("AdAppMgrSvc.exe");
-                KillProcess("GenuineService.exe");
+                if (cleanSharedComponents) KillProcess("AutodeskDesktopApp.exe");
+                if (cleanSharedComponents) KillProcess("AdAppMgrSvc.exe");
+                if (cleanSharedComponents) KillProcess("GenuineService.exe");
                 // The three processes stopped above are killed before their data folders are
                 // deleted. A running process may hold files open and make those deletions fail.
                 var userRoaming = GetRegistryValue(RegistryHive.CurrentUser,
@@ -342,12 +342,12 @@ namespace Norreren
                 // step.
                 DeleteDirectory(Path.Combine(userRoaming ?? string.Empty, @"Autodesk\C3D 2023"));
                 DeleteDirectory(Path.Combine(userRoaming ?? string.Empty, @"Autodesk\AutoCAD-OpenInDesktop"));
-                DeleteDirectory(Path.Combine(userRoaming ?? string.Empty, @"Autodesk\Genuine Autodesk Service"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(userRoaming ?? string.Empty, @"Autodesk\Genuine Autodesk Service"));
                 DeleteDirectory(Path.Combine(userRoaming ?? string.Empty, @"Autodesk\ODIS\AutoCAD_2023"));
                 // AppData is the roaming folder and Local AppData above is the local one. C3D 2023
                 // is removed from both.
                 DeleteDirectory(Path.Combine(roaming ?? string.Empty, @"Autodesk\C3D 2023"));
-                DeleteDirectory(Path.Combine(roaming ?? string.Empty, @"Autodesk\ApplicationPlugins"));
+                if (cleanSharedComponents) DeleteDirectory(Path.Combine(roaming ?? string.Empty, @"Autodesk\ApplicationPlugins"));
                 DeleteDirectory(Path.Combine(roaming ?? string.Empty, @"Autodesk\Content Catalog Editor 2023"));
                 DeleteDirectory(Path.Combine(roaming ?? string.Empty, @"Autodesk\Inventor Interoperability 2023"));
                 if (logMessage != null)
@@ -362,17 +362,17 @@ namespace Norreren
                 DeleteDirectory(@"C:\ProgramData\Autodesk\C3D 2023");
                 // Both Genuine service folder names are listed, and a missing folder is simply
                 // passed to DeleteDirectory.
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Genuine Autodesk Service");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Genuine Service");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Genuine Autodesk Service");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Genuine Service");
                 DeleteFile(@"C:\ProgramData\Autodesk\CADManagerCtrlUtility\Autodesk Civil 3D 2023.xml");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.09");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Geospatial Coordinate Systems 14.09");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Vehicle Tracking 2023");
                 DeleteDirectory(@"C:\ProgramData\Autodesk\Uninstallers\Autodesk Civil 3D 2023 - 简体中文(Simplified Chinese)");
-                DeleteDirectory(@"C:\ProgramData\Autodesk\Uninstallers\Autodesk Genuine Service");
-                DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Inventor Interoperability 2023");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\ProgramData\Autodesk\Uninstallers\Autodesk Genuine Service");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Inventor Interoperability 2023");
                 DeleteDirectory(@"C:\Program Files (x86)\Autodesk\AutoCAD 2023");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk AppManager.bundle");
-                DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk FeaturedApps.bundle");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk AppManager.bundle");
+                if (cleanSharedComponents) DeleteDirectory(@"C:\Program Files (x86)\Autodesk\ApplicationPlugins\Autodesk FeaturedApps.bundle");
                 if (logMessage != null)
                 {
                     logMessage($"[{DateTime.Now:HH:mm:ss}] 已清理程序数据残留文件");
