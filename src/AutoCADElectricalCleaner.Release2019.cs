@@ -42,17 +42,17 @@ namespace Norreren
                 }
 
                 // 清理 ReCap 和 ReCap Photo 安装目录
-                string receapPath = GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap 360\R5.0\ProductSpecific", "InstallLocation", logMessage);
+                string recapPath = GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap 360\R5.0\ProductSpecific", "InstallLocation", logMessage);
                 // Same root guard as the main install folder. These folders are removed without a
                 // log line.
-                if (cleanSharedComponents && !string.IsNullOrEmpty(receapPath) && !IsRootDirectory(receapPath))
+                if (cleanSharedComponents && !string.IsNullOrEmpty(recapPath) && !IsRootDirectory(recapPath))
                 {
-                    DeleteDirectory(receapPath);
+                    DeleteDirectory(recapPath);
                 }
-                string receapPhotoPath = GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap Photo\R1.0\ProductSpecific", "InstallLocation", logMessage);
-                if (cleanSharedComponents && !string.IsNullOrEmpty(receapPhotoPath) && !IsRootDirectory(receapPhotoPath))
+                string recapPhotoPath = GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk ReCap Photo\R1.0\ProductSpecific", "InstallLocation", logMessage);
+                if (cleanSharedComponents && !string.IsNullOrEmpty(recapPhotoPath) && !IsRootDirectory(recapPhotoPath))
                 {
-                    DeleteDirectory(receapPhotoPath);
+                    DeleteDirectory(recapPhotoPath);
                 }
 
                 if (updateProgress != null) updateProgress(30);

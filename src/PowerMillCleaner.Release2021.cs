@@ -19,10 +19,10 @@ namespace Norreren
             // Clamps every reported value to 0..100 and pushes it to the caller on each change.
             // Progress starts at 10, so the first report is 20, not 10.
             Action<int> setProgress = v => { progress = Math.Max(0, Math.Min(100, v)); updateProgress?.Invoke(progress); };
-            // Relative step on top of the current value. The p calls run 10→20→30→40→50→60→80, and
+            // Relative step on top of the current value. The addProgress calls run 10→20→30→40→50→60→80, and
             // then the absolute setProgress calls take over at 85, 90, 95 and 100. Reordering or
-            // adding p calls shifts every later relative value.
-            Action<int> p = delta => setProgress(progress + delta);
+            // adding addProgress calls shifts every later relative value.
+            Action<int> addProgress = delta => setProgress(progress + delta);
 
             // One try covers every step. Any exception that escapes a helper skips all the
             // remaining steps, so later registry and folder cleanup is not attempted.
@@ -67,11 +67,11 @@ namespace Norreren
                 // works because this call comes first.
                 DeleteDirFromHKLMConfigDir(logMessage, ref deletedPaths, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{599FDEE1-4976-4B7A-AED4-D8D216B2900C}", "InstallLocation");
 
-                p(10);
+                addProgress(10);
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 2. 已删除软件安装目录：{(string.IsNullOrEmpty(installDir) ? "已清理" : installDir)}");
 
                 // 5. shortcuts and start menu
-                p(10);
+                addProgress(10);
                 DeleteDirectorySafe(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk PowerMill 2021");
                 DeleteDirectorySafe(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk Manufacturing Post Processor Utility 2021");
                 DeleteDirectorySafe(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk PowerShape 2021");
@@ -84,19 +84,19 @@ namespace Norreren
                 KillProcess("AdAppMgrSvc.exe");
                 DeleteDirectorySafe(@"C:\Program Files (x86)\Autodesk\Autodesk Desktop App");
 
-                p(10);
+                addProgress(10);
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 3. 已清理开始菜单相关信息");
 
                 // 6. desktop shortcuts
-                p(10);
+                addProgress(10);
                 DeleteFileSafe(@"C:\Users\Public\Desktop\Autodesk PowerMill Modeling 2021.lnk");
                 DeleteFileSafe(@"C:\Users\Public\Desktop\Autodesk PowerMill Ultimate 2021.lnk");
                 DeleteFileSafe(@"C:\Users\Public\Desktop\Autodesk 桌面应用程序.lnk");
-                p(10);
+                addProgress(10);
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 4. 已清理桌面软件关联图标");
 
                 // 7. file associations
-                p(20);
+                addProgress(20);
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 5. 已清理文件打开方式关联残留");
 
                 // 8. software registry keys

@@ -18,10 +18,10 @@ namespace Norreren {
         private void CleanPowerMill2026(UpdateProgressDelegate updateProgress, LogMessageDelegate logMessage, bool cleanSharedComponents) {
             int progress = 10;
             // Progress is clamped to 0..100 and reported on every change. It starts at 10, so the
-            // App steps report 20, 30, 40, 50, 60 and then 80. The absolute setProgress calls
+            // addProgress steps report 20, 30, 40, 50, 60 and then 80. The absolute setProgress calls
             // later overwrite that total.
             Action<int> setProgress = (v) => { progress = Math.Max(0, Math.Min(100, v)); if (updateProgress != null) updateProgress(progress); };
-            Action<int> App = (delta) => { setProgress(progress + delta); };
+            Action<int> addProgress = (delta) => { setProgress(progress + delta); };
 
             try {
                 // Running executables keep their files locked, so they are stopped before any
@@ -51,10 +51,10 @@ namespace Norreren {
                 // The folder named by this uninstall entry is deleted only when shared components
                 // are cleaned. The entry itself is removed only in the shared-components block.
                 if (cleanSharedComponents) DeleteDirFromHKLMConfigDir(logMessage, ref lastDir, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{1EDD27C4-A3B8-3FD1-9DE2-42E470B52B02}", "InstallLocation");
-                App(10);
+                addProgress(10);
 
                 if (logMessage != null) logMessage(String.Format("[{0:HH:mm:ss}] 2. 已删除软件安装目录：{1}", DateTime.Now, string.IsNullOrEmpty(powerMillInstallDir) ? "已清理" : powerMillInstallDir));
-                App(10);
+                addProgress(10);
 
                 DeleteDirectorySafe(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk PowerMill 2026");
                 DeleteDirectorySafe(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk PowerShape 2026");
@@ -63,17 +63,17 @@ namespace Norreren {
                 // The Genuine Service folders and its Local AppData folder are deleted later, so
                 // its process is stopped first.
                 KillProcess("GenuineService.exe");
-                App(10);
+                addProgress(10);
 
                 if (logMessage != null) logMessage(String.Format("[{0:HH:mm:ss}] 3. 已清理开始菜单相关信息", DateTime.Now));
-                App(10);
+                addProgress(10);
 
                 DeleteFileSafe(@"C:\Users\Public\Desktop\Autodesk PowerMill Ultimate 2026.lnk");
                 DeleteFileSafe(@"C:\Users\Public\Desktop\Autodesk PowerMill Modeling 2026.lnk");
-                App(10);
+                addProgress(10);
 
                 if (logMessage != null) logMessage(String.Format("[{0:HH:mm:ss}] 4. 已清理桌面软件关联图标", DateTime.Now));
-                App(20);
+                addProgress(20);
 
                 if (logMessage != null) logMessage(String.Format("[{0:HH:mm:ss}] 5. 已清理文件打开方式关联残留", DateTime.Now));
 
