@@ -132,14 +132,14 @@ namespace Norreren
                     // These are the packed forms of the product codes in the WOW6432Node uninstall
                     // list. For example, {26FB18F7-B553-430D-94F6-C2389A91235F} becomes
                     // 7F81BF62355BD034496F2C83A91932F5.
-                    string[] classesVersionKeys = new string[]
+                    string[] currentUserUserDataKeys = new string[]
                     {
                         @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\" + strUserSID + @"\Products\2E96739018206264881B34813056CCFD",
                         @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\" + strUserSID + @"\Products\2F76D713720958E4E91DDA4F7D56EA20",
                         @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\" + strUserSID + @"\Products\42D4910D6D758CF4B908B306FBBE2AA3",
                         @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\" + strUserSID + @"\Products\7F81BF62355BD034496F2C83A91932F5"
                     };
-                    foreach (string keyName in classesVersionKeys)
+                    foreach (string keyName in currentUserUserDataKeys)
                         DeleteRegistryKey(RegistryHive.LocalMachine, keyName);
                 }
                 // These are per-user install records, so they are deleted from CurrentUser rather

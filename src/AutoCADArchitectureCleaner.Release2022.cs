@@ -127,13 +127,13 @@ namespace Norreren
                 foreach (var k in upi2Keys)
                     DeleteRegistryKey(RegistryHive.LocalMachine, k);
                 // HKCU 部分
-                string[] upi2KeysCu = new string[]
+                string[] currentUserKeys = new string[]
                 {
                     @"SOFTWARE\Autodesk\AutoCAD\R24.1",
                     @"SOFTWARE\Autodesk\Autodesk Content Browser\84",
                     @"SOFTWARE\Autodesk\Inventor Server for AutoCAD\RegistryVersion26.0"
                 };
-                foreach (var k in upi2KeysCu)
+                foreach (var k in currentUserKeys)
                     DeleteRegistryKey(RegistryHive.CurrentUser, k);
 
                 // 6. 删除软件安装位置注册表

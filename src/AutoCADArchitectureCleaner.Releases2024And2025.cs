@@ -90,8 +90,8 @@ namespace Norreren
                 foreach (var productCode in uninstallProductCodes) DeleteRegistryKey(RegistryHive.LocalMachine, productCode);
                 // WOW6432Node is the 32-bit registry view on 64-bit Windows. Its uninstall entries
                 // are separate from the 64-bit ones above and need their own deletes.
-                string[] x64UninstallProductCodes = { @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{3B564A94-BA47-4E42-ACD6-B5C35291210B}", @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{8E133591-B0FD-4DB0-B60E-FB593CAF72B0}" };
-                foreach (var productCode in x64UninstallProductCodes) DeleteRegistryKey(RegistryHive.LocalMachine, productCode);
+                string[] wow6432UninstallKeys = { @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{3B564A94-BA47-4E42-ACD6-B5C35291210B}", @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{8E133591-B0FD-4DB0-B60E-FB593CAF72B0}" };
+                foreach (var productCode in wow6432UninstallKeys) DeleteRegistryKey(RegistryHive.LocalMachine, productCode);
                 string[] msiProductCodes = {
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\5046ED12ED1996A48ABF8483747F206C",
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\92C8B214CB1F19730AAB94A0050277AF",
@@ -253,7 +253,7 @@ namespace Norreren
                 // This is the SID string of the account running the tool. Per-user installer
                 // records are kept under that SID, not under S-1-5-18. It becomes empty when the
                 // identity has no user SID.
-                var uiGuid = WindowsIdentity.GetCurrent().User?.Value ?? string.Empty;
+                var currentUserSid = WindowsIdentity.GetCurrent().User?.Value ?? string.Empty;
                 string[] uninstallProductCodes = {
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{21DE6405-91DE-4A69-A8FB-483847F702C6}",
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-8104-0000-3102-CF3F3A09B77D}",
@@ -269,8 +269,8 @@ namespace Norreren
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{EB4A0163-8B56-4A14-B63E-60034527D1DF}"
                 };
                 foreach (var productCode in uninstallProductCodes) DeleteRegistryKey(RegistryHive.LocalMachine, productCode);
-                string[] x64UninstallProductCodes = { @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{3EDD9D7F-E305-485B-A0E5-7F6D24A87093}", @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{46EA8955-D629-4B3E-AAF0-D136031D7C95}", @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{9C2E49CB-F671-47EC-8093-CC1A8749A92A}" };
-                foreach (var productCode in x64UninstallProductCodes) DeleteRegistryKey(RegistryHive.LocalMachine, productCode);
+                string[] wow6432UninstallKeys = { @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{3EDD9D7F-E305-485B-A0E5-7F6D24A87093}", @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{46EA8955-D629-4B3E-AAF0-D136031D7C95}", @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{9C2E49CB-F671-47EC-8093-CC1A8749A92A}" };
+                foreach (var productCode in wow6432UninstallKeys) DeleteRegistryKey(RegistryHive.LocalMachine, productCode);
                 string[] msiProductCodes = {
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\5046ED12ED1996A48ABF8483747F206C",
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\FEE98B82401800001320FCF3A3907BD7",
@@ -279,15 +279,15 @@ namespace Norreren
                 foreach (var productCode in msiProductCodes) DeleteRegistryKey(RegistryHive.LocalMachine, productCode);
                 // With no SID the path would lose its user segment, so the per-user product keys
                 // are skipped entirely.
-                if (!string.IsNullOrEmpty(uiGuid))
+                if (!string.IsNullOrEmpty(currentUserSid))
                 {
-                    var uiGuidProductCodes = new[] {
-                        $@"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\{uiGuid}\Products\0870062BA8EC87748A5C9DA237D04F78",
-                        $@"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\{uiGuid}\Products\31A3C865226A78B419ED14F9F58A1E1",
-                        $@"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\{uiGuid}\Products\3C2BE1C1EA7A5764DAFE5F53C977ADE0",
-                        $@"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\{uiGuid}\Products\C07CE30EC970D5B4681D5757A964DE17"
+                    var currentUserProductKeys = new[] {
+                        $@"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\{currentUserSid}\Products\0870062BA8EC87748A5C9DA237D04F78",
+                        $@"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\{currentUserSid}\Products\31A3C865226A78B419ED14F9F58A1E1",
+                        $@"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\{currentUserSid}\Products\3C2BE1C1EA7A5764DAFE5F53C977ADE0",
+                        $@"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\{currentUserSid}\Products\C07CE30EC970D5B4681D5757A964DE17"
                     };
-                    foreach (var productCode in uiGuidProductCodes) DeleteRegistryKey(RegistryHive.LocalMachine, productCode);
+                    foreach (var productCode in currentUserProductKeys) DeleteRegistryKey(RegistryHive.LocalMachine, productCode);
                 }
 
                 string[] i64MsiProductCodes = {

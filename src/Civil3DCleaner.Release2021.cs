@@ -92,14 +92,13 @@ namespace Norreren
                 // these names also appear in the uninstall list below.
                 foreach (string key in upiKeys) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\UPI2\" + key);
 
-                string[] hklmKeys = {
+                string[] currentUserKeys = {
                     @"SOFTWARE\Autodesk\AutoCAD\R24.0",
                     @"SOFTWARE\Autodesk\Autodesk Subassembly Composer 2021",
                     @"SOFTWARE\Autodesk\Inventor Server for AutoCAD\RegistryVersion25.0",
                     @"SOFTWARE\AppDataLow\Software\Autodesk\AutoCAD\R24.0"
                 };
-                // Despite the array name, these paths are deleted from the CurrentUser hive.
-                foreach (string key in hklmKeys) DeleteRegistryKey(RegistryHive.CurrentUser, key);
+                foreach (string key in currentUserKeys) DeleteRegistryKey(RegistryHive.CurrentUser, key);
 
                 string[] uninstallKeys = {
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-4100-0000-0102-CF3F3A09B77D}",

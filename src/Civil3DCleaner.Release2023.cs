@@ -33,31 +33,31 @@ namespace Norreren
                     updateProgress(10);
                 }
                 // 动态查找路径（注册表）
-                var regPath = GetRegistryValue(RegistryHive.LocalMachine, 
+                var acadPath = GetRegistryValue(RegistryHive.LocalMachine, 
                     "SOFTWARE\\Autodesk\\AutoCAD\\R24.2\\ACAD-6100:804", 
                     "AcadLocation", logMessage);  // AutoCAD 安装路径
                 // The four paths read below come from 2023-specific keys. If a key or value is
                 // absent, the path comes back empty and its folder is skipped in the loop.
-                var vfProPath = GetRegistryValue(RegistryHive.LocalMachine, 
+                var vehicleTrackingPath = GetRegistryValue(RegistryHive.LocalMachine, 
                     "SOFTWARE\\Autodesk\\Vehicle Tracking\\2023", 
                     "AVT_INSTALLDIR", logMessage);  // 汽车轨迹分析安装路径
-                var peProPath = GetRegistryValue(RegistryHive.LocalMachine, 
+                var objectEnablerPath = GetRegistryValue(RegistryHive.LocalMachine, 
                     "SOFTWARE\\Autodesk\\Autodesk Civil 3D 2023 Object Enabler", 
                     "OEINSTALLDIR", logMessage);  // Civil 3D Object Enabler 安装路径
-                var caaiPath = GetRegistryValue(RegistryHive.CurrentUser, 
+                var batchSavePath = GetRegistryValue(RegistryHive.CurrentUser, 
                     "SOFTWARE\\Autodesk\\Autodesk Batch Save Utility (Standalone)", 
                     "location", logMessage);  // Batch Save Utility 安装路径
-                var spcPath = GetRegistryValue(RegistryHive.CurrentUser, 
+                var subassemblyComposerPath = GetRegistryValue(RegistryHive.CurrentUser, 
                     "SOFTWARE\\Autodesk\\Autodesk Subassembly Composer 2023", 
                     "location", logMessage);  // Subassembly Composer 安装路径
                 // 数组构建
                 string[] foldersPath = new string[]
                 {
-                    vfProPath,
-                    peProPath,
-                    caaiPath,
-                    spcPath,
-                    regPath,
+                    vehicleTrackingPath,
+                    objectEnablerPath,
+                    batchSavePath,
+                    subassemblyComposerPath,
+                    acadPath,
                 };
                 foreach (var path in foldersPath)
                 {
@@ -71,9 +71,9 @@ namespace Norreren
                 }
                 // Only the AutoCAD install path is named in the log. The other four folders are
                 // deleted without a log line.
-                if (!string.IsNullOrEmpty(regPath) && logMessage != null)
+                if (!string.IsNullOrEmpty(acadPath) && logMessage != null)
                 {
-                    logMessage($"[{DateTime.Now:HH:mm:ss}] 已删除软件安装目录：{regPath}");
+                    logMessage($"[{DateTime.Now:HH:mm:ss}] 已删除软件安装目录：{acadPath}");
                 }
                 if (updateProgress != null)
                 {

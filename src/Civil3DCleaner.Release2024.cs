@@ -136,7 +136,7 @@ namespace Norreren
                     @"SOFTWARE\Classes\Installer\Products\FEE98B82001740801220FCF3A3907BD7"
                 };
                 // Installer product records under HKLM Classes. The same codes reappear in
-                // s151unKeys below.
+                // systemUserDataKeys below.
                 foreach (string key in installerProductKeys)
                 {
                     DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, key);
@@ -260,7 +260,7 @@ namespace Norreren
         }
                 
                 // 控制面板程序和功能所使用的注册表信息查找 S-1-5-18 项（软件安装程序临时项）
-                string[] s151unKeys = {
+                string[] systemUserDataKeys = {
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\07E56304001785A43024C3B0BA4CDE8B",
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\15546C8F628A58146999AF3C67167ABE",
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\52DB97960017A97401102786B4953024",
@@ -276,7 +276,7 @@ namespace Norreren
                 };
                 // These twelve entries match installerProductKeys one for one, with only the
                 // parent path changed. Add or remove a product in both lists together.
-                foreach (string key in s151unKeys)
+                foreach (string key in systemUserDataKeys)
                 {
                     DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, key);
                 }

@@ -110,7 +110,7 @@ namespace Norreren
 
                 // These GUIDs are the same as the first fourteen Uninstall entries in regPaths3.
                 // Keep both lists in step when adding or removing a product.
-                string[] codesKEY = {
+                string[] upi2Codes = {
                     "{28B89EEF-0000-0000-0102-CF3F3A09B77D}",
                     "{28B89EEF-0000-0000-3102-CF3F3A09B77D}",
                     "{28B89EEF-0000-0804-1102-CF3F3A09B77D}",
@@ -126,7 +126,7 @@ namespace Norreren
                     "{7758802D-9486-4883-9927-CCAC366A3BA4}",
                     "{B2577305-1C65-4F0E-AC2C-428D2FEAAB0D}"
                 };
-                foreach (var code in codesKEY)
+                foreach (var code in upi2Codes)
                     DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\UPI2\" + code);
 
                 // Per-user settings for the same product keys deleted from HKLM above.

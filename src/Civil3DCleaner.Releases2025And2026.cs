@@ -27,11 +27,11 @@ namespace Norreren
                 // 进入清理安装目录
                 string actInstallDir = GetRegistryValue(Microsoft.Win32.RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\AutoCAD\R25.0\ACAD-8100:804", "AcadLocation", logMessage);
                 string avtInstallDir = GetRegistryValue(Microsoft.Win32.RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Vehicle Tracking\2025", "AVT_INSTALLDIR", logMessage);
-                string ckInstallDir = GetRegistryValue(Microsoft.Win32.RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Civil 3D 2025 Object Enabler", "OEINSTALLDIR", logMessage);
+                string objectEnablerDir = GetRegistryValue(Microsoft.Win32.RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Civil 3D 2025 Object Enabler", "OEINSTALLDIR", logMessage);
                 string scInstallDir = GetRegistryValue(Microsoft.Win32.RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Subassembly Composer 2025", "location", logMessage);
                 string bsInstallDir = GetRegistryValue(Microsoft.Win32.RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Autodesk Batch Save Utility (Standalone)", "location", logMessage);
 
-                string[] c3dInstallDirs = { avtInstallDir, ckInstallDir, scInstallDir, bsInstallDir, actInstallDir };
+                string[] c3dInstallDirs = { avtInstallDir, objectEnablerDir, scInstallDir, bsInstallDir, actInstallDir };
                 foreach (var dir in c3dInstallDirs)
                 {
                     // A missing registry value gives null or empty and is skipped. A root

@@ -221,7 +221,7 @@ namespace Norreren
                 // S-1-5-18 is the LocalSystem SID. Windows Installer records per-machine installs
                 // under it in UserData. Products installed for a single user are registered under
                 // that user's SID instead and are not cleared here.
-                string[] uninstallProductGuids = new string[] {
+                string[] systemUserDataProductKeys = new string[] {
                     "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Installer\\UserData\\S-1-5-18\\Products\\0E617BB000710120000090D72C3F45FD",
                     "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Installer\\UserData\\S-1-5-18\\Products\\195DD4F746121000000017707DF0D34B",
                     "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Installer\\UserData\\S-1-5-18\\Products\\195DD4F746121000022517707DF0D34B",
@@ -241,7 +241,7 @@ namespace Norreren
                     "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Installer\\UserData\\S-1-5-18\\Products\\FEE98B82700040801820FCF3A3907BD7",
                     "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Installer\\UserData\\S-1-5-18\\Products\\FEE98B82820090401000FCF3A3907BD7"
                 };
-                foreach (string p in uninstallProductGuids) DeleteRegistryKey(RegistryHive.LocalMachine, p);
+                foreach (string p in systemUserDataProductKeys) DeleteRegistryKey(RegistryHive.LocalMachine, p);
 
                 if (logMessage != null)
                     logMessage(string.Format("[{0:HH:mm:ss}] 已清理软件安装位置注册表信息", DateTime.Now));

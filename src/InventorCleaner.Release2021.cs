@@ -89,7 +89,7 @@ namespace Norreren
                   if (logMessage != null) { logMessage.Invoke(string.Format("[{0:HH:mm:ss}] 已清理 2021 共享组件", DateTime.Now)); }
                   } catch (Exception exShared) { if (logMessage != null) { logMessage.Invoke(string.Format("[{0:HH:mm:ss}] 共享组件清理异常：{1}", DateTime.Now, exShared.Message)); } } }
                   // ========== 任务1: 删除软件安装目录 (读取注册表运行时路径) ==========
-                  string aArchSoftDir = GetRegistryValue(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Inventor\\RegistryVersion25.0", "InstallLocation", logMessage);
+                  string inventorInstallDir = GetRegistryValue(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Inventor\\RegistryVersion25.0", "InstallLocation", logMessage);
                   // These processes are ended before the Desktop App folder and the install
                   // directory are deleted, so that no running executable holds files inside them.
                   KillProcess("mitsijm.exe");
@@ -98,11 +98,11 @@ namespace Norreren
                   KillProcess("AdAppMgrSvc.exe");
                   KillProcess("GenuineService.exe");
                   DeleteDirectory("C:\\Program Files (x86)\\Autodesk\\Autodesk Desktop App");
-                  DeleteDirectory(aArchSoftDir);
+                  DeleteDirectory(inventorInstallDir);
                   // The TrueView location is read and used before step 4 deletes the DWG
                   // TrueView\R19 key that holds it.
                   DeleteDirectory(GetRegistryValue(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\DWG TrueView\\R19\\dwgviewr-4101:409", "Location", logMessage));
-                  if (logMessage != null) { logMessage.Invoke(string.Format("[{0:HH:mm:ss}] 已删除软件安装目录：{1}", DateTime.Now, aArchSoftDir)); }
+                  if (logMessage != null) { logMessage.Invoke(string.Format("[{0:HH:mm:ss}] 已删除软件安装目录：{1}", DateTime.Now, inventorInstallDir)); }
                   if (updateProgress != null) { updateProgress.Invoke(20); }
                   // ========== 任务2: 清理桌面和开始菜单图标 (公共路径) ==========
                   DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk\\Autodesk 桌面应用程序");
@@ -198,21 +198,21 @@ namespace Norreren
                   if (logMessage != null) { logMessage.Invoke(string.Format("[{0:HH:mm:ss}] 已清理软件安装位置注册表信息", DateTime.Now)); }
                   if (updateProgress != null) { updateProgress.Invoke(60); }
                   // ========== 任务5: 清理软件用户配置信息文件 (读取注册表运行时路径 + 当前用户目录) ==========
-                  string aArchLocalAppData = GetRegistryValue(RegistryHive.CurrentUser, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders", "Local AppData", logMessage);
-                  string aArchAppData = GetRegistryValue(RegistryHive.CurrentUser, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders", "AppData", logMessage);
+                  string localAppData = GetRegistryValue(RegistryHive.CurrentUser, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders", "Local AppData", logMessage);
+                  string appData = GetRegistryValue(RegistryHive.CurrentUser, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders", "AppData", logMessage);
                   // The last segment of this folder name is used exactly as written.
-                  DeleteDirectory(Path.Combine((aArchLocalAppData ?? ""), "Autodesk,_Inc\\DefaultDomain_Path_3zfiew2243sqk2wjui22uaz5ufyoz0zp"));
-                  DeleteDirectory(Path.Combine((aArchLocalAppData ?? ""), "Autodesk\\Autodesk Desktop App"));
-                  DeleteDirectory(Path.Combine((aArchLocalAppData ?? ""), "Autodesk\\DWG TrueView 2021 - English"));
-                  DeleteDirectory(Path.Combine((aArchLocalAppData ?? ""), "Autodesk\\Genuine Autodesk Service"));
-                  DeleteDirectory(Path.Combine((aArchLocalAppData ?? ""), "Autodesk\\Inventor 2021"));
-                  DeleteDirectory(Path.Combine((aArchAppData ?? ""), "Autodesk\\Autodesk Desktop App"));
-                  DeleteDirectory(Path.Combine((aArchAppData ?? ""), "Autodesk\\DWG TrueView 2021 - English"));
-                  DeleteDirectory(Path.Combine((aArchAppData ?? ""), "Autodesk\\Inventor 2021"));
+                  DeleteDirectory(Path.Combine((localAppData ?? ""), "Autodesk,_Inc\\DefaultDomain_Path_3zfiew2243sqk2wjui22uaz5ufyoz0zp"));
+                  DeleteDirectory(Path.Combine((localAppData ?? ""), "Autodesk\\Autodesk Desktop App"));
+                  DeleteDirectory(Path.Combine((localAppData ?? ""), "Autodesk\\DWG TrueView 2021 - English"));
+                  DeleteDirectory(Path.Combine((localAppData ?? ""), "Autodesk\\Genuine Autodesk Service"));
+                  DeleteDirectory(Path.Combine((localAppData ?? ""), "Autodesk\\Inventor 2021"));
+                  DeleteDirectory(Path.Combine((appData ?? ""), "Autodesk\\Autodesk Desktop App"));
+                  DeleteDirectory(Path.Combine((appData ?? ""), "Autodesk\\DWG TrueView 2021 - English"));
+                  DeleteDirectory(Path.Combine((appData ?? ""), "Autodesk\\Inventor 2021"));
                   if (logMessage != null) { logMessage.Invoke(string.Format("[{0:HH:mm:ss}] 已清理软件用户配置信息文件", DateTime.Now)); }
                   if (updateProgress != null) { updateProgress.Invoke(70); }
                   // ========== 任务6: 清理软件主程序相关文件残留 ==========
-                  DeleteDirectory(Path.Combine((aArchLocalAppData ?? ""), "Programs\\Autodesk\\Genuine Service"));
+                  DeleteDirectory(Path.Combine((localAppData ?? ""), "Programs\\Autodesk\\Genuine Service"));
                   DeleteDirectory("C:\\ProgramData\\Autodesk\\DWG TrueView 2021 - English");
                   DeleteDirectory("C:\\ProgramData\\Autodesk\\Geospatial Coordinate Systems 14.07");
                   DeleteDirectory("C:\\ProgramData\\Autodesk\\Inventor 2021");

@@ -178,7 +178,7 @@ namespace Norreren
 
                 // Read the install location before the RegistryVersion27.0 key is deleted in
                 // injKeys. After that deletion the path can no longer be found.
-                string injDir = GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Inventor\RegistryVersion27.0", "InstallLocation", logMessage);
+                string inventorInstallDir = GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Inventor\RegistryVersion27.0", "InstallLocation", logMessage);
 
                 // Kill these processes before the directory deletes that follow, so their files
                 // are not locked.
@@ -187,13 +187,13 @@ namespace Norreren
                 KillProcess("AdAppMgrSvc.exe");
                 KillProcess("GenuineService.exe");
 
-                DeleteDirectory(injDir);
-                // Like injDir, these two lookups must run before their keys, DWG TrueView\R21 and
+                DeleteDirectory(inventorInstallDir);
+                // Like inventorInstallDir, these two lookups must run before their keys, DWG TrueView\R21 and
                 // DesktopContent2023, are deleted in injKeys.
                 DeleteDirectory(GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\DWG TrueView\R21\dwgviewr-6101:409", "Location", logMessage));
                 DeleteDirectory(GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\DesktopContent2023", "InstallLocation", logMessage));
                 // If the lookup returned null, string concatenation logs an empty path here.
-                if (logMessage != null) logMessage("[" + DateTime.Now.ToString("HH:mm:ss") + "] 已删除软件安装目录：" + injDir);
+                if (logMessage != null) logMessage("[" + DateTime.Now.ToString("HH:mm:ss") + "] 已删除软件安装目录：" + inventorInstallDir);
                 if (updateProgress != null) updateProgress(20);
 
                 // Folder and shortcut names must match the installed names exactly, including the

@@ -70,9 +70,9 @@ namespace Norreren
             }
 
             // 清理 Autodesk Desktop App 组件
-            string aadeskDesktopAppDir = @"C:\Program Files (x86)\Autodesk\Autodesk Desktop App";
+            string desktopAppDir = @"C:\Program Files (x86)\Autodesk\Autodesk Desktop App";
 
-            DeleteDirectory(aadeskDesktopAppDir);
+            DeleteDirectory(desktopAppDir);
 
             if (updateProgress != null)
             {

@@ -33,18 +33,18 @@ namespace Norreren
                 logMessage($"[{DateTime.Now:HH:mm:ss}] ===== 开始清理 3ds Max 2027 =====");
             // Installdir must be read from this key before the key itself is deleted further down.
             // Otherwise the install folder can no longer be located.
-            string install_locationx64 = "SOFTWARE\\Autodesk\\3dsMax\\29.0";
+            string installKeyPath = "SOFTWARE\\Autodesk\\3dsMax\\29.0";
 
             // 获取版本信息
-            string vcath = GetRegistryValue(RegistryHive.LocalMachine,
-                install_locationx64,
+            string installDir = GetRegistryValue(RegistryHive.LocalMachine,
+                installKeyPath,
                 "Installdir", logMessage);
             // 1.1登录主程序安装目录
-            DeleteDirectory(vcath);
-            // When Installdir is missing, vcath is null, DeleteDirectory does nothing, and the log
+            DeleteDirectory(installDir);
+            // When Installdir is missing, installDir is null, DeleteDirectory does nothing, and the log
             // shows the not-found text.
             if (logMessage != null)
-                logMessage($"[{DateTime.Now:HH:mm:ss}] 已删除软件安装目录：{vcath ?? "未找到"}");
+                logMessage($"[{DateTime.Now:HH:mm:ss}] 已删除软件安装目录：{installDir ?? "未找到"}");
 
             // 更新进度条到20%
             if (updateProgress != null)
@@ -127,8 +127,8 @@ namespace Norreren
             // This is the same key Installdir was read from at the start. It is safe to drop now
             // because the folder has already been handled.
             DeleteRegistryKey(RegistryHive.LocalMachine,
-                $@"{install_locationx64}");
-            // 2027 - 1998 = 29, so this removes R29.0, matching the 29.0 in install_locationx64.
+                $@"{installKeyPath}");
+            // 2027 - 1998 = 29, so this removes R29.0, matching the 29.0 in installKeyPath.
             DeleteRegistryKey(RegistryHive.LocalMachine,
                 $@"SOFTWARE\Autodesk\ObjectDBX\R{2027 - 1998}.0");
 
@@ -143,7 +143,7 @@ namespace Norreren
 
             // 移除软件服务与其它共享组件的关联信息
             // 当前软件的UPI2配置相关
-            string[] how_guids = new string[]
+            string[] upiGuids = new string[]
             {
                 "{207B7C3B-0313-4EDC-A3F3-6C0C06BB347E}",
                 "{4AF376E4-888A-4F6D-85E4-ACD32874A2A7}",
@@ -154,10 +154,10 @@ namespace Norreren
             };
             // Some codes here also appear in uninstall_guids. Deleting a key twice is harmless
             // because missing keys are ignored.
-            foreach (string how in how_guids)
+            foreach (string upiGuid in upiGuids)
             {
                 DeleteRegistryKey(RegistryHive.LocalMachine,
-                    $@"SOFTWARE\Autodesk\UPI2\{how}");
+                    $@"SOFTWARE\Autodesk\UPI2\{upiGuid}");
             }
 
             // 1.6 控制面板软件信息清理
@@ -214,21 +214,21 @@ namespace Norreren
 
             // 2.2 清理软件用户配置文件
             // 软件用户配置目录
-            string rscath = GetRegistryValue(RegistryHive.CurrentUser,
+            string appData = GetRegistryValue(RegistryHive.CurrentUser,
                 @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders",
                 "AppData", logMessage);
             // Roaming and local AppData are both read from Shell Folders. A missing value becomes
             // a relative path segment after the ?? fallback.
-            string eathpath = GetRegistryValue(RegistryHive.CurrentUser,
+            string localAppData = GetRegistryValue(RegistryHive.CurrentUser,
                 @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders",
                 "Local AppData", logMessage);
 
             // 软件用户配置文件
-            DeleteDirectory(Path.Combine(eathpath ?? string.Empty, @"Autodesk\Genuine Autodesk Service"));
+            DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\Genuine Autodesk Service"));
 
             // 软件拷贝配置文件
-            DeleteDirectory(Path.Combine(eathpath ?? string.Empty, @"Autodesk\3dsMax\2027 - 64bit"));
-            DeleteDirectory(Path.Combine(rscath ?? string.Empty, @"Autodesk\ADPSDK\3DSMAX\2027"));
+            DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\3dsMax\2027 - 64bit"));
+            DeleteDirectory(Path.Combine(appData ?? string.Empty, @"Autodesk\ADPSDK\3DSMAX\2027"));
 
             if (logMessage != null)
                 logMessage($"[{DateTime.Now:HH:mm:ss}] 已清理软件用户配置信息文件");
@@ -237,11 +237,11 @@ namespace Norreren
             KillProcess("GenuineService.exe");
 
             // 软件用户配置文件
-            string aUserExpandPath = GetCurrentUserName(); // 获取当前用户名
+            string userName = GetCurrentUserName(); // 获取当前用户名
 
             // Builds the profile path from the user name and assumes profiles sit under C:\Users.
             // If the name lookup failed, it targets the Public folder.
-            DeleteDirectory(@"C:\Users\" + aUserExpandPath + @"\Autodesk\3ds Max 2027");
+            DeleteDirectory(@"C:\Users\" + userName + @"\Autodesk\3ds Max 2027");
 
             // 软件公共授权信息
             DeleteDirectory(@"C:\ProgramData\Autodesk\ApplicationPlugins\3dsmax-civilview-2027-1.2.7.0");
@@ -316,7 +316,7 @@ namespace Norreren
                 DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk Access");
                 DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Interoperability Engine Manager");
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\ODIS");
-                DeleteDirectory(Path.Combine(eathpath ?? string.Empty, @"Autodesk\CER"));
+                DeleteDirectory(Path.Combine(localAppData ?? string.Empty, @"Autodesk\CER"));
 
                 // 共享组件服务
                 // 删除正在服务的任务

@@ -140,8 +140,8 @@ namespace Norreren
             // A value of "1" under the current user's SOFTWARE\AutoCADCleaner key turns the
             // completion notice off. A missing value becomes "", so the notice is shown by
             // default. Trim lets " 1 " count as "1".
-            string continueVal = GetRegistryValue(RegistryHive.CurrentUser, @"SOFTWARE\AutoCADCleaner", "EditBox2Content", logMessage) ?? "";
-            if (continueVal.Trim() != "1")
+            string editBox2Content = GetRegistryValue(RegistryHive.CurrentUser, @"SOFTWARE\AutoCADCleaner", "EditBox2Content", logMessage) ?? "";
+            if (editBox2Content.Trim() != "1")
             {
                 string message = string.Format(CleanCompleteTip, year);
                 // A delegate supplied by the caller takes precedence. Without one, MessageBox.Show
@@ -290,8 +290,8 @@ namespace Norreren
 
             // This uses the same switch as the single-version clean, so one setting controls both
             // notices.
-            string continueVal = GetRegistryValue(RegistryHive.CurrentUser, @"SOFTWARE\AutoCADCleaner", "EditBox2Content", logMessage) ?? "";
-            if (continueVal.Trim() != "1")
+            string editBox2Content = GetRegistryValue(RegistryHive.CurrentUser, @"SOFTWARE\AutoCADCleaner", "EditBox2Content", logMessage) ?? "";
+            if (editBox2Content.Trim() != "1")
             {
                 string message = CleanAllCompleteTip;
                 if (showMessageBox != null)

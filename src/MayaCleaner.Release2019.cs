@@ -118,9 +118,9 @@ namespace Norreren
 
             // The directory stored under this key must be read before the key is deleted three
             // lines below. An empty or missing value skips the directory delete.
-            string mtoa2019_uinstall = GetRegistryValue(RegistryHive.CurrentUser, @"SOFTWARE\MtoA2019", "", logMessage);
-            if (!string.IsNullOrEmpty(mtoa2019_uinstall))
-                DeleteDirectory(mtoa2019_uinstall);
+            string mtoaInstallDir = GetRegistryValue(RegistryHive.CurrentUser, @"SOFTWARE\MtoA2019", "", logMessage);
+            if (!string.IsNullOrEmpty(mtoaInstallDir))
+                DeleteDirectory(mtoaInstallDir);
             DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\MtoA2019");
             DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\MtoA2019");
             

@@ -377,18 +377,18 @@ namespace Norreren
             // The install path comes from the MAYA_INSTALL_LOCATION value of the InstallPath
             // subkey. It must be read before SOFTWARE\Autodesk\Maya\2011 is deleted in step 6, or
             // the install folder can no longer be located.
-            string text = this.GetRegistryValue(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Maya\\2011\\Setup\\InstallPath", "MAYA_INSTALL_LOCATION", logMessage);
+            string installPath = this.GetRegistryValue(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Maya\\2011\\Setup\\InstallPath", "MAYA_INSTALL_LOCATION", logMessage);
             if (logMessage != null)
-                logMessage(string.Format("[{0:HH:mm:ss}] 1. 读取安装目录: {1}", DateTime.Now, text ?? "\u672a\u627e\u5230"));
+                logMessage(string.Format("[{0:HH:mm:ss}] 1. 读取安装目录: {1}", DateTime.Now, installPath ?? "\u672a\u627e\u5230"));
 
             // Deletion is skipped when the value is missing or empty, or when IsRootDirectory
             // reports a root, so a root path read from the registry is never passed to
             // DeleteDirectory.
-            if (!string.IsNullOrEmpty(text) && !this.IsRootDirectory(text))
+            if (!string.IsNullOrEmpty(installPath) && !this.IsRootDirectory(installPath))
             {
-                this.DeleteDirectory(text);
+                this.DeleteDirectory(installPath);
                 if (logMessage != null)
-                    logMessage(string.Format("[{0:HH:mm:ss}] 2. 已删除安装目录：{1}", DateTime.Now, text));
+                    logMessage(string.Format("[{0:HH:mm:ss}] 2. 已删除安装目录：{1}", DateTime.Now, installPath));
             }
             else
             {
@@ -462,8 +462,8 @@ namespace Norreren
                 updateProgress(60);
 
             // AppData is read once here and reused for the Quick Launch shortcut in step 8.
-            string str = this.GetRegistryValue(RegistryHive.CurrentUser, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders", "AppData", logMessage);
-            this.DeleteDirectory(Path.Combine(str ?? "", "Autodesk\\MAYAUL\\2011"));
+            string appData = this.GetRegistryValue(RegistryHive.CurrentUser, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders", "AppData", logMessage);
+            this.DeleteDirectory(Path.Combine(appData ?? "", "Autodesk\\MAYAUL\\2011"));
             if (logMessage != null)
                 logMessage(string.Format("[{0:HH:mm:ss}] 7. 已清理软件用户配置信息文件", DateTime.Now));
             if (updateProgress != null)
@@ -473,7 +473,7 @@ namespace Norreren
             this.DeleteDirectory("C:\\Program Files\\Common Files\\Autodesk Shared\\DirectConnect2010 (64-bit)");
             this.DeleteDirectory("C:\\Program Files\\Autodesk\\MatchMover2011");
             this.DeleteDirectory("C:\\Program Files\\Autodesk\\Composite 2011\\");
-            this.DeleteFile(Path.Combine(str ?? "", "Microsoft\\Internet Explorer\\Quick Launch\\Maya 2011.lnk"));
+            this.DeleteFile(Path.Combine(appData ?? "", "Microsoft\\Internet Explorer\\Quick Launch\\Maya 2011.lnk"));
             if (logMessage != null)
                 logMessage(string.Format("[{0:HH:mm:ss}] 8. 已清理程序数据残留文件", DateTime.Now));
             if (updateProgress != null)
@@ -500,15 +500,15 @@ namespace Norreren
         /// </summary>
         private void CleanMaya2012(UpdateProgressDelegate updateProgress, LogMessageDelegate logMessage, bool cleanSharedComponents)
         {
-            string text = this.GetRegistryValue(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Maya\\2012\\Setup\\InstallPath", "MAYA_INSTALL_LOCATION", logMessage);
+            string installPath = this.GetRegistryValue(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Maya\\2012\\Setup\\InstallPath", "MAYA_INSTALL_LOCATION", logMessage);
             if (logMessage != null)
-                logMessage(string.Format("[{0:HH:mm:ss}] 1. 读取安装目录: {1}", DateTime.Now, text ?? "\u672a\u627e\u5230"));
+                logMessage(string.Format("[{0:HH:mm:ss}] 1. 读取安装目录: {1}", DateTime.Now, installPath ?? "\u672a\u627e\u5230"));
 
-            if (!string.IsNullOrEmpty(text) && !this.IsRootDirectory(text))
+            if (!string.IsNullOrEmpty(installPath) && !this.IsRootDirectory(installPath))
             {
-                this.DeleteDirectory(text);
+                this.DeleteDirectory(installPath);
                 if (logMessage != null)
-                    logMessage(string.Format("[{0:HH:mm:ss}] 2. 已删除安装目录：{1}", DateTime.Now, text));
+                    logMessage(string.Format("[{0:HH:mm:ss}] 2. 已删除安装目录：{1}", DateTime.Now, installPath));
             }
             else
             {
@@ -569,8 +569,8 @@ namespace Norreren
             if (updateProgress != null)
                 updateProgress(60);
 
-            string str = this.GetRegistryValue(RegistryHive.CurrentUser, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders", "AppData", logMessage);
-            this.DeleteDirectory(Path.Combine(str ?? "", "Autodesk\\MAYAUL\\2012"));
+            string appData = this.GetRegistryValue(RegistryHive.CurrentUser, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders", "AppData", logMessage);
+            this.DeleteDirectory(Path.Combine(appData ?? "", "Autodesk\\MAYAUL\\2012"));
             if (logMessage != null)
                 logMessage(string.Format("[{0:HH:mm:ss}] 7. 已清理软件用户配置信息文件", DateTime.Now));
             if (updateProgress != null)
@@ -580,7 +580,7 @@ namespace Norreren
             this.DeleteDirectory("C:\\Program Files\\Autodesk\\MatchMover2012");
             this.DeleteDirectory("C:\\Program Files (x86)\\Autodesk\\Backburner");
             this.DeleteDirectory("C:\\Program Files\\Autodesk\\Composite 2012");
-            this.DeleteFile(Path.Combine(str ?? "", "Microsoft\\Internet Explorer\\Quick Launch\\Maya 2012.lnk"));
+            this.DeleteFile(Path.Combine(appData ?? "", "Microsoft\\Internet Explorer\\Quick Launch\\Maya 2012.lnk"));
             if (logMessage != null)
                 logMessage(string.Format("[{0:HH:mm:ss}] 8. 已清理程序数据残留文件", DateTime.Now));
             if (updateProgress != null)

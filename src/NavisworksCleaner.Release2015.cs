@@ -255,7 +255,7 @@ namespace Norreren
                     // and does not reach the outer catch. Progress still goes on to 100.
                     try
                     {
-                        string[] local2014Keys = new string[]
+                        string[] sharedProductKeys = new string[]
                         {
                             "SOFTWARE\\Classes\\Installer\\Products\\5369CBF465CA8734F8ED4C3DDE706218",
                             "SOFTWARE\\Classes\\Installer\\Products\\9D6646F9CFE601A49B137CD2A1F37136",
@@ -263,7 +263,7 @@ namespace Norreren
                             "SOFTWARE\\Classes\\Installer\\Products\\F337F724C6D4CB543942BE4713403C12"
                         };
                         
-                        string[] machine2014Keys = new string[]
+                        string[] sharedUninstallKeys = new string[]
                         {
                             "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{4FBC9635-AC56-4378-8FDE-C4D3ED072681}",
                             "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{427F733F-4D6C-45BC-9324-EB743104C321}",
@@ -275,7 +275,7 @@ namespace Norreren
                             "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Autodesk Material Library Medium Resolution Image Library 2015"
                         };
                         
-                        string[] installer2014Keys = new string[]
+                        string[] sharedUserDataKeys = new string[]
                         {
                             "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Installer\\UserData\\S-1-5-18\\Products\\5369CBF465CA8734F8ED4C3DDE706218",
                             "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Installer\\UserData\\S-1-5-18\\Products\\9D6646F9CFE601A49B137CD2A1F37136",
@@ -285,13 +285,13 @@ namespace Norreren
 
                         // Shared entries are removed in the same order as in the main section:
                         // product keys, then uninstall entries, then UserData.
-                        foreach (var key in local2014Keys)
+                        foreach (var key in sharedProductKeys)
                         {
                             DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, key);
                         }
 
                         // The same WOW6432Node rule as the main uninstall loop applies here.
-                        foreach (var key in machine2014Keys)
+                        foreach (var key in sharedUninstallKeys)
                         {
                             if (key.Contains("WOW6432Node\\"))
                             {
@@ -304,8 +304,8 @@ namespace Norreren
                             }
                         }
 
-                        // Keep these codes matched with local2014Keys.
-                        foreach (var key in installer2014Keys)
+                        // Keep these codes matched with sharedProductKeys.
+                        foreach (var key in sharedUserDataKeys)
                         {
                             DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, key);
                         }

@@ -24,13 +24,13 @@ namespace Norreren
                 // "[14:05:09] ...". Every log line in this method uses the same prefix.
                 if (logMessage != null) logMessage.Invoke(string.Format("[{0:HH:mm:ss}] 本次清理版本号：AutoDesk Navisworks 2021", DateTime.Now));
                 if (updateProgress != null) updateProgress.Invoke(10);
-                string text = GetRegistryValue(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Navisworks Manage x64\\18.0\\Location", "Path", logMessage);
-                DeleteDirectory(text);
+                string installPath = GetRegistryValue(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Navisworks Manage x64\\18.0\\Location", "Path", logMessage);
+                DeleteDirectory(installPath);
                 DeleteDirectory(GetRegistryValue(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Navisworks Exporters x64\\18.0\\Location", "Path", logMessage));
                 DeleteDirectory(GetRegistryValue(RegistryHive.LocalMachine, "SOFTWARE\\Autodesk\\Navisworks Freedom x64\\18.0\\Location", "Path", logMessage));
                 // This line is written only when the Manage path was found. The Exporters and
                 // Freedom paths are deleted without a log line.
-                if (!string.IsNullOrEmpty(text) && logMessage != null) logMessage.Invoke(string.Format("[{0:HH:mm:ss}] 已删除软件安装目录：{1}", DateTime.Now, text));
+                if (!string.IsNullOrEmpty(installPath) && logMessage != null) logMessage.Invoke(string.Format("[{0:HH:mm:ss}] 已删除软件安装目录：{1}", DateTime.Now, installPath));
                 if (updateProgress != null) updateProgress.Invoke(20);
                 DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk\\Autodesk 桌面应用程序");
                 DeleteDirectory("C:\\ProgramData\\Microsoft\\Windows\\Start Menu\\Programs\\Autodesk Navisworks 2021 Exporters - 64 bit");
@@ -96,10 +96,10 @@ namespace Norreren
                 };
                 for (int i = 0; i < array2.Length; i++)
                 {
-                    string str = array2[i];
+                    string upiGuid = array2[i];
                     // The list entries already include their braces, so only the UPI2 prefix is
                     // added here.
-                    string subkey = "SOFTWARE\\Autodesk\\UPI2\\" + str;
+                    string subkey = "SOFTWARE\\Autodesk\\UPI2\\" + upiGuid;
                     DeleteRegistryKey(RegistryHive.LocalMachine, subkey);
                 }
                 array2 = new string[]
@@ -166,8 +166,8 @@ namespace Norreren
                 if (updateProgress != null) updateProgress.Invoke(60);
                 // Local AppData and AppData are read from the current user's Shell Folders key.
                 // Either value can be null if it is missing.
-                string registryValue = GetRegistryValue(RegistryHive.CurrentUser, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders", "Local AppData", logMessage);
-                string registryValue2 = GetRegistryValue(RegistryHive.CurrentUser, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders", "AppData", logMessage);
+                string localAppData = GetRegistryValue(RegistryHive.CurrentUser, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders", "Local AppData", logMessage);
+                string appData = GetRegistryValue(RegistryHive.CurrentUser, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders", "AppData", logMessage);
                 // The service and processes are stopped before their folders below are deleted.
                 // Files held open by a running process could otherwise stay behind.
                 StopService("AdAppMgrSvc");
@@ -177,12 +177,12 @@ namespace Norreren
                 // Path.Combine throws ArgumentNullException on a null part. The ?? "" turns a
                 // missing Shell Folders value into an empty string instead. The same guard is used
                 // on the following lines.
-                DeleteDirectory(Path.Combine(registryValue ?? "", "Programs\\Autodesk\\Genuine Service"));
-                DeleteDirectory(Path.Combine(registryValue ?? "", "Autodesk\\Autodesk Desktop App"));
-                DeleteDirectory(Path.Combine(registryValue ?? "", "Autodesk\\Genuine Autodesk Service"));
-                DeleteDirectory(Path.Combine(registryValue2 ?? "", "Autodesk Navisworks Manage 2021"));
-                DeleteDirectory(Path.Combine(registryValue2 ?? "", "Autodesk\\Autodesk Desktop App"));
-                DeleteDirectory(Path.Combine(registryValue2 ?? "", "Autodesk\\InvSvr_x64_NAVMAN_18 2021"));
+                DeleteDirectory(Path.Combine(localAppData ?? "", "Programs\\Autodesk\\Genuine Service"));
+                DeleteDirectory(Path.Combine(localAppData ?? "", "Autodesk\\Autodesk Desktop App"));
+                DeleteDirectory(Path.Combine(localAppData ?? "", "Autodesk\\Genuine Autodesk Service"));
+                DeleteDirectory(Path.Combine(appData ?? "", "Autodesk Navisworks Manage 2021"));
+                DeleteDirectory(Path.Combine(appData ?? "", "Autodesk\\Autodesk Desktop App"));
+                DeleteDirectory(Path.Combine(appData ?? "", "Autodesk\\InvSvr_x64_NAVMAN_18 2021"));
                 if (logMessage != null) logMessage.Invoke(string.Format("[{0:HH:mm:ss}] 已清理软件用户配置信息文件", DateTime.Now));
                 if (updateProgress != null) updateProgress.Invoke(70);
                 string currentUserName = CleanerHelpers.GetCurrentUserName();

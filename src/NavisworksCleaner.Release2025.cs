@@ -60,7 +60,7 @@ namespace Norreren
                     updateProgress(40);
 
                 // 删除注册表关联信息（2025）
-                string[] uninstallKeys = {
+                string[] installerProductKeys = {
                     @"SOFTWARE\Classes\Installer\Products\13F6CCDC52020094E8B95D267B60796B",
                     @"SOFTWARE\Classes\Installer\Products\5046ED12ED1996A48ABF8483747F206C",
                     @"SOFTWARE\Classes\Installer\Products\078E702D7936E7147BDD27B0BF5E983A",
@@ -81,7 +81,7 @@ namespace Norreren
                 // These Installer\Products IDs are the same sixteen that appear under
                 // UserData\S-1-5-18\Products further down. Add or remove an ID in both lists
                 // together.
-                foreach (string key in uninstallKeys)
+                foreach (string key in installerProductKeys)
                     DeleteRegistryKey(RegistryHive.LocalMachine, key);
                 if (logMessage != null)
                     logMessage(string.Format("[{0:HH:mm:ss}] 已清理主程序注册表关联信息", DateTime.Now));
@@ -247,7 +247,7 @@ namespace Norreren
                             DeleteRegistryKey(RegistryHive.LocalMachine, key);
                         // Uninstall entries for the shared components. One is keyed by name rather
                         // than a GUID, so it is listed in full.
-                        string[] withoutKeys2025 = {
+                        string[] sharedUninstallKeys = {
                             @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{A3158B3E-5F28-358A-BF1A-9532D8EBC811}",
                             @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk Identity Manager",
                             @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{1DE5A545-756A-4CEE-9BFC-B3A50404D7BA}",
@@ -255,11 +255,11 @@ namespace Norreren
                             @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{5F83D78D-0564-3E07-AFD3-DD095096B3C0}",
                             @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{1EDD27C4-A3B8-3FD1-9DE2-42E470B52B02}"
                         };
-                        foreach (string key in withoutKeys2025)
+                        foreach (string key in sharedUninstallKeys)
                             DeleteRegistryKey(RegistryHive.LocalMachine, key);
                         // These seven UserData IDs are the same set as the Installer\Products list
                         // that follows, in a different order. Keep the two lists matched.
-                        string[] withoutKeys2025_1 = {
+                        string[] sharedUserDataKeys = {
                             @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\545A5ED1A657EEC4B9CF3B5A40407DAB",
                             @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\188C81FD9080EEA4DA8EEF7D30884281",
                             @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\7AA7171142FF5684D9695F343EC65048",
@@ -268,10 +268,10 @@ namespace Norreren
                             @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\4317D712144F49B3A8BA3671C529829A",
                             @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\4C72DDE18B3A1DF3D92E244E075BB220"
                         };
-                        foreach (string key in withoutKeys2025_1)
+                        foreach (string key in sharedUserDataKeys)
                             DeleteRegistryKey(RegistryHive.LocalMachine, key);
                         // Same seven IDs as the UserData list above.
-                        string[] withoutKeys2025_2 = {
+                        string[] sharedInstallerProductKeys = {
                             @"SOFTWARE\Classes\Installer\Products\4C72DDE18B3A1DF3D92E244E075BB220",
                             @"SOFTWARE\Classes\Installer\Products\545A5ED1A657EEC4B9CF3B5A40407DAB",
                             @"SOFTWARE\Classes\Installer\Products\188C81FD9080EEA4DA8EEF7D30884281",
@@ -280,7 +280,7 @@ namespace Norreren
                             @"SOFTWARE\Classes\Installer\Products\D87D38F5465070E3FA3DDD9005693B0C",
                             @"SOFTWARE\Classes\Installer\Products\4317D712144F49B3A8BA3671C529829A"
                         };
-                        foreach (string key in withoutKeys2025_2)
+                        foreach (string key in sharedInstallerProductKeys)
                             DeleteRegistryKey(RegistryHive.LocalMachine, key);
                         // 删除共享组件相关目录（2025）
                         DeleteDirectory(@"C:\Program Files\Autodesk\AdODIS");

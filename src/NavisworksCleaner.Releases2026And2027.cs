@@ -96,7 +96,7 @@ namespace Norreren
 
                 // Entries under Uninstall are what the installed-programs list shows. Deleting
                 // them removes those entries from the list.
-                string[] uninstWelist = {
+                string[] uninstallKeys = {
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{05BC6921-2026-49D7-A01B-4A9DBE15581D}",
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{1DAE3481-2026-46E6-A564-4C485D16FA1D}",
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{71168559-1BF3-326F-B57F-B5E00F4E697F}",
@@ -114,7 +114,7 @@ namespace Norreren
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{991DDDE2-5DF8-0804-B6F2-7A8DE45C9E92}",
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{D207E870-6397-417E-B7DD-720BFBE589A3}"
                 };
-                foreach (string u in uninstWelist) DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, u);
+                foreach (string u in uninstallKeys) DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, u);
 
                 // Same fifteen product keys as regInstaller above, under UserData\S-1-5-18; keep
                 // both lists equal.

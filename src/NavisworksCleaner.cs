@@ -121,10 +121,10 @@ namespace Norreren
                 string editBox2Content = GetRegistryValue(RegistryHive.CurrentUser, "SOFTWARE\\NavisworksCleaner", "EditBox2Content", logMessage) ?? "";
                 // The notice is suppressed only when the value is exactly "1". A missing value
                 // becomes "" and the notice is still shown.
-                bool isContentCorrect = editBox2Content == "1";
+                bool noticeSuppressed = editBox2Content == "1";
                 // The shorter overloads pass no message box, and CleanAll passes none for each
                 // year, so no per-year notice is shown in those cases.
-                if (!isContentCorrect && showMessageBox != null)
+                if (!noticeSuppressed && showMessageBox != null)
                 {
                     showMessageBox(string.Format(CleanCompleteTip, year), 
                         $"Navisworks {year} 清理完成", 
@@ -199,8 +199,8 @@ namespace Norreren
                 // 显示清理完成提示
                 string editBox2Content = GetRegistryValue(RegistryHive.CurrentUser, "SOFTWARE\\NavisworksCleaner", "EditBox2Content", logMessage) ?? "";
                 // Same opt-out rule as the single-year notice: only "1" suppresses it.
-                bool isContentCorrect = editBox2Content == "1";
-                if (!isContentCorrect && showMessageBox != null)
+                bool noticeSuppressed = editBox2Content == "1";
+                if (!noticeSuppressed && showMessageBox != null)
                 {
                     showMessageBox(CleanAllCompleteTip, 
                         "Navisworks 全版本清理完成", 

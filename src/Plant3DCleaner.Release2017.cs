@@ -297,10 +297,10 @@ public partial class Plant3DCleaner : ICleaner
                 // loop.
                 DeleteRegistryKey(RegistryHive.LocalMachine, path);
             }
-            string[] upidirect = { "{28B89EEF-0001-0000-0102-CF3F3A09B77D}", "{28B89EEF-0001-0804-1102-CF3F3A09B77D}",
+            string[] upi2Guids = { "{28B89EEF-0001-0000-0102-CF3F3A09B77D}", "{28B89EEF-0001-0804-1102-CF3F3A09B77D}",
             "{28B89EEF-0004-0000-5102-CF3F3A09B77D}","{28B89EEF-0017-0000-0102-CF3F3A09B77D}", "{28B89EEF-0017-0000-3102-CF3F3A09B77D}","{28B89EEF-0017-0804-1102-CF3F3A09B77D}", "{28B89EEF-0017-0804-2102-CF3F3A09B77D}","{3E1EE91A-E347-5410-8EAE-06A0E8618BC4}","{5F0F7049-0000-1033-0102-73A6DA3D7FA6}","{7758802D-9486-4883-9927-CCAC366A3BA4}","{EB6FE58F-8576-4272-BB9C-6B47D9EDFA4D}" ,
             };
-            foreach (string path in upidirect)
+            foreach (string path in upi2Guids)
             {
                 // Each entry already carries its braces and no leading backslash, so joining gives
                 // a full key path, e.g. "{28B89EEF-0001-0000-0102-CF3F3A09B77D}" becomes
@@ -308,20 +308,20 @@ public partial class Plant3DCleaner : ICleaner
                 DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\UPI2\" + path);
             }
 
-            string[] generalregnm = {
+            string[] currentUserKeys = {
                 @"SOFTWARE\Autodesk\AutoCAD\R21.0",
                 @"SOFTWARE\Autodesk\Inventor Server SDK ACAD 2017",
                  @"SOFTWARE\Autodesk\Autodesk ReCap 360"
             };
             
-            foreach (string path in generalregnm)
+            foreach (string path in currentUserKeys)
             {
                 // The same key names are now removed from CurrentUser, which is the hive of the
                 // account the process runs as, not of every user on the machine.
                 DeleteRegistryKey(RegistryHive.CurrentUser,path);
             }
 
-                 string[] grfdregnm = {
+                 string[] uninstallKeys = {
                  @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{276A67E0-71EB-4827-B5F7-2ACF02BC1A5B}",
                  @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-0001-0000-0102-CF3F3A09B77D}",
                  @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{28B89EEF-0001-0804-1102-CF3F3A09B77D}",
@@ -340,12 +340,12 @@ public partial class Plant3DCleaner : ICleaner
                  @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk ReCap 360"
             };
 
-            foreach (string path2 in grfdregnm)
+            foreach (string path2 in uninstallKeys)
             {
                 DeleteRegistryKey(RegistryHive.LocalMachine,path2);
             }
 
-            string[] wowregnm = {
+            string[] wow6432UninstallKeys = {
                     @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{063925DB-9D8C-48E2-8F04-1B7038B6C783}",
                     @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{27C15055-713B-4D0E-881F-19598A2DFD59}",
                     @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{8600F844-9AA5-412E-B6F2-F9C6CBCFD268}",
@@ -353,7 +353,7 @@ public partial class Plant3DCleaner : ICleaner
                     @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk Desktop App"
             };
 
-            foreach (string path1 in wowregnm)
+            foreach (string path1 in wow6432UninstallKeys)
             {
                 // These uninstall entries are named by their explicit WOW6432Node path, the place
                 // where 32-bit programs register on 64-bit Windows.

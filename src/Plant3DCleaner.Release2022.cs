@@ -145,7 +145,7 @@ namespace Norreren
                 string? currentUserSid = WindowsIdentity.GetCurrent().User?.Value;
                 if (!string.IsNullOrEmpty(currentUserSid))
                 {
-                    // These four packed codes also appear in locMachInstKeys, so keep both lists
+                    // These four packed codes also appear in currentUserInstallerKeys, so keep both lists
                     // in step.
                     string[] userGuids = new string[] { "0B0A66C1E4877774793B398F341D8CFC", "5598AE64926DE3B4AA0F1D6330D1C759", "BC94E2C9176FCE740839CCA178949AA2", "F943B2917F3CEBB44BE900DDB42D3837" };
                     foreach (var guid in userGuids)
@@ -156,8 +156,8 @@ namespace Norreren
 
                 // This covers the Products and Features entries for the four per-user packed
                 // codes.
-                string[] locMachInstKeys = new string[] { @"SOFTWARE\Microsoft\Installer\Products\0B0A66C1E4877774793B398F341D8CFC", @"SOFTWARE\Microsoft\Installer\Products\5598AE64926DE3B4AA0F1D6330D1C759", @"SOFTWARE\Microsoft\Installer\Products\BC94E2C9176FCE740839CCA178949AA2", @"SOFTWARE\Microsoft\Installer\Products\F943B2917F3CEBB44BE900DDB42D3837", @"SOFTWARE\Microsoft\Installer\Features\0B0A66C1E4877774793B398F341D8CFC", @"SOFTWARE\Microsoft\Installer\Features\5598AE64926DE3B4AA0F1D6330D1C759", @"SOFTWARE\Microsoft\Installer\Features\BC94E2C9176FCE740839CCA178949AA2", @"SOFTWARE\Microsoft\Installer\Features\F943B2917F3CEBB44BE900DDB42D3837" };
-                foreach (var key in locMachInstKeys)
+                string[] currentUserInstallerKeys = new string[] { @"SOFTWARE\Microsoft\Installer\Products\0B0A66C1E4877774793B398F341D8CFC", @"SOFTWARE\Microsoft\Installer\Products\5598AE64926DE3B4AA0F1D6330D1C759", @"SOFTWARE\Microsoft\Installer\Products\BC94E2C9176FCE740839CCA178949AA2", @"SOFTWARE\Microsoft\Installer\Products\F943B2917F3CEBB44BE900DDB42D3837", @"SOFTWARE\Microsoft\Installer\Features\0B0A66C1E4877774793B398F341D8CFC", @"SOFTWARE\Microsoft\Installer\Features\5598AE64926DE3B4AA0F1D6330D1C759", @"SOFTWARE\Microsoft\Installer\Features\BC94E2C9176FCE740839CCA178949AA2", @"SOFTWARE\Microsoft\Installer\Features\F943B2917F3CEBB44BE900DDB42D3837" };
+                foreach (var key in currentUserInstallerKeys)
                 {
                     // Every path in this list is removed under the current user hive.
                     DeleteRegistryKey(RegistryHive.CurrentUser, key);

@@ -92,7 +92,7 @@ namespace Norreren
 
                 // 步骤6：清理软件安装位置注册表 - 60%
                 if (updateProgress != null) updateProgress(60);
-                string[] upiFolders = {
+                string[] upiGuids = {
                     "{28B89EEF-3001-0000-0102-CF3F3A09B77D}",
                     "{28B89EEF-3001-0804-1102-CF3F3A09B77D}",
                     "{28B89EEF-3004-0000-5102-CF3F3A09B77D}",
@@ -101,31 +101,31 @@ namespace Norreren
                     "{28B89EEF-3017-0804-1102-CF3F3A09B77D}",
                     "{28B89EEF-3017-0804-2102-CF3F3A09B77D}"
                 };
-                foreach (string upiFolder in upiFolders)
+                foreach (string upiGuid in upiGuids)
                 {
                     // The UPI2 entries are keyed by the unpacked braced GUIDs, the same ones that
                     // appear under Uninstall and SharedComponents below.
-                    DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\UPI2\" + upiFolder);
+                    DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\UPI2\" + upiGuid);
                 }
                 // Deleting R23.1 here also removes the ACAD-3017:804 subkey step 1 read from, so
                 // that read cannot be moved after this step.
-                string[] localMachineFolders = {
+                string[] localMachineKeys = {
                     @"SOFTWARE\Autodesk\AutoCAD\R23.1",
                     @"SOFTWARE\Autodesk\AutoCAD Plant 3D 2020 - 简体中文 (Simplified Chinese)",
                     @"SOFTWARE\Autodesk\Autodesk Desktop App"
                 };
-                foreach (string folder in localMachineFolders)
+                foreach (string key in localMachineKeys)
                 {
-                    DeleteRegistryKey(RegistryHive.LocalMachine, folder);
+                    DeleteRegistryKey(RegistryHive.LocalMachine, key);
                 }
                 // HKCU R23.1 holds per-user profiles and settings of the account this process runs
                 // under. Other users' hives are not touched.
-                string[] currentUserFolders = {
+                string[] currentUserKeys = {
                     @"SOFTWARE\Autodesk\AutoCAD\R23.1"
                 };
-                foreach (string folder in currentUserFolders)
+                foreach (string key in currentUserKeys)
                 {
-                    DeleteRegistryKey(RegistryHive.CurrentUser, folder);
+                    DeleteRegistryKey(RegistryHive.CurrentUser, key);
                 }
                 string[] uninstallKeys = {
                     // 主程序
@@ -349,16 +349,16 @@ namespace Norreren
                 if (updateProgress != null) updateProgress(60);
                 // Deleting R24.0 removes the key step 1 read the install folder from, so that read
                 // must stay before this step.
-                string[] localMachineFolders = {
+                string[] localMachineKeys = {
                     @"SOFTWARE\Autodesk\AutoCAD\R24.0",
                     @"SOFTWARE\Autodesk\AutoCAD Plant 3D 2021 - 简体中文 (Simplified Chinese)",
                     @"SOFTWARE\Autodesk\Autodesk Desktop App"
                 };
-                foreach (string folder in localMachineFolders)
+                foreach (string key in localMachineKeys)
                 {
-                    if (cleanSharedComponents || !folder.EndsWith(@"\Autodesk Desktop App")) DeleteRegistryKey(RegistryHive.LocalMachine, folder);
+                    if (cleanSharedComponents || !key.EndsWith(@"\Autodesk Desktop App")) DeleteRegistryKey(RegistryHive.LocalMachine, key);
                 }
-                string[] upiFolders = {
+                string[] upiGuids = {
                     "{28B89EEF-4101-0000-0102-CF3F3A09B77D}",
                     "{28B89EEF-4101-0804-1102-CF3F3A09B77D}",
                     "{28B89EEF-4104-0000-5102-CF3F3A09B77D}",
@@ -366,16 +366,16 @@ namespace Norreren
                     "{28B89EEF-4117-0000-3102-CF3F3A09B77D}",
                     "{28B89EEF-4117-0804-2102-CF3F3A09B77D}"
                 };
-                foreach (string upiFolder in upiFolders)
+                foreach (string upiGuid in upiGuids)
                 {
-                    DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\UPI2\" + upiFolder);
+                    DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\UPI2\" + upiGuid);
                 }
-                string[] currentUserFolders = {
+                string[] currentUserKeys = {
                     @"SOFTWARE\Autodesk\AutoCAD\R24.0"
                 };
-                foreach (string folder in currentUserFolders)
+                foreach (string key in currentUserKeys)
                 {
-                    DeleteRegistryKey(RegistryHive.CurrentUser, folder);
+                    DeleteRegistryKey(RegistryHive.CurrentUser, key);
                 }
                 string[] uninstallKeys = {
                     // 主程序

@@ -238,9 +238,9 @@ namespace Norreren
                 {
                     // The same path is tried both as a directory and as a file, so it is removed
                     // whichever kind of entry exists there.
-                    string ADTD = Path.Combine(appData, "Autodesk\\Autodesk Desktop App");
-                    DeleteDirectorySafe(ADTD);
-                    DeleteFileSafe(ADTD);
+                    string desktopAppPath = Path.Combine(appData, "Autodesk\\Autodesk Desktop App");
+                    DeleteDirectorySafe(desktopAppPath);
+                    DeleteFileSafe(desktopAppPath);
                 }
                 if (logMessage != null) logMessage($"[{DateTime.Now:HH:mm:ss}] 8. 已清理软件用户配置信息文件");
 

@@ -92,7 +92,7 @@ namespace Norreren
             // so keep the two lists in step when adding or removing a product.
             // 9D8A9063C0CFB9C4F985B0D1A1F45E65 is removed here on every run, while its UserData
             // entry is removed only in the shared-component branch.
-            string[] uninstallKeys = new string[]
+            string[] installerProductKeys = new string[]
             {
                 @"SOFTWARE\Classes\Installer\Products\2CF713C866D81124CBCE67B497FE0379",
                 @"SOFTWARE\Classes\Installer\Products\4EB483AA808101000000797E7D0DB071",
@@ -115,7 +115,7 @@ namespace Norreren
             };
             // The Classes\Installer\Products keys are deleted from LocalMachine, one key per
             // product code.
-            foreach (string subKey in uninstallKeys)
+            foreach (string subKey in installerProductKeys)
                 DeleteRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, subKey);
             if (logMessage != null)
                 logMessage($"[{DateTime.Now:HH:mm:ss}] 6. 已清理主程序注册表关联信息");

@@ -119,7 +119,7 @@ namespace Norreren
             if (updateProgress != null) updateProgress(50);
 
             // 步骤4：清理卸载注册表 + 更新相关注册表
-            string[] uninstallKeys = new[] {
+            string[] installerProductKeys = new[] {
                 @"SOFTWARE\Classes\Installer\Products\13F6CCDC22022094E8B95D267B60796B",
                 @"SOFTWARE\Classes\Installer\Products\3A0ABB24C08A9584384E319011274AAD",
                 @"SOFTWARE\Classes\Installer\Products\4EB483AA102201000000797E7D0D221A",
@@ -183,7 +183,7 @@ namespace Norreren
             };
             // The summary line after this loop is written whether or not any of these keys
             // existed.
-            foreach (var key in uninstallKeys)
+            foreach (var key in installerProductKeys)
             {
                 DeleteRegistryKey(RegistryHive.LocalMachine, key);
             }

@@ -331,7 +331,7 @@ namespace Norreren
                 DeleteRegistryKey(RegistryHive.LocalMachine, key);
             }
 
-            string[] wow6432NodeKeys = {
+            string[] productKeys2026 = {
                 @"SOFTWARE\Autodesk\Revit\2026",
                 @"SOFTWARE\Autodesk\Revit\Autodesk Revit 2026",
                 @"SOFTWARE\Autodesk\Extensions\2026",
@@ -347,7 +347,7 @@ namespace Norreren
                 @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Personal Accelerator for Revit"
             };
 
-            foreach (string key in wow6432NodeKeys)
+            foreach (string key in productKeys2026)
             {
                 // All of these are deleted from the same HKLM hive as the lists above.
                 DeleteRegistryKey(RegistryHive.LocalMachine, key);
