@@ -356,8 +356,7 @@ namespace Norreren
             }
             catch (Exception ex)
             {
-                string msg = "解压 ZIP 文件失败：" + ex.Message;
-                throw new Exception(msg, ex);
+                throw new Exception("解压 ZIP 文件失败：" + ex.Message, ex);
             }
             finally
             {

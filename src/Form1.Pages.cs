@@ -1038,15 +1038,14 @@ namespace Norreren
         private DialogResult? ShowMessageBoxDirectly(string text, string caption, MessageBoxButtons buttons,
             MessageBoxIcon icon, bool topMost)
         {
-            Form owner = this;
             // The previous TopMost value is captured so it can be put back after the modal box
             // closes. When topMost is false the window is never touched.
-            bool restore = owner.TopMost;
+            bool restore = TopMost;
             if (topMost)
-                owner.TopMost = true;
-            DialogResult result = MessageBox.Show(owner, text, caption, buttons, icon);
+                TopMost = true;
+            DialogResult result = MessageBox.Show(this, text, caption, buttons, icon);
             if (topMost)
-                owner.TopMost = restore;
+                TopMost = restore;
             return result;
         }
 

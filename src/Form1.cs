@@ -693,8 +693,8 @@ namespace Norreren
                         string exePath = Application.ExecutablePath;
                         // The path is quoted so that an install folder containing spaces is still
                         // parsed as one executable path when Windows runs the entry at logon.
-                        string valueWithParam = "\"" + exePath + "\"";
-                        key.SetValue(STARTUP_VALUE_NAME, valueWithParam);
+                        string quotedExePath = "\"" + exePath + "\"";
+                        key.SetValue(STARTUP_VALUE_NAME, quotedExePath);
                     }
                     else
                     {

@@ -306,10 +306,7 @@ namespace Norreren
 
                 if ((silentValue ?? "") != "1" && showMessageBox != null)
                 {
-                    string tip = CleanAllCompleteTip;
-                    string caption = "Revit 全版本清理完成";
-
-                    showMessageBox.Invoke(tip, caption,
+                    showMessageBox.Invoke(CleanAllCompleteTip, "Revit 全版本清理完成",
                         MessageBoxButtons.OK,
                         MessageBoxIcon.Information,
                         true);

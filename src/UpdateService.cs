@@ -18,7 +18,7 @@ namespace Norreren
         private static string _infoTxtFontPrimaryUrl = null;
         private static string _infoTxtFontFallbackUrl = null;
 
-        private static string LoginService_ExtractJsonField(string json, string key)
+        private static string ExtractJsonField(string json, string key)
         {
             // 复用 LoginService 中相同逻辑的简化版本
             if (string.IsNullOrEmpty(json) || string.IsNullOrEmpty(key)) return string.Empty;
@@ -85,11 +85,10 @@ namespace Norreren
         {
             try
             {
-                string url = UpdateInfoUrl;
                 string fallbackUrl = "http://www.update-server.example/Autodesk/SettingApi.ashx?action=updateinfo";
 
                 string response = HttpClientHelper.DownloadStringWithFallback(
-                    url,
+                    UpdateInfoUrl,
                     fallbackUrl,
                     5,
                     1,
@@ -107,14 +106,14 @@ namespace Norreren
                 if (log != null) log("已获取后台更新配置，长度: " + response.Length.ToString() + " 字符");
 
                 // 解析响应
-                string version = LoginService_ExtractJsonField(response, "version");
-                string url_download = LoginService_ExtractJsonField(response, "url");
-                string sizeStr = LoginService_ExtractJsonField(response, "size");
-                string md5 = LoginService_ExtractJsonField(response, "md5");
-                string forceStr = LoginService_ExtractJsonField(response, "force");
-                string logContent = LoginService_ExtractJsonField(response, "log");
+                string version = ExtractJsonField(response, "version");
+                string downloadUrl = ExtractJsonField(response, "url");
+                string sizeStr = ExtractJsonField(response, "size");
+                string md5 = ExtractJsonField(response, "md5");
+                string forceStr = ExtractJsonField(response, "force");
+                string logContent = ExtractJsonField(response, "log");
 
-                if (string.IsNullOrEmpty(version) || string.IsNullOrEmpty(url_download))
+                if (string.IsNullOrEmpty(version) || string.IsNullOrEmpty(downloadUrl))
                 {
                     if (log != null) log("后台接口返回的版本信息不完整，尝试 info.txt。");
                     return null;
@@ -122,7 +121,7 @@ namespace Norreren
 
                 VersionInfo info = new VersionInfo();
                 info.Version = version;
-                info.DownloadUrl = url_download;
+                info.DownloadUrl = downloadUrl;
                 
                 long size;
                 if (!string.IsNullOrEmpty(sizeStr) && long.TryParse(sizeStr, out size))
