@@ -403,9 +403,6 @@ namespace Norreren
             DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\AutoCAD 2014 - 简体中文 (Simplified Chinese)");
             DeleteFile(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk\Autodesk 360.lnk");
             DeleteDirectory(@"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\Autodesk ReCap");
-            // The 2014 materials folder is removed here only when cleanSharedComponents is set.
-            if (cleanSharedComponents)
-                DeleteDirectory(@"C:\Program Files (x86)\Common Files\Autodesk Shared\Materials\2014");
             if (logMessage != null)
             {
                 logMessage(string.Format("[{0:HH:mm:ss}] 3. 已清理开始菜单相关信息", DateTime.Now));
