@@ -55,7 +55,7 @@ namespace Norreren
                             @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{FF0B7F05-085E-3B7B-AD5A-7C36D2797B83}"
                         };
                         // These use the plain Uninstall path, not the WOW6432Node path that
-                        // injWow6432 names explicitly.
+                        // inventorWow6432 names explicitly.
                         foreach (var key in shadowKeysLM64) DeleteRegistryKey(RegistryHive.LocalMachine, key);
 
                         string[] upiKeysLM = new string[]
@@ -130,14 +130,14 @@ namespace Norreren
                         };
                         foreach (var key in ddcPropsLM) DeleteRegistryKey(RegistryHive.LocalMachine, key);
 
-                        string[] injWow6432 = new string[]
+                        string[] inventorWow6432 = new string[]
                         {
                             @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{3B564A94-BA47-4E42-ACD6-B5C35291210B}",
                             @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{8E133591-B0FD-4DB0-B60E-FB593CAF72B0}",
                             @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{9E728FC7-CC88-4CBD-A1A2-094E27F05EF1}",
                             @"SOFTWARE\WOW6432Node\Autodesk\Installer\SharedComponents\{8E133591-B0FD-4DB0-B60E-FB593CAF72B0}"
                         };
-                        foreach (var key in injWow6432) DeleteRegistryKey(RegistryHive.LocalMachine, key);
+                        foreach (var key in inventorWow6432) DeleteRegistryKey(RegistryHive.LocalMachine, key);
 
                         // These absolute paths are used exactly as written. They are not derived
                         // from environment or shell folder settings.
@@ -177,7 +177,7 @@ namespace Norreren
                 }
 
                 // Read the install location before the RegistryVersion27.0 key is deleted in
-                // injKeys. After that deletion the path can no longer be found.
+                // inventorKeys. After that deletion the path can no longer be found.
                 string inventorInstallDir = GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\Inventor\RegistryVersion27.0", "InstallLocation", logMessage);
 
                 // Kill these processes before the directory deletes that follow, so their files
@@ -189,7 +189,7 @@ namespace Norreren
 
                 DeleteDirectory(inventorInstallDir);
                 // Like inventorInstallDir, these two lookups must run before their keys, DWG TrueView\R21 and
-                // DesktopContent2023, are deleted in injKeys.
+                // DesktopContent2023, are deleted in inventorKeys.
                 DeleteDirectory(GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\DWG TrueView\R21\dwgviewr-6101:409", "Location", logMessage));
                 DeleteDirectory(GetRegistryValue(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\DesktopContent2023", "InstallLocation", logMessage));
                 // If the lookup returned null, string concatenation logs an empty path here.
@@ -209,7 +209,7 @@ namespace Norreren
                 if (logMessage != null) logMessage("[" + DateTime.Now.ToString("HH:mm:ss") + "] 已清理开始菜单和桌面图标");
                 if (updateProgress != null) updateProgress(30);
 
-                string[] injInstKeys = new string[]
+                string[] inventorInstKeys = new string[]
                 {
                     @"SOFTWARE\Classes\Installer\Products\454277CF91BB00008002444B95252072",
                     @"SOFTWARE\Classes\Installer\Products\073699C633A5D7C44994F34E436D2A37",
@@ -228,13 +228,13 @@ namespace Norreren
                     @"SOFTWARE\Classes\Installer\Products\FEE98B82701600001720FCF3A3907BD7",
                     @"SOFTWARE\Classes\Installer\Products\FEE98B82701640801820FCF3A3907BD7"
                 };
-                // The same 16 packed codes appear in injLocPropsKeys, in a different order. Update
+                // The same 16 packed codes appear in inventorLocPropsKeys, in a different order. Update
                 // both lists together.
-                foreach (var key in injInstKeys) DeleteRegistryKey(RegistryHive.LocalMachine, key);
+                foreach (var key in inventorInstKeys) DeleteRegistryKey(RegistryHive.LocalMachine, key);
                 if (logMessage != null) logMessage("[" + DateTime.Now.ToString("HH:mm:ss") + "] 已清理主程序注册表关联信息");
                 if (updateProgress != null) updateProgress(40);
 
-                string[] injKeys = new string[]
+                string[] inventorKeys = new string[]
                 {
                     @"SOFTWARE\Autodesk\Autodesk Desktop App",
                     @"SOFTWARE\Autodesk\CatalogBrowserAddin2023",
@@ -248,7 +248,7 @@ namespace Norreren
                 };
                 // This deletes the keys read at the lookups above. Any new lookup of these keys
                 // must come before this loop.
-                foreach (var key in injKeys) DeleteRegistryKey(RegistryHive.LocalMachine, key);
+                foreach (var key in inventorKeys) DeleteRegistryKey(RegistryHive.LocalMachine, key);
 
                 // Entries here are bare braced GUIDs, unlike the other lists. The UPI2 prefix is
                 // added in the loop below.
@@ -270,7 +270,7 @@ namespace Norreren
                     @"{EB8768E8-B694-4478-9308-00D67A2DFFC8}",
                     @"{FE68B0A7-9C47-4D51-962F-5F7FF57352A8}"
                 };
-                // The {98537105-...} entry is also removed as an Uninstall key in injLocKeys.
+                // The {98537105-...} entry is also removed as an Uninstall key in inventorLocKeys.
                 foreach (var key in upiKeys) DeleteRegistryKey(RegistryHive.LocalMachine, @"SOFTWARE\Autodesk\UPI2\" + key);
 
                 // CurrentUser is the hive of the account running the process. Other user profiles
@@ -279,7 +279,7 @@ namespace Norreren
                 DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Inventor\RegistryVersion27.0");
                 DeleteRegistryKey(RegistryHive.CurrentUser, @"SOFTWARE\Autodesk\Inventor Electrical Catalog Browser 2023");
 
-                string[] injLocKeys = new string[]
+                string[] inventorLocKeys = new string[]
                 {
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{EB10BACF-D730-30E9-8165-8809C7D40907}",
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{B1FACC64-6C30-3AF7-BA26-19BB75556E91}",
@@ -304,9 +304,9 @@ namespace Norreren
                 };
                 // The last entry is the only one under WOW6432Node. All the others use the plain
                 // Uninstall path.
-                foreach (var key in injLocKeys) DeleteRegistryKey(RegistryHive.LocalMachine, key);
+                foreach (var key in inventorLocKeys) DeleteRegistryKey(RegistryHive.LocalMachine, key);
 
-                string[] injLocPropsKeys = new string[]
+                string[] inventorLocPropsKeys = new string[]
                 {
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\078E702D7936E7147BDD27B0BF5E983A",
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\50173589BCCF77548A938261DF7EB5D5",
@@ -325,9 +325,9 @@ namespace Norreren
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\FEE98B82701600001720FCF3A3907BD7",
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\FEE98B82701640801820FCF3A3907BD7"
                 };
-                // Same code set as injInstKeys. This list covers the LocalSystem UserData side of
+                // Same code set as inventorInstKeys. This list covers the LocalSystem UserData side of
                 // each product.
-                foreach (var key in injLocPropsKeys) DeleteRegistryKey(RegistryHive.LocalMachine, key);
+                foreach (var key in inventorLocPropsKeys) DeleteRegistryKey(RegistryHive.LocalMachine, key);
                 if (logMessage != null) logMessage("[" + DateTime.Now.ToString("HH:mm:ss") + "] 已清理软件安装位置注册表信息");
                 if (updateProgress != null) updateProgress(60);
 
