@@ -68,7 +68,6 @@ namespace Norreren
                     @"SOFTWARE\Classes\Installer\Products\0E617BB000810170000090D72C3F45FD",
                     @"SOFTWARE\Classes\Installer\Products\48C72DE60000330110204DADFECF322C",
                     @"SOFTWARE\Classes\Installer\Products\7437DD6B89F10F447A97AA85199A9FCD",
-                    @"SOFTWARE\Classes\Installer\Products\9D8A9063C0CFB9C4F985B0D1A1F45E65",
                     @"SOFTWARE\Classes\Installer\Products\B2FDBDCEE3CD00005A5F0F3B67BCB6A4",
                     @"SOFTWARE\Classes\Installer\Products\B2FDBDCEE3CD40805A5F0F3B67BCB6A4",
                     @"SOFTWARE\Classes\Installer\Products\CDC46CD50C554080FA1E8429EB1C462D",
@@ -224,6 +223,7 @@ namespace Norreren
                         foreach (var path2 in sharedKeys1) DeleteRegistryKey(RegistryHive.LocalMachine, path2);
 
                         string[] sharedKeys2 = {
+                            @"SOFTWARE\Classes\Installer\Products\9D8A9063C0CFB9C4F985B0D1A1F45E65",
                             @"SOFTWARE\Classes\Installer\Products\23AD5CE6D20D4D743A4C89C8B11C5AEF",
                             @"SOFTWARE\Classes\Installer\Products\6F7DA77177C905E4AB357B52C9F582D2",
                             @"SOFTWARE\Classes\Installer\Products\911DEDCF969A84E4A8232DA16D0B2335",

@@ -426,9 +426,6 @@ namespace Norreren
             {
                 @"SOFTWARE\Classes\Installer\Products\0A4B643700210110804007C5D0680240",
                 @"SOFTWARE\Classes\Installer\Products\0A4B643700211110804007C5D0680240",
-                @"SOFTWARE\Classes\Installer\Products\2C7380F890EE3094883F9167EFF7FFE4",
-                @"SOFTWARE\Classes\Installer\Products\5171575B01CE9D34C859261E634833FE",
-                @"SOFTWARE\Classes\Installer\Products\9CD02456E603173409F54FCDB314E825",
                 @"SOFTWARE\Classes\Installer\Products\D880FF42FCDCC084A8B4891FA445AC8A"
             };
 
@@ -453,14 +450,8 @@ namespace Norreren
                 @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{7346B4A0-1200-0111-0804-705C0D862004}",
                 @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk Revit Architecture 2012",
                 @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{24FF088D-CDCF-480C-8A4B-98F14A54CAA8}",
-                @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{65420DC9-306E-4371-905F-F4DC3B418E52}",
-                @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{8F0837C2-EE09-4903-88F3-1976FE7FFF4E}",
-                @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{B5751715-EC10-43D9-8C95-62E1368433EF}",
                 @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\0A4B643700210110804007C5D0680240",
                 @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\0A4B643700211110804007C5D0680240",
-                @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\2C7380F890EE3094883F9167EFF7FFE4",
-                @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\5171575B01CE9D34C859261E634833FE",
-                @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\9CD02456E603173409F54FCDB314E825",
                 @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\D880FF42FCDCC084A8B4891FA445AC8A"
             };
 
@@ -528,9 +519,6 @@ namespace Norreren
 
             DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Extensions 2012");
 
-            // The Materials\2012 folder is deleted here regardless of the shared components
-            // option.
-            DeleteDirectory(@"C:\Program Files (x86)\Common Files\Autodesk Shared\Materials\2012");
             if (logMessage != null)
             {
                 logMessage.Invoke($"[{DateTime.Now:HH:mm:ss}] 9. 已清理程序数据残留文件");
@@ -688,10 +676,7 @@ namespace Norreren
             {
                 @"SOFTWARE\Classes\Installer\Products\0A4B643700310150804007C5D0680240",
                 @"SOFTWARE\Classes\Installer\Products\0A4B643700311150804007C5D0680240",
-                @"SOFTWARE\Classes\Installer\Products\2A0C6C729CE2AEF4EBB256E9AA2C6CC8",
-                @"SOFTWARE\Classes\Installer\Products\9B21E606F14644642AA2FF83EA89A0DF",
-                @"SOFTWARE\Classes\Installer\Products\BEEBE7110BD58C34F96DDD85D31B25DD",
-                @"SOFTWARE\Classes\Installer\Products\CEE06785A6B84F3418AA96E683D1AFDD"
+                @"SOFTWARE\Classes\Installer\Products\2A0C6C729CE2AEF4EBB256E9AA2C6CC8"
             };
 
             // The 2013 product names are removed here and again under UserData\S-1-5-18 in step 7.
@@ -713,16 +698,10 @@ namespace Norreren
                 @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{7346B4A0-1300-0510-0804-705C0D862004}",
                 @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{7346B4A0-1300-0511-0804-705C0D862004}",
                 @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Autodesk Revit 2013",
-                @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{117EBEEB-5DB0-43C8-9FD6-DD583DB152DD}",
                 @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{27C6C0A2-2EC9-4FEA-BE2B-659EAAC2C68C}",
-                @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{58760EEC-8B6A-43F4-81AA-696E381DFADD}",
-                @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{606E12B9-641F-4644-A22A-FF38AE980AFD}",
                 @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\0A4B643700310150804007C5D0680240",
                 @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\0A4B643700311150804007C5D0680240",
-                @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\2A0C6C729CE2AEF4EBB256E9AA2C6CC8",
-                @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\9B21E606F14644642AA2FF83EA89A0DF",
-                @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\BEEBE7110BD58C34F96DDD85D31B25DD",
-                @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\CEE06785A6B84F3418AA96E683D1AFDD"
+                @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\2A0C6C729CE2AEF4EBB256E9AA2C6CC8"
             };
 
             foreach (string path in regPaths2)
@@ -786,9 +765,6 @@ namespace Norreren
 
             DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Extensions 2013");
             DeleteDirectory(@"C:\Program Files\Common Files\Autodesk Shared\Structural\COM\2013");
-            // The Materials\2013 folder is deleted here regardless of the shared components
-            // option.
-            DeleteDirectory(@"C:\Program Files (x86)\Common Files\Autodesk Shared\Materials\2013");
             if (logMessage != null)
             {
                 logMessage.Invoke($"[{DateTime.Now:HH:mm:ss}] 9. 已清理程序数据残留文件");

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
 
@@ -146,6 +147,29 @@ namespace Norreren.Tests
             Assert.NotNull(Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Autodesk\Autodesk Sync"));
             foreach (string dir in shared) Directory.Delete(dir, true);
             Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Autodesk\Autodesk Sync");
+        }
+
+        [Theory]
+        [InlineData(typeof(AutoCADCleaner), 2023, @"Installer\UserData\S-1-5-18\Products\5046ED12ED1996A48ABF8483747F206C", @"Installer\UserData\S-1-5-18\Products\37BAFE4CA89D67633A8F41F27CE8E03F", null)]
+        [InlineData(typeof(NavisworksCleaner), 2018, @"Installer\UserData\S-1-5-18\Products\0E617BB000810170000090D72C3F45FD", @"Classes\Installer\Products\9D8A9063C0CFB9C4F985B0D1A1F45E65", null)]
+        [InlineData(typeof(RevitCleaner), 2012, @"Classes\Installer\Products\0A4B643700210110804007C5D0680240", @"Classes\Installer\Products\2C7380F890EE3094883F9167EFF7FFE4", "2012")]
+        [InlineData(typeof(RevitCleaner), 2013, @"Classes\Installer\Products\0A4B643700310150804007C5D0680240", @"Installer\UserData\S-1-5-18\Products\9B21E606F14644642AA2FF83EA89A0DF", "2013")]
+        public void SharedInstallerEntriesStayWhenSharedCleanupIsOff(Type cleaner, int year, string own, string shared, string materials)
+        {
+            string[] keys = { own, shared };
+            for (int i = 0; i < 2; i++)
+                Registry.LocalMachine.CreateSubKey(keys[i] = (keys[i].StartsWith("Classes") ? @"SOFTWARE\" : @"SOFTWARE\Microsoft\Windows\CurrentVersion\") + keys[i]).Dispose();
+            // Revit's material library is shared by the releases of its year.
+            string materialsDir = @"C:\Program Files (x86)\Common Files\Autodesk Shared\Materials\" + (materials ?? "none");
+            if (materials != null) Directory.CreateDirectory(materialsDir);
+
+            ((ICleaner)Activator.CreateInstance(cleaner)).Clean(year, false, _ => { }, _ => { }, (text, caption, buttons, icon, topMost) => DialogResult.OK);
+
+            Assert.Null(Registry.LocalMachine.OpenSubKey(keys[0]));
+            Assert.NotNull(Registry.LocalMachine.OpenSubKey(keys[1]));
+            Assert.Equal(materials != null, Directory.Exists(materialsDir));
+            Registry.LocalMachine.DeleteSubKeyTree(keys[1]);
+            if (materials != null) Directory.Delete(materialsDir);
         }
 
         [Fact]
