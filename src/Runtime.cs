@@ -6,6 +6,7 @@ using System.Linq;
 using System.ServiceProcess;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Text.RegularExpressions;
 using Microsoft.Win32;
 using System.Management;
 
@@ -484,8 +485,8 @@ namespace Norreren
         {
             // Null or empty text never matches. The exclusion list is applied first and wins, so
             // text holding both a vendor keyword and, say, 'runtime' or 'sdk' returns false.
-            // Matching is a plain substring test on lower-cased text, so a keyword counts inside a
-            // longer word or path, not only as a whole word.
+            // Matching is on lower-cased text. 'autodesk' and the longer keywords count inside a
+            // longer word or path; the short ones count only as a whole word.
             if (string.IsNullOrEmpty(text))
                 return false;
 
@@ -509,11 +510,14 @@ namespace Norreren
                 "recap", "bim 360", "bim360", "results", "rex", "rsa"
             };
 
-            // Every entry is a substring test, so the short entries in this list match inside any
-            // longer text that happens to contain them.
+            // Entries of four letters or fewer match only where no letter or digit stands beside
+            // them, so "acad" in a hex product code or "rsa" in "universal" does not count. The
+            // longer entries are substring tests.
             foreach (string keyword in autodeskProductKeywords)
             {
-                if (lowerName.Contains(keyword))
+                if (keyword.Length <= 4 && keyword.All(char.IsLetter)
+                    ? Regex.IsMatch(lowerName, "(?<![a-z0-9])" + keyword + "(?![a-z0-9])")
+                    : lowerName.Contains(keyword))
                     return true;
             }
 

@@ -38,6 +38,12 @@ namespace Norreren.Tests
         public void DetectionFindsSeededResiduesOfEachKind()
         {
             SeedRegistryAndFolder();
+            // Neither is a vendor entry: one packed code holds the hex run "acad", one name holds "rsa".
+            const string features = @"SOFTWARE\Microsoft\Installer\Features\0F1E2D3CACAD4B5A69788796A5B4C3D2";
+            const string viewer = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\UniversalViewer";
+            Registry.CurrentUser.CreateSubKey(features).Dispose();
+            using (var key = Registry.LocalMachine.CreateSubKey(viewer))
+                key.SetValue("DisplayName", "Universal Viewer");
             File.Copy("/bin/sleep", "acad", true);
             Process.Start("chmod", "+x acad").WaitForExit();
             using (var process = Process.Start(new ProcessStartInfo(Path.GetFullPath("acad"), "60") { UseShellExecute = false }))
@@ -51,6 +57,7 @@ namespace Norreren.Tests
                     Assert.Contains(("UNINSTALL|LocalMachine|" + UninstallKey).ToLowerInvariant(), actions);
                     Assert.Contains(("FILE|" + Folder).ToLowerInvariant(), actions);
                     Assert.Contains("process|" + process.Id, actions);
+                    Assert.DoesNotContain(actions, a => a.EndsWith(features.ToLowerInvariant()) || a.EndsWith(viewer.ToLowerInvariant()));
                 }
                 finally
                 {
