@@ -150,25 +150,30 @@ namespace Norreren.Tests
         }
 
         [Theory]
-        [InlineData(typeof(AutoCADCleaner), 2023, @"Installer\UserData\S-1-5-18\Products\5046ED12ED1996A48ABF8483747F206C", @"Installer\UserData\S-1-5-18\Products\37BAFE4CA89D67633A8F41F27CE8E03F", null)]
-        [InlineData(typeof(NavisworksCleaner), 2018, @"Installer\UserData\S-1-5-18\Products\0E617BB000810170000090D72C3F45FD", @"Classes\Installer\Products\9D8A9063C0CFB9C4F985B0D1A1F45E65", null)]
-        [InlineData(typeof(RevitCleaner), 2012, @"Classes\Installer\Products\0A4B643700210110804007C5D0680240", @"Classes\Installer\Products\2C7380F890EE3094883F9167EFF7FFE4", "2012")]
-        [InlineData(typeof(RevitCleaner), 2013, @"Classes\Installer\Products\0A4B643700310150804007C5D0680240", @"Installer\UserData\S-1-5-18\Products\9B21E606F14644642AA2FF83EA89A0DF", "2013")]
-        public void SharedInstallerEntriesStayWhenSharedCleanupIsOff(Type cleaner, int year, string own, string shared, string materials)
+        [InlineData(typeof(AutoCADCleaner), 2023, false,
+            @"Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\5046ED12ED1996A48ABF8483747F206C;Microsoft\Windows\CurrentVersion\Uninstall\{21DE6405-91DE-4A69-A8FB-483847F702C6}",
+            @"Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\37BAFE4CA89D67633A8F41F27CE8E03F;Autodesk\Inventor Interoperability\RegistryVersion28.0", null)]
+        [InlineData(typeof(NavisworksCleaner), 2018, false, @"Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\0E617BB000810170000090D72C3F45FD", @"Classes\Installer\Products\9D8A9063C0CFB9C4F985B0D1A1F45E65", null)]
+        [InlineData(typeof(NavisworksCleaner), 2018, true, @"WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{6EC5DA32-D02D-47D4-A3C4-988C1BC1A5FE}", "", null)]
+        [InlineData(typeof(RevitCleaner), 2012, false, @"Classes\Installer\Products\0A4B643700210110804007C5D0680240", @"Classes\Installer\Products\2C7380F890EE3094883F9167EFF7FFE4", "2012")]
+        [InlineData(typeof(RevitCleaner), 2013, false, @"Classes\Installer\Products\0A4B643700310150804007C5D0680240", @"Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\9B21E606F14644642AA2FF83EA89A0DF", "2013")]
+        public void ReleaseCleanupRemovesItsEntriesAndKeepsSharedOnesUnlessChosen(Type cleaner, int year, bool cleanSharedComponents, string removed, string kept, string materials)
         {
-            string[] keys = { own, shared };
-            for (int i = 0; i < 2; i++)
-                Registry.LocalMachine.CreateSubKey(keys[i] = (keys[i].StartsWith("Classes") ? @"SOFTWARE\" : @"SOFTWARE\Microsoft\Windows\CurrentVersion\") + keys[i]).Dispose();
+            // Keys are under HKLM\SOFTWARE, several joined by ';'.
+            string[] removedKeys = removed.Split(';'), keptKeys = kept.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (string key in removedKeys.Concat(keptKeys))
+                Registry.LocalMachine.CreateSubKey(@"SOFTWARE\" + key).Dispose();
             // Revit's material library is shared by the releases of its year.
             string materialsDir = @"C:\Program Files (x86)\Common Files\Autodesk Shared\Materials\" + (materials ?? "none");
             if (materials != null) Directory.CreateDirectory(materialsDir);
 
-            ((ICleaner)Activator.CreateInstance(cleaner)).Clean(year, false, _ => { }, _ => { }, (text, caption, buttons, icon, topMost) => DialogResult.OK);
+            ((ICleaner)Activator.CreateInstance(cleaner)).Clean(year, cleanSharedComponents, _ => { }, _ => { }, (text, caption, buttons, icon, topMost) => DialogResult.OK);
 
-            Assert.Null(Registry.LocalMachine.OpenSubKey(keys[0]));
-            Assert.NotNull(Registry.LocalMachine.OpenSubKey(keys[1]));
+            Assert.All(removedKeys, key => Assert.Null(Registry.LocalMachine.OpenSubKey(@"SOFTWARE\" + key)));
+            Assert.All(keptKeys, key => Assert.NotNull(Registry.LocalMachine.OpenSubKey(@"SOFTWARE\" + key)));
             Assert.Equal(materials != null, Directory.Exists(materialsDir));
-            Registry.LocalMachine.DeleteSubKeyTree(keys[1]);
+            foreach (string key in keptKeys)
+                Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\" + key);
             if (materials != null) Directory.Delete(materialsDir);
         }
 
