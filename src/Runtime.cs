@@ -485,8 +485,8 @@ namespace Norreren
         {
             // Null or empty text never matches. The exclusion list is applied first and wins, so
             // text holding both a vendor keyword and, say, 'runtime' or 'sdk' returns false.
-            // Matching is on lower-cased text. 'autodesk' and the longer keywords count inside a
-            // longer word or path; the short ones count only as a whole word.
+            // Matching is on lower-cased text. 'autodesk' counts inside a longer word or path; the
+            // product keywords must not run on into further letters (see below).
             if (string.IsNullOrEmpty(text))
                 return false;
 
@@ -511,13 +511,14 @@ namespace Norreren
             };
 
             // Entries of four letters or fewer match only where no letter or digit stands beside
-            // them, so "acad" in a hex product code or "rsa" in "universal" does not count. The
-            // longer entries are substring tests.
+            // them, so "acad" in a hex product code or "rsa" in "universal" does not count. A
+            // longer entry that ends in a letter must not run on into another letter, so
+            // "inventor" does not count in "inventory"; a digit may follow ("revit2024").
             foreach (string keyword in autodeskProductKeywords)
             {
                 if (keyword.Length <= 4 && keyword.All(char.IsLetter)
                     ? Regex.IsMatch(lowerName, "(?<![a-z0-9])" + keyword + "(?![a-z0-9])")
-                    : lowerName.Contains(keyword))
+                    : Regex.IsMatch(lowerName, Regex.Escape(keyword) + (char.IsLetter(keyword[keyword.Length - 1]) ? "(?![a-z])" : "")))
                     return true;
             }
 
@@ -2756,8 +2757,8 @@ namespace Norreren
         {
             try
             {
-                // Tests only files directly in the directory; subfolders and their contents are
-                // never looked at. The lower-cased file name, extension included, is matched
+                // Tests only the .lnk shortcuts directly in the directory; other files, subfolders
+                // and their contents are never looked at. The lower-cased file name is matched
                 // against this fixed list, so the exclusion list does not apply.
                 if (!Directory.Exists(directory)) return;
 
@@ -2766,6 +2767,7 @@ namespace Norreren
                     try
                     {
                         string fileName = Path.GetFileName(file).ToLower();
+                        if (!fileName.EndsWith(".lnk")) continue;
                         if (fileName.Contains("autodesk") || fileName.Contains("autocad") ||
                             fileName.Contains("3dsmax") || fileName.Contains("3ds max") ||
                             fileName.Contains("maya") || fileName.Contains("revit") ||

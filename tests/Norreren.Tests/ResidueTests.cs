@@ -38,12 +38,16 @@ namespace Norreren.Tests
         public void DetectionFindsSeededResiduesOfEachKind()
         {
             SeedRegistryAndFolder();
-            // Neither is a vendor entry: one packed code holds the hex run "acad", one name holds "rsa".
+            // No vendor entries: a packed code holding the hex run "acad", a name holding "rsa" and
+            // "inventor" inside longer words, and a desktop file that is no shortcut.
             const string features = @"SOFTWARE\Microsoft\Installer\Features\0F1E2D3CACAD4B5A69788796A5B4C3D2";
-            const string viewer = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\UniversalViewer";
+            const string inventory = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\UniversalInventory";
             Registry.CurrentUser.CreateSubKey(features).Dispose();
-            using (var key = Registry.LocalMachine.CreateSubKey(viewer))
-                key.SetValue("DisplayName", "Universal Viewer");
+            using (var key = Registry.LocalMachine.CreateSubKey(inventory))
+                key.SetValue("DisplayName", "Universal Inventory");
+            Directory.CreateDirectory(@"C:\Users\Public\Desktop");
+            File.WriteAllText(@"C:\Users\Public\Desktop/Inventory 2024.xlsx", "");
+            File.WriteAllText(@"C:\Users\Public\Desktop/AutoCAD 2024.lnk", "");
             File.Copy("/bin/sleep", "acad", true);
             Process.Start("chmod", "+x acad").WaitForExit();
             using (var process = Process.Start(new ProcessStartInfo(Path.GetFullPath("acad"), "60") { UseShellExecute = false }))
@@ -57,12 +61,16 @@ namespace Norreren.Tests
                     Assert.Contains(("UNINSTALL|LocalMachine|" + UninstallKey).ToLowerInvariant(), actions);
                     Assert.Contains(("FILE|" + Folder).ToLowerInvariant(), actions);
                     Assert.Contains("process|" + process.Id, actions);
-                    Assert.DoesNotContain(actions, a => a.EndsWith(features.ToLowerInvariant()) || a.EndsWith(viewer.ToLowerInvariant()));
+                    Assert.Contains(actions, a => a.EndsWith("autocad 2024.lnk"));
+                    Assert.DoesNotContain(actions, a => a.EndsWith(features.ToLowerInvariant()) || a.EndsWith(inventory.ToLowerInvariant()) || a.EndsWith(".xlsx"));
                 }
                 finally
                 {
                     if (!process.HasExited)
                         process.Kill();
+                    Directory.Delete(@"C:\Users\Public\Desktop", true);
+                    Registry.LocalMachine.DeleteSubKeyTree(inventory);
+                    Registry.CurrentUser.DeleteSubKeyTree(features);
                 }
             }
         }
