@@ -98,10 +98,11 @@ namespace Norreren
                                 // 移除已清理的项
                                 foreach (var item in selectedItems)
                                 {
-                                    // Every item in the snapshot is dropped, whatever its own
-                                    // result. PopulateCleanupItems then rebuilds the panel from
-                                    // what remains.
-                                    _cleanupItems.Remove(item);
+                                    // Only items whose path is gone are dropped; one that could
+                                    // not be removed stays listed. PopulateCleanupItems then
+                                    // rebuilds the panel from what remains.
+                                    if (!File.Exists(item.Path) && !Directory.Exists(item.Path))
+                                        _cleanupItems.Remove(item);
                                 }
                                 PopulateCleanupItems();
                                 UpdateStatistics();
