@@ -1022,8 +1022,6 @@ namespace Norreren
         {
             try
             {
-                // A path that is neither a directory nor a file returns false and is reported as a
-                // failure, unlike a missing registry key.
                 if (Directory.Exists(path))
                 {
                     Directory.Delete(path, true);
@@ -1034,6 +1032,9 @@ namespace Norreren
                     File.Delete(path);
                     return true;
                 }
+                // A path that is already gone, such as a folder inside one deleted before it,
+                // counts as deleted, as a missing registry key does.
+                return true;
             }
             catch (Exception ex)
             {

@@ -80,6 +80,9 @@ namespace Norreren.Tests
         {
             SeedRegistryAndFolder();
             var residues = new Runtime().DetectResidues(null, null);
+            // An install folder inside a listed folder is gone once its parent is deleted.
+            Directory.CreateDirectory(Folder + "/AutoCAD 2024");
+            residues.Add(new Runtime.ResidueItem { Type = "安装目录", Path = Folder + "/AutoCAD 2024", DeleteAction = "FILE|" + Folder + "/AutoCAD 2024" });
 
             // The main window without its designer part: only the base constructors run.
             var main = (Form1)FormatterServices.GetUninitializedObject(typeof(Form1));
@@ -102,6 +105,8 @@ namespace Norreren.Tests
             Assert.False(KeyExists(Registry.CurrentUser, @"SOFTWARE\Autodesk"));
             Assert.False(KeyExists(Registry.LocalMachine, UninstallKey));
             Assert.False(Directory.Exists(Folder));
+            // Every item was deleted, so none is left to list as remaining.
+            Assert.Empty(residues);
         }
 
         static IEnumerable<Button> Buttons(Control parent)
