@@ -516,9 +516,10 @@ namespace Norreren
             // "inventor" does not count in "inventory"; a digit may follow ("revit2024").
             foreach (string keyword in autodeskProductKeywords)
             {
-                if (keyword.Length <= 4 && keyword.All(char.IsLetter)
-                    ? Regex.IsMatch(lowerName, "(?<![a-z0-9])" + keyword + "(?![a-z0-9])")
-                    : Regex.IsMatch(lowerName, Regex.Escape(keyword) + (char.IsLetter(keyword[keyword.Length - 1]) ? "(?![a-z])" : "")))
+                string pattern = keyword.Length <= 4 && keyword.All(char.IsLetter)
+                    ? "(?<![a-z0-9])" + keyword + "(?![a-z0-9])"
+                    : Regex.Escape(keyword) + (char.IsLetter(keyword[keyword.Length - 1]) ? "(?![a-z])" : "");
+                if (Regex.IsMatch(lowerName, pattern))
                     return true;
             }
 
